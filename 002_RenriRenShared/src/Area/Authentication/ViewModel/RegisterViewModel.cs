@@ -1,0 +1,190 @@
+using System.Windows.Input;
+using AbpFramework.Interfaces;
+using AbpFramework.Models;
+using MvvmHelpers.Commands;
+using RenriRen.Shared.Area.Authentication.View;
+using RenriRen.Shared.Infrastructure;
+using RenriRen.Shared.Infrastructure.BaseUI;
+using RenriRen.Shared.Infrastructure.Interfaces;
+using RenriRen.Shared.Localize;
+using RenriRen.Shared.Models;
+using RenriRen.Shared.Services.Interfaces;
+using RDC.Maui.Common.Interfaces;
+
+namespace RenriRen.Shared.Area.Authentication.ViewModel;
+
+/// <summary>
+/// Registration screen state: checks the account and activation codes against the school's tenant,
+/// then moves on to password creation.
+/// </summary>
+public class RegisterViewModel : BasePageViewModel
+{
+    #region [INTERFACE]
+
+    private readonly IAccessTokenManager AccessTokenManager;
+    private readonly IAccountService AccountService;
+
+    #endregion
+
+    public RegisterViewModel(IDependencyObj dependencyObj,
+        IAccessTokenManager accessTokenManager,
+        IAccountService accountService)
+        : base(dependencyObj)
+    {
+        NextStepCommand = new AsyncCommand(NextStep);
+        TapAcceptTermsCommand = new AsyncCommand(TapAcceptTerms);
+
+        AccessTokenManager = accessTokenManager;
+        AccountService = accountService;
+    }
+
+    #region [FIELDS]
+
+    private bool _IsNextButtonEnabled;
+    private string _UserName;
+    private string _ActivationCode;
+    private bool _IsChecked;
+
+    #endregion
+
+    #region [PROPERTIES]
+
+    public ICommand NextStepCommand { get; private set; }
+
+    public ICommand GotoTermsOfUseCommand { get; private set; }
+
+    public ICommand TapAcceptTermsCommand { get; private set; }
+
+    public bool IsNextButtonEnabled
+    {
+        get { return _IsNextButtonEnabled; }
+        set { SetProperty(ref _IsNextButtonEnabled, value); }
+    }
+
+    public string UserName
+    {
+        get { return _UserName; }
+        set
+        {
+            SetProperty(ref _UserName, value);
+            SetNextButtonEnabled();
+        }
+    }
+
+    public string ActivationCode
+    {
+        get { return _ActivationCode; }
+        set { SetProperty(ref _ActivationCode, value); }
+    }
+
+    public bool IsChecked
+    {
+        get { return _IsChecked; }
+        set
+        {
+            SetProperty(ref _IsChecked, value);
+            SetNextButtonEnabled();
+        }
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Clears the entered codes on every visit, so values from an earlier visit never carry over.
+    /// </summary>
+    public override void OnNavigatedTo()
+    {
+        IsNextButtonEnabled = false;
+        UserName = string.Empty;
+        ActivationCode = string.Empty;
+
+        base.OnNavigatedTo();
+    }
+
+    #region [METHODS]
+
+    private void SetNextButtonEnabled()
+    {
+        if (string.IsNullOrEmpty(UserName) || string.IsNullOrEmpty(ActivationCode))
+        {
+            IsNextButtonEnabled = false;
+            return;
+        }
+
+        // Next is enabled only for a nine-character account code, a four-character activation code
+        // and accepted terms.
+        IsNextButtonEnabled = UserName.Length == 9 && ActivationCode.Length == 4 && IsChecked;
+    }
+
+    private async Task TapAcceptTerms()
+    {
+        await Browser.OpenAsync("https://www.school-portal.example/el/static/privacy");
+    }
+
+    #endregion
+
+    #region [COMMAND METHODS]
+
+    private async Task NextStep()
+    {
+        await this.SetBusyAsync(async () =>
+        {
+            // The first four characters of the account code name the tenant. For example,
+            // "ABCD12345" gives "ABCD". Next is enabled only at nine characters, so Substring
+            // cannot run short here.
+            var tenancyName = UserName.Substring(0, 4);
+            await this.CallWithCallBackAsync(
+                async () => { return await AccountService.IsTenantAvailableByOrganizationalCode(new IsTenantAvailableInput() { TenancyName = tenancyName }); },
+                async (result) =>
+             {
+                 await IsTenantAvailableExecuted(result, tenancyName).ConfigureAwait(false);
+
+                 // A tenant is set only when the school is Available. A TenantId of zero or less
+                 // counts as no tenant, so nothing below runs.
+                 if (ApplicationContext.CurrentTenant != null && ApplicationContext.CurrentTenant.TenantId > 0)
+                 {
+                     var abpRegisterModel = new AbpRegisterModel
+                     {
+                         UserNameOrEmailAddress = UserName,
+                         ActivationCode = ActivationCode
+                     };
+
+                     var registerResult = await AccountService.CanRegisterUserAsync(abpRegisterModel);
+                     // Only a result of 0 moves on to password creation. Any other value keeps the
+                     // user on this screen.
+                     if (registerResult == 0)
+                     {
+                         await NavigationService.NavigateToAsync<CreatePasswordView>(new RegisterParameter(abpRegisterModel)).ConfigureAwait(false);
+                     }
+
+                     // The tenant is saved whether or not registration was allowed.
+                     await GenericDataDatabaseService.SaveTenantInfoAsync(ApplicationContext.CurrentTenant);
+                 }
+             });
+        });
+    }
+
+    #endregion
+
+    private async Task IsTenantAvailableExecuted(IsTenantAvailableOutput result, string tenancyName)
+    {
+        switch (result.State)
+        {
+            case TenantAvailabilityState.Available:
+                // Switching the tenant and the base URL here, before CanRegisterUserAsync runs,
+                // sends that call to the school's own server. Value throws if TenantId is null.
+                ApplicationContext.SetAsTenant(tenancyName, result.TenantId.Value, result.OrganizationName);
+                Constants.ChangeBaseUrl(result.ServerRootAddress);
+                break;
+            case TenantAvailabilityState.InActive:
+                await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("TenantIsNotActive", tenancyName), "OK");
+                break;
+            case TenantAvailabilityState.NotFound:
+                await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("ThereIsNoTenantDefinedWithName{0}", tenancyName), "OK");
+                break;
+            default:
+                // Any state not handled above is treated as an error, not ignored.
+                throw new ArgumentOutOfRangeException();
+        }
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Newtonsoft.Json;
+using MvvmHelpers;
+using MvvmHelpers.Commands;
+using SimpleToolkit.SimpleShell;
+using SimpleToolkit.SimpleShell.Command;
+using RDC.Maui.Common;
+using RDC.Maui.Common.Interfaces;
+using ABPConnector;
+using Query;
+using RenriRen.Shared.Area.Teacher.View;
+using RenriRen.Shared.CustomXaml;
+using RenriRen.Shared.Dtos;
+using RenriRen.Shared.ExternalModels;
+using RenriRen.Shared.Helpers;
+using RenriRen.Shared.Infrastructure.BaseServiceCalls;
+using RenriRen.Shared.Infrastructure.BaseUI;
+using RenriRen.Shared.Infrastructure.Exceptions.FriendlyException;
+using RenriRen.Shared.Infrastructure.Exceptions.Policity;
+using RenriRen.Shared.Infrastructure.Fonts;
+using RenriRen.Shared.Infrastructure.Interfaces;
+using RenriRen.Shared.Infrastructure.Threading;
+using RenriRen.Shared.Localize;
+using RenriRen.Shared.Mappers.Mascot;
+using RenriRen.Shared.Mappers.Teacher;
+using RenriRen.Shared.Models;
+using RenriRen.Shared.Models.Academic.Attendance;
+using RenriRen.Shared.Models.Grades;
+using RenriRen.Shared.Models.JsonItems;
+using RenriRen.Shared.Services.Interfaces;
+using RenriRen.Shared.Services.Snackbar;
+using RenriRen.Shared.Standard;
+
+namespace RenriRen.Shared.Area.Teacher.ViewModel
+{
+    /// <summary>
+    /// Fourth step: lists the evaluations of the chosen lesson and blocks a second grade entry
+    /// unless the evaluation allows repeats.
+    /// </summary>
+    public class TeacherGradesChooseEvaluationTypeViewModel : BasePageViewModel
+    {
+        #region LOGICAL PROPERTIES
+        int SelectedCourseId;
+        int SelectedLessonId;
+        int SelectedGradePeriodId;
+        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        #endregion
+        readonly IMobileAppService MobileAppService;
+
+        #region PUBLIC PROPERTIES
+        public ICommand GoToTeacherGradesInsertNewGradeCommand { get; private set; }
+        public ObservableRangeCollection<EvaluationFilterModel> Evaluations { get => _Evaluations; set => SetProperty(ref _Evaluations, value); }
+        #endregion
+
+        #region PRIVATE PROPERTIES
+        ObservableRangeCollection<EvaluationFilterModel> _Evaluations;
+        #endregion
+
+        public TeacherGradesChooseEvaluationTypeViewModel(
+            IDependencyObj dependencyObj,
+            IMobileAppService mobileAppService
+        ) : base(dependencyObj)
+        {
+            Evaluations = new ObservableRangeCollection<EvaluationFilterModel>();
+            MobileAppService = mobileAppService;
+
+            GoToTeacherGradesInsertNewGradeCommand = new AsyncCommand<object>(GoToTeacherGradesInsertNewGrade);
+        }
+
+        public override void OnApplyParameters(IParameters parameters)
+        {
+            base.OnApplyParameters(parameters);
+            if (parameters == null)
+                return;
+            var param = (TeacherGradeChooseEvaluationParameter)parameters;
+            teacherGradeFiltersModels = param.TeacherGradeFiltersDto;
+            SelectedGradePeriodId = param.SelectedGradePeriod;
+            SelectedCourseId = param.SelectedCourseId;
+            SelectedLessonId = param.SelectedLessonId;
+        }
+        public override void OnNavigatedTo()
+        {
+            base.OnNavigatedTo();
+            AsyncRunner.Run(LoadDataAsync(), null);
+        }
+
+
+        public async Task LoadDataAsync()
+        {
+            await MainThreadHelper.ExecuteOnMainThread(() =>
+            {
+                Evaluations.Clear();
+
+                foreach (var ev in teacherGradeFiltersModels.Evaluations)
+                {
+                    // Each evaluation key is a JSON string holding title, type, parameters and the
+                    // repeat flag; a key that is not valid JSON throws here and stops the load.
+                    var evaluation = JsonConvert.DeserializeObject<TeacherGradesEvaluations>(ev.Key);
+
+                    Evaluations.Add(new EvaluationFilterModel()
+                    {
+                        Id = ev.Value,
+                        Name = evaluation.Title,
+                        EvaluationTypeId = evaluation.EvaluationTypeId,
+                        EvalParameters = evaluation.EvalParameters,
+                        IsRepeat = evaluation.IsRepeat
+                    });
+                }
+
+                return Task.CompletedTask;
+            }).ConfigureAwait(false);
+        }
+
+        private async Task GoToTeacherGradesInsertNewGrade(object selectedEvaluation)
+        {
+            if (selectedEvaluation == null)
+                return;
+
+            var evaluation = (EvaluationFilterModel)selectedEvaluation;
+
+            // This runs a server call on every tap before navigation, so a slow reply delays the
+            // page change.
+            var alreadySubmitted = await CheckIfGradeIsAlreadySubmitted(evaluation.Id);
+            // Grades already given are only a block when the evaluation does not allow repeat
+            // entries; for example, existing grades with IsRepeat true still go on to entry.
+            if (alreadySubmitted && !evaluation.IsRepeat)
+            {
+                await ShowAlertAsync("AppName", LocalizeText.GetLocalize("YouHaveAlreadyPassedGradesForThisEvaluation"), LocalizeText.GetLocalize("Ok"));
+                return;
+            }
+
+            await NavigationService.NavigateToAsync<TeacherGradesInsertNewGradeView>(
+                    new TeacherGradesInsertNewGradeParameter(teacherGradeFiltersModels, SelectedGradePeriodId, SelectedCourseId, SelectedLessonId, evaluation.Id))
+                     .ConfigureAwait(false);
+        }
+
+        private async Task<bool> CheckIfGradeIsAlreadySubmitted(int selectedEvaluationId)
+        {
+            // Stays empty when the call fails or returns nothing, so the check then reports no
+            // earlier grades and lets entry go on.
+            var teacherGradeModels = new List<TeacherGradeDto>();
+            await CallWithCallBackAsync(async () =>
+            {
+                // The query is filtered by period, evaluation and lesson but not course; the
+                // course is matched after the reply.
+                return await MobileAppService.GetTeacherGrades(new TeacherGradeInput()
+                {
+                    TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
+                    AcademicPeriodId = teacherGradeFiltersModels.AcademicPeriod.Value,
+                    GradePeriodId = SelectedGradePeriodId,
+                    EvaluationId = selectedEvaluationId,
+                    LessonId = SelectedLessonId
+
+                });
+            },
+            (ListResultDto<TeacherGradeDto> result) =>
+            {
+                if (result == null)
+                {
+                    teacherGradeModels = new List<TeacherGradeDto>();
+                    return Task.CompletedTask;
+                }
+                if (result.Items.Count == 0)
+                {
+                    teacherGradeModels = new List<TeacherGradeDto>();
+                    return Task.CompletedTask;
+                }
+
+                teacherGradeModels.AddRange(result.Items.ToList());
+                return Task.CompletedTask;
+            });
+
+
+            // Only grades for the selected course count, because the reply can hold the same
+            // lesson in other courses.
+            var alreadyGradedToThis = teacherGradeModels.Where(x => x.CourseId == SelectedCourseId).FirstOrDefault();
+            if (alreadyGradedToThis == null)
+                return false;
+
+            return true;
+        }
+    }
+}

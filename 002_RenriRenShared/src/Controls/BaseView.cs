@@ -1,0 +1,24 @@
+using Microsoft.Maui.Controls.PlatformConfiguration;
+using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using Microsoft.Maui.Controls.Shapes;
+using RenriRen.Shared.Infrastructure.BaseUI;
+using RenriRen.Shared.Messages;
+
+namespace RenriRen.Shared.Controls
+{
+    /// <summary>
+    /// Pages that derive from this have no navigation bar and, on iOS, keep their content inside
+    /// the safe area.
+    /// </summary>
+    public  class BaseView : BaseContentPage
+    {
+        public BaseView()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            
+            if (Device.RuntimePlatform == Device.iOS)
+                On<iOS>().SetUseSafeArea(true);
+        }
+
+    }
+}

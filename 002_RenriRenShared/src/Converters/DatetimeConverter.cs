@@ -1,0 +1,5 @@
+namespace RenriRen.Shared.Converters;
+
+public class DatetimeConverter
+{
+}

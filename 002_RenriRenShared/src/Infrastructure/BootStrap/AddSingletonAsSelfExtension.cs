@@ -1,0 +1,24 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Hosting;
+using RDC.Maui.Common.BootStrap;
+using Scrutor;
+
+namespace RenriRen.Shared.Infrastructure.BootStrap
+{
+    public static class AddSingletonAsSelfExtension
+    {
+        /// <summary>
+        /// Registers each class in the calling assembly that implements ISingletonAsSelf as a
+        /// singleton under its own type. It must be called from the assembly that holds those
+        /// classes.
+        /// </summary>
+        public static void AddSingletonAsSelf(this MauiAppBuilder mauiAppBuilder)
+        {
+            mauiAppBuilder.Services.Scan(i =>
+                i.FromCallingAssembly()
+                .AddClasses(c => c.AssignableTo<ISingletonAsSelf>())
+                    .AsSelf()
+                    .WithSingletonLifetime());
+        }
+    }
+}

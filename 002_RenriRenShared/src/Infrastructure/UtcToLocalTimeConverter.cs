@@ -1,0 +1,34 @@
+using System;
+using Newtonsoft.Json;
+
+namespace RenriRen.Shared.Infrastructure;
+
+/// <summary>
+/// Converts timestamps to local time when reading JSON and back to UTC when writing it.
+/// </summary>
+public class UtcToLocalTimeConverter : JsonConverter<DateTime>
+{
+    public override DateTime ReadJson(JsonReader reader, Type objectType, DateTime existingValue, bool hasExistingValue, JsonSerializer serializer)
+    {
+        // A JSON null keeps the target's existing value.
+        if (reader.Value is null)
+            return existingValue;
+
+        // The text is parsed with the current culture. A value without an offset is taken as Local
+        // kind by DateTime.TryParse, so ToLocalTime leaves it unchanged.
+        if (DateTime.TryParse(reader.Value.ToString(), out DateTime utcDate))
+        {
+            var timeZone = utcDate.ToLocalTime();
+            return timeZone;
+        }
+        else
+        {
+            throw new JsonSerializationException("Failed to convert DateTime value from UTC to local time");
+        }
+    }
+
+    public override void WriteJson(JsonWriter writer, DateTime value, JsonSerializer serializer)
+    {
+        writer.WriteValue(value.ToUniversalTime());
+    }
+}

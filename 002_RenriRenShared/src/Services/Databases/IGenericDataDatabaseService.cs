@@ -1,0 +1,55 @@
+using System.Threading.Tasks;
+using AbpFramework.Models;
+using RenriRen.Shared.Models.Database;
+
+namespace RenriRen.Shared.Services.Databases;
+
+
+/// <summary>
+/// Local store for session data: auth result, tenant, login info, language and the XamarinMigration
+/// record. RemoveAll empties the whole database, while each Remove method clears one kind of data.
+/// </summary>
+public interface IGenericDataDatabaseService
+{
+    /// <summary>
+    /// Empty the whole database
+    /// </summary>
+    /// <returns>Async Task</returns>
+    Task RemoveAll();
+    /// <summary>
+    /// Retrieve the authentication results from the database.
+    /// </summary>
+    /// <returns>Authenticate Result object</returns>
+    Task<AbpAuthenticateResultModel> RetrieveAuthenticateResult();
+
+    /// <summary>
+    /// Saves the authentication result to the database.
+    /// </summary>
+    Task SaveAuthenticateResultAsync(AbpAuthenticateResultModel Account);
+
+    Task RemoveAccount();
+
+    Task SaveTenantInfoAsync(TenantInformation tenantInfo);
+
+    Task<TenantInformation> GetStoreTenantInfoAsync();
+
+    Task RemoveTenantInfo();
+
+    Task SaveLoginInformationAsync(GetCurrentLoginInformationsOutput tenantInfo);
+
+    Task<GetCurrentLoginInformationsOutput> GetLoginInformationAsync();
+
+    Task RemoveLoginInformationAsync();
+
+    Task SaveLanguageInfoAsync(GetCurrentLoginInformationsOutput tenantInfo);
+
+    Task<LanguageInfo> RetrieveLanguageInfo();
+
+    Task StoreLanguageInfoAsync(LanguageInfo languageInfo);
+
+    Task RemoveLanguageInfoAsync();
+
+    Task<XamarinMigration> RetrieveXamarinMigration();
+
+    Task SaveXamarinMigrationAsync(XamarinMigration Account);
+}
