@@ -1,11 +1,9 @@
 using CommunityToolkit.Maui.Core.Platform;
 using RenriRen.Shared.Area.Authentication.View;
-using RenriRen.Shared.Area.Account.View;
 using RenriRen.Extensions;
 using System.Diagnostics;
 using RenriRen.Shared.Styles;
 using Syncfusion.Licensing;
-using RenriRen.Shared.Area.General.View;
 using RenriRen.Shared;
 using Microsoft.Maui.Devices;
 
@@ -41,15 +39,15 @@ namespace RenriRen
 
 
             AppShared.AppName = "pelsaNia";
-            // Any value other than Base or Dark leaves the resources unchanged.
+            // Any value other than BaseTheme or DarkTheme leaves the resources unchanged.
             AppShared.SetThemeFunc = themes => 
             {
-                if (themes == Themes.Base) 
+                if (themes == Themes.BaseTheme) 
                 {
                     SetBaseTheme();
                 }
 
-                if (themes == Themes.Dark) 
+                if (themes == Themes.DarkTheme) 
                 {
                     SetDarkTheme();
                 }

@@ -4,6 +4,7 @@ using Mopups.Hosting;
 using Mopups.Services;
 using RenriRen.Shared;
 using RenriRen.Shared.Infrastructure.BootStrap;
+using RenriRen.Shared.Mappers;
 using RDC.Maui.Common;
 using RDC.Maui.Common.BootStrap;
 using SimpleToolkit.Core;
@@ -41,6 +42,8 @@ public static class MauiProgramShared
         builder.AddSingletonAsSelf();
         builder.AddSingletonAsImplementedInterfaces();
         builder.AddTransientAsSelf();
+
+        MapperBinds.Bind();
         return builder;
     }
 }

@@ -6,7 +6,7 @@ using AbpFramework.Interfaces;
 using RenriRen.Shared;
 using RenriRen.Shared.Infrastructure;
 using Newtonsoft.Json;
-using PELLAVAN.Maui.Common.BootStrap;
+using RDC.Maui.Common.BootStrap;
 using RenriRen.Shared.Infrastructure.Interfaces;
 
 namespace RenriRen.Shared.ABPFramework;
@@ -20,6 +20,7 @@ public class AccessTokenManager : IAccessTokenManager, ISingletonAsImplementedIn
     private const string LoginUrlSegment = "api/TokenAuth/Authenticate";
     private const string RefreshTokenUrlSegment = "api/TokenAuth/RefreshToken";
     private const string CanRegisterUrlSegment = "api/TokenAuth/CanRegister";
+    private const string RegisterUrlSegment = "api/TokenAuth/Register";
     private readonly IApplicationContext _applicationContext;
     private readonly IMultiTenancyConfig _multiTenancyConfig;
 
@@ -91,6 +92,30 @@ public class AccessTokenManager : IAccessTokenManager, ISingletonAsImplementedIn
         }
     }
     
+    /// <summary>
+    /// Registers the account with the password chosen on the create-password step; an error
+    /// answer throws with the server's message.
+    /// </summary>
+    public async Task RegisterAsync(AbpRegisterModel abpRegisterModel)
+    {
+        using (var client = CreateApiClient())
+        {
+            if (_applicationContext.CurrentTenant != null)
+            {
+                client.DefaultRequestHeaders.Add(_multiTenancyConfig.TenantIdResolveKey, _applicationContext.CurrentTenant.TenantId.ToString());
+            }
+
+            var content = new StringContent(JsonConvert.SerializeObject(abpRegisterModel), System.Text.Encoding.UTF8, "application/json");
+            var response = await client.PostAsync(Uri.EscapeUriString(RegisterUrlSegment), content).ConfigureAwait(false);
+            var responseAsString = await response.Content.ReadAsStringAsync();
+            var ajaxResponse = JsonConvert.DeserializeObject<AjaxResponse<object>>(responseAsString);
+            if (!ajaxResponse.Success)
+            {
+                throw new UserFriendlyException(ajaxResponse.Error?.Message);
+            }
+        }
+    }
+
     public async Task<string> RefreshTokenAsync()
     {
         // A refresh needs a held, non-blank refresh token; otherwise it throws before any request

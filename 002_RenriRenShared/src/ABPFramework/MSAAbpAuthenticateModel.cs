@@ -1,5 +1,5 @@
 using AbpFramework.Models;
-using PELLAVAN.Maui.Common.BootStrap;
+using RDC.Maui.Common.BootStrap;
 
 namespace RenriRen.Shared.ABPFramework;
 

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using Microsoft.Maui.Controls.Shapes;
 using RenriRen.Shared.Infrastructure.BaseUI;
-using RenriRen.Shared.Messages;
 
 namespace RenriRen.Shared.Controls
 {

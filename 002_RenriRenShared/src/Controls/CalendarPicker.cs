@@ -4,9 +4,8 @@ using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
-using RenriRen.Shared.Exceptions;
-using PELLAVAN.Maui.Common.BootStrap;
-using PELLAVAN.Maui.Common.Extensions;
+using RDC.Maui.Common.BootStrap;
+using RDC.Maui.Common.Extensions;
 using Syncfusion.Maui.Calendar;
 
 namespace RenriRen.Shared.Controls;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using Syncfusion.Maui.Cards;
-using RenriRen.Shared.ViewModels.Pages;
 
 namespace RenriRen.Shared.Controls;
 

@@ -9,6 +9,7 @@ using RenriRen.Shared.Infrastructure.BaseUI;
 using RenriRen.Shared.Infrastructure.Interfaces;
 using RDC.Maui.Common;
 using RDC.Maui.Common.BaseUI;
+using IView = RDC.Maui.Common.BaseUI.IView;
 using RDC.Maui.Common.BootStrap;
 using RDC.Maui.Common.Interfaces;
 using RenriRen.Shared.Area.Authentication.View;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using ABPConnector.Interfaces;
 using AbpFramework.Interfaces;
 using AbpFramework.Models;
-using PELLAVAN.Maui.Common;
+using RDC.Maui.Common;
 using RenriRen.Shared.Infrastructure.Interfaces;
 using RenriRen.Shared.Localize;
 using RenriRen.Shared.Models.Database;

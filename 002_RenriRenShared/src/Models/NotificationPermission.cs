@@ -2,6 +2,8 @@ using Microsoft.Maui.ApplicationModel;
 
 namespace RenriRen.Shared.Models;
 
+#if ANDROID
+
 public class NotificationPermission : Microsoft.Maui.ApplicationModel.Permissions.BasePlatformPermission
 {
     /// <summary>
@@ -14,3 +16,4 @@ public class NotificationPermission : Microsoft.Maui.ApplicationModel.Permission
             (global::Android.Manifest.Permission.PostNotifications, true),
         }.ToArray();
 }
+#endif

@@ -29,4 +29,6 @@ public interface IAccessTokenManager
     DateTime AccessTokenRetrieveTime { get; set; }
     
     Task<int?> CanRegisterAsync(AbpRegisterModel abpRegisterModel);
+
+    Task RegisterAsync(AbpRegisterModel abpRegisterModel);
 }

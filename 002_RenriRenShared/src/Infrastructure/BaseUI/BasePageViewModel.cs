@@ -2,7 +2,6 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Extensions.DependencyInjection;
 using MvvmHelpers.Commands;
-using RenriRen.Shared.Behaviors;
 using RenriRen.Shared.Controls;
 using RenriRen.Shared.Helpers;
 using RenriRen.Shared.Infrastructure.Interfaces;

@@ -8,14 +8,13 @@ namespace RenriRen.Shared.Infrastructure.BootStrap
     public static class AddSingletonAsImplementedInterfacesExtension
     {
         /// <summary>
-        /// Registers each class in the calling assembly that implements
-        /// ISingletonAsImplementedInterfaces as a singleton under all of its interfaces. It must be
-        /// called from the assembly that holds those classes.
+        /// Registers each class in the shared assembly that implements
+        /// ISingletonAsImplementedInterfaces as a singleton under all of its interfaces.
         /// </summary>
         public static void AddSingletonAsImplementedInterfaces(this MauiAppBuilder mauiAppBuilder)
         {
             mauiAppBuilder.Services.Scan(i =>
-                    i.FromCallingAssembly()
+                    i.FromAssemblyOf<MauiProgramShared>()
                     .AddClasses(c => c.AssignableTo<ISingletonAsImplementedInterfaces>())
                     .AsImplementedInterfaces()
                     .WithSingletonLifetime());

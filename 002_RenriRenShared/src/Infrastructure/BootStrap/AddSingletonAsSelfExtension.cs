@@ -8,14 +8,13 @@ namespace RenriRen.Shared.Infrastructure.BootStrap
     public static class AddSingletonAsSelfExtension
     {
         /// <summary>
-        /// Registers each class in the calling assembly that implements ISingletonAsSelf as a
-        /// singleton under its own type. It must be called from the assembly that holds those
-        /// classes.
+        /// Registers each class in the shared assembly that implements ISingletonAsSelf as a
+        /// singleton under its own type.
         /// </summary>
         public static void AddSingletonAsSelf(this MauiAppBuilder mauiAppBuilder)
         {
             mauiAppBuilder.Services.Scan(i =>
-                i.FromCallingAssembly()
+                i.FromAssemblyOf<MauiProgramShared>()
                 .AddClasses(c => c.AssignableTo<ISingletonAsSelf>())
                     .AsSelf()
                     .WithSingletonLifetime());

@@ -8,13 +8,13 @@ namespace RenriRen.Shared.Infrastructure.BootStrap
     public static class AddTransientAsSelfExtension
     {
         /// <summary>
-        /// Registers each class in the calling assembly that implements ITransientAsSelf under its
+        /// Registers each class in the shared assembly that implements ITransientAsSelf under its
         /// own type, so every resolve returns a new instance.
         /// </summary>
         public static void AddTransientAsSelf(this MauiAppBuilder mauiAppBuilder)
         {
             mauiAppBuilder.Services.Scan(i =>
-                i.FromCallingAssembly()
+                i.FromAssemblyOf<MauiProgramShared>()
                 .AddClasses(c => c.AssignableTo<ITransientAsSelf>())
                     .AsSelf()
                     .WithTransientLifetime());

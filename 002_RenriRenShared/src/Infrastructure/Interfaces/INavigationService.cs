@@ -1,7 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using PELLAVAN.Maui.Common.BaseUI;
-using PELLAVAN.Maui.Common.Interfaces;
+using RDC.Maui.Common.BaseUI;
+using IView = RDC.Maui.Common.BaseUI.IView;
+using RDC.Maui.Common.Interfaces;
 
 namespace RenriRen.Shared.Infrastructure.Interfaces;
 

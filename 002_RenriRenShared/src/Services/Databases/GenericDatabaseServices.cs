@@ -1,5 +1,6 @@
 using SQLite;
 using RenriRen.Shared.Infrastructure;
+using RenriRen.Shared.Models.Database;
 using RDC.Maui.Common.BootStrap;
 
 namespace RenriRen.Shared.Services.Databases
@@ -28,6 +29,10 @@ namespace RenriRen.Shared.Services.Databases
                         | SQLiteOpenFlags.Create
                         | SQLiteOpenFlags.SharedCache,
                         true);
+
+            // The tables are created where the connection opens, so no query meets a missing table.
+            Database.GetConnection().CreateTables(CreateFlags.None, typeof(GenericDbModel), typeof(ThemeDbModel),
+                typeof(DayNoteDbModel), typeof(DayPhotoDbModel), typeof(LessonStartedDbModel), typeof(TakenAbsencesDbModel));
         }
     }
 }

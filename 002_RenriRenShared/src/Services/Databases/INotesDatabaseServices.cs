@@ -8,7 +8,7 @@ namespace RenriRen.Shared.Services.Databases;
 /// </summary>
 public interface INotesDatabaseServices
 {
-    Task<DayNoteDbModel> GetNoteAsync(bool forStudent, string userId, DateTime date, string lessonStart);
+    Task<DayNoteDbModel> GetNoteAsync(bool forStudent, string userId, DateTime date, string lessonStart = null);
     Task<int> SaveNoteAsync(DayNoteDbModel note);
     Task<int> DeleteNoteAsync(DayNoteDbModel dayNote);
 }

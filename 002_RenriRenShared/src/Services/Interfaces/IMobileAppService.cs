@@ -1,6 +1,6 @@
 using ABPConnector;
 using RenriRen.Shared.Dtos;
-using PELLAVAN.Maui.Common.BootStrap;
+using RDC.Maui.Common.BootStrap;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

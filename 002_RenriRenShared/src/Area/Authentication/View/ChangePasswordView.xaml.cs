@@ -3,6 +3,7 @@ using RenriRen.Android.Components.IconLayout;
 #endif
 
 using Syncfusion.Maui.Core;
+using RenriRen.Shared.Area.Authentication.ViewModel;
 using RenriRen.Shared.Infrastructure.BaseUI;
 
 #if IOS
@@ -20,9 +21,11 @@ namespace RenriRen.Shared.Area.Authentication.View;
 
 public partial class ChangePasswordView : BaseContentPage
 {
-    public ChangePasswordView()
+    public ChangePasswordView(ChangePasswordViewModel changePasswordViewModel)
 	{
+		BindingContext = changePasswordViewModel;
 		InitializeComponent();
+		passwordValidationsList.ItemTemplate = new DataTemplate(new IconLabelTemplate().LoadDataTemplate);
 	}
 
     private sealed partial class IconLabelTemplate

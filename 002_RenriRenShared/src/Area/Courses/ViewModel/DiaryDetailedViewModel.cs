@@ -17,7 +17,6 @@ using MvvmHelpers.Commands;
 using RenriRen.Shared.Area.Courses.View;
 using RenriRen.Shared.Controls;
 using Nelibur.ObjectMapper;
-using RenriRen.Shared.Infrastructure.Common;
 using System.Windows.Input;
 
 namespace RenriRen.Shared.Area.Courses.ViewModel;
@@ -314,7 +313,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
         if (string.IsNullOrEmpty(SelectedLesson.LessonVideo))
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, SelectedLesson.LessonVideo)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, SelectedLesson.LessonVideo, string.Empty)).ConfigureAwait(false);
     }
 
     private async Task OpenPdf()
@@ -323,7 +322,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
         if (SelectedLesson.LessonPdfId is null || SelectedLesson.LessonPdfId == Guid.Empty)
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.Pdf, string.Empty, documentToken: SelectedLesson.LessonPdfId.Value.ToString())).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.PDF, string.Empty, pdfId: SelectedLesson.LessonPdfId.Value.ToString())).ConfigureAwait(false);
     }
 
     private async Task Absences()

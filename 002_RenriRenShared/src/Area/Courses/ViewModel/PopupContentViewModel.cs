@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using RenriRen.Shared.Infrastructure.Interfaces;
-using RenriRen.Shared.Messages;
 using RenriRen.Shared.Models;
 using RenriRen.Shared.Services.Interfaces;
 using Syncfusion.Maui.Calendar;

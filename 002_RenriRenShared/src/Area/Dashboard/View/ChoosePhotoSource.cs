@@ -1,9 +1,6 @@
 using CommunityToolkit.Maui.Core.Primitives;
 using Microsoft.Maui.Controls;
 using MvvmHelpers.Commands;
-using RenriRen.Shared.Area.Account.ViewModel;
-using RenriRen.Shared.Area.Wellness.ViewModel;
-using RenriRen.Shared.Area.Wellness.Views;
 using RenriRen.Shared.Controls;
 using RenriRen.Shared.Infrastructure.BaseUI;
 using RenriRen.Shared.Localize;

@@ -7,9 +7,11 @@ using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using Syncfusion.Maui.Cards;
 using Syncfusion.Maui.ListView;
+using RenriRen.Shared.Area.ParentAndStudent.ViewModel;
 using RenriRen.Shared.Controls;
 using RenriRen.Shared.Infrastructure.BaseUI;
 using RenriRen.Shared.Localize;
+using RenriRen.Shared.Models;
 
 namespace RenriRen.Shared.Area.ParentAndStudent.View;
 
@@ -20,6 +22,15 @@ public partial class DiaryParentAndStudentView : BaseContentPage
 
 	public DiaryParentAndStudentView()
 	{
+		InitializeComponent();
+	}
+
+	public DiaryParentAndStudentView(DiaryParentAndStudentViewModel vm)
+	{
+		// Set before the page is built so its bindings resolve against the view model, and so
+		// the page lifecycle reaches it.
+		BindingContext = vm;
+		// Builds the page and its list; must run before anything touches diaryPage.
 		InitializeComponent();
 	}
 
@@ -296,6 +307,24 @@ public partial class DiaryParentAndStudentView : BaseContentPage
 		rootGrid.Children.Add(outerBorder);
 
 		Content = rootGrid;
+	}
+
+	/// <summary>
+	/// One diary card per lesson. The card's commands come from the page's view model, reached
+	/// through diaryPage because the card's own BindingContext is its DiaryModel.
+	/// </summary>
+	private object LoadClassInfoItemTemplate()
+	{
+		var diaryListItem = new DiaryListItem
+		{
+			VerticalOptions = LayoutOptions.Start
+		};
+		diaryListItem.SetBinding(DiaryListItem.GotoLiveCommandProperty, new Binding("BindingContext.GotoLiveCommand", source: diaryPage));
+		diaryListItem.SetBinding(DiaryListItem.OpenGuidesForStudentsCommandProperty, new Binding("BindingContext.OpenGuidesForStudentsCommand", source: diaryPage));
+		diaryListItem.SetBinding(DiaryListItem.OpenPdfCommandProperty, new Binding("BindingContext.OpenPdfCommand", source: diaryPage));
+		diaryListItem.SetBinding(DiaryListItem.OpenVideoCommandProperty, new Binding("BindingContext.OpenVideoCommand", source: diaryPage));
+		diaryListItem.SetBinding(BindableObject.BindingContextProperty, ".");
+		return diaryListItem;
 	}
 
 	private static string Translate(string key)

@@ -42,7 +42,7 @@ public class AbsencesViewModel : BasePageViewModel
         {
             // Runs only when the value actually changes, so reselecting the same child does not
             // fetch.
-            SetProperty(ref _SelectedChildren, value, (oldValue, newValue) =>
+            SetProperty(ref _SelectedChildren, value, onChanged: (oldValue, newValue) =>
             {
                 AsyncRunner.Run(FetchDataAsync());
             });

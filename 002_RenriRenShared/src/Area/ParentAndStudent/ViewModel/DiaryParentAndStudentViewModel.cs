@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.ApplicationModel;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
-using RenriRen.Shared.Area.Parent.View;
 using RenriRen.Shared.Infrastructure.BaseUI;
 using RenriRen.Shared.Infrastructure.Interfaces;
 using RenriRen.Shared.Infrastructure.Threading;
@@ -70,12 +69,12 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
         get => _SelectedChildren;
         // Setting a different child starts a reload for the current date without awaiting it, so
         // ClassInfo fills in after the setter returns.
-        set => SetProperty(ref _SelectedChildren, value, (oldValue, newValue) => { AsyncRunner.Run(FetchDataAsync()); });
+        set => SetProperty(ref _SelectedChildren, value, onChanged: (oldValue, newValue) => { AsyncRunner.Run(FetchDataAsync()); });
     }
     public DateTime Date
     {
         get => date;
-        set => SetProperty(ref date, value, (oldValue, newValue) =>
+        set => SetProperty(ref date, value, onChanged: (oldValue, newValue) =>
         {
             // Month and day names follow the app's language: "el" formats with el-GR, any other
             // language with en-GB.
@@ -187,7 +186,7 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
 
     private async Task OpenDayPhotos()
     {
-        await NavigationService.NavigateToAsync<DayPhotosView>().ConfigureAwait(false);
+        await NavigationService.NavigateToAsync<DayPhotosView>(new DayPhotoParameter(ApplicationContext.LoginInfo.User.Id.ToString(), Date.Date)).ConfigureAwait(false);
     }
 
     private async Task OpenDayNotes()
@@ -341,7 +340,7 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
         var model = (DiaryModel)args;
         if (string.IsNullOrEmpty(model.LessonVideo))
             return;
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, model.LessonVideo)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, model.LessonVideo, string.Empty)).ConfigureAwait(false);
     }
     private async Task OpenPdfAsync(object args)
     {
@@ -349,14 +348,14 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
         // A null or empty Guid means the lesson has no PDF, so no viewer is opened.
         if (model.LessonPdfId == null || model.LessonPdfId == Guid.Empty)
             return;
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.PdfViewer, string.Empty, model.LessonPdfId.Value.ToString())).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.PDF, string.Empty, model.LessonPdfId.Value.ToString())).ConfigureAwait(false);
     }
 
     private async Task OpenGuidesForStudents(object args)
     {
         string notes = ((DiaryModel)args).LessonNotes;
 
-        await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(notes)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(notes, null)).ConfigureAwait(false);
     }
 
     /// <summary>

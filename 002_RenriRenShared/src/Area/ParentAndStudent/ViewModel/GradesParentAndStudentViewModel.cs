@@ -121,7 +121,7 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
             return;
         var seletedItem = (StudentGradeModel)arg;
         await NavigationService.NavigateToAsync<GradesDetailsParentAndStudentView>(
-                        navigationParameter: new GradesDetailsParameter(seletedItem)
+                        parameter: new GradesDetailsParameter(seletedItem)
                     ).ConfigureAwait(false);
     }
     private async Task ShowFilterView()
@@ -139,7 +139,7 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
         }
 
         await NavigationService.NavigateToAsync<TeacherGradesFilterView>(
-               navigationParameter: new StudentFilterParameter(studentId, true)
+               parameter: new StudentFilterParameter(studentId, true)
            ).ConfigureAwait(false);
     }
 
@@ -247,8 +247,8 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
 
         // Call API
         await this.CallWithCallBackAsync(
-            callMethod: async () => await MobileAppService.GetStudentGrade(input),
-            callbackMethod: (result) =>
+            func: async () => await MobileAppService.GetStudentGrade(input),
+            successCallback: (result) =>
             {
                 GradesList.Clear();
 
@@ -280,7 +280,7 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
 
                 return Task.CompletedTask;
             },
-            errorCallBackMethod: (exception) =>
+            failCallback: (exception) =>
             {
                 GradesList.Clear();
                 return Task.CompletedTask;

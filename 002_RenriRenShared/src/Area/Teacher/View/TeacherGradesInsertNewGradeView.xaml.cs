@@ -1,210 +1,164 @@
+using CommunityToolkit.Maui.Behaviors;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Controls.Xaml;
-using RenriRen.Shared.Controls;
+using RenriRen.Shared.Area.Teacher.ViewModel;
 using RenriRen.Shared.Infrastructure.BaseUI;
-using RenriRen.Shared.Localize;
 using Syncfusion.Maui.Core;
-using Syncfusion.Maui.ListView;
 
 namespace RenriRen.Shared.Area.Teacher.View;
 
 public partial class TeacherGradesInsertNewGradeView : BaseContentPage
 {
-    private TeacherGradesInsertNewGradeView teacherGradesInsertNewGradePage;
-    private SfListView listView;
-
-    public TeacherGradesInsertNewGradeView()
+    public TeacherGradesInsertNewGradeView(TeacherGradesInsertNewGradeViewModel teacherGradesInsertNewGradeViewModel)
     {
+        // Set before InitializeComponent so the XAML bindings resolve against this view model.
+        BindingContext = teacherGradesInsertNewGradeViewModel;
         InitializeComponent();
+        listView.ItemTemplate = CreateStudentGradeTemplate(listView);
     }
 
     /// <summary>
-    /// Builds the whole page in code; every binding path resolves against the page's
-    /// BindingContext.
+    /// The cast at each call site throws if the resource is missing or of another type.
     /// </summary>
-    private void InitializeComponent()
+    private static object GetResource(string key) => Application.Current.Resources[key];
+
+    /// <summary>
+    /// listView is the source for bindings that reach the page view model from inside each
+    /// templated row.
+    /// </summary>
+    private static DataTemplate CreateStudentGradeTemplate(object listView)
     {
-        teacherGradesInsertNewGradePage = this;
-        SetDynamicResource(BackgroundColorProperty, "FilterBackgroundColor");
-
-        var rootGrid = new Grid
+        return new DataTemplate(() =>
         {
-            Margin = new Thickness(0, 0, 0, 0),
-            RowSpacing = 0,
-            RowDefinitions =
+            var rowGrid = new Grid();
+            // Column 0 takes the remaining width for the name; the Auto columns size to their
+            // content. Column 2 gets no child, so with no content it takes no width.
+            rowGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            rowGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+            rowGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+            rowGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+
+            var firstNameSpan = new Span();
+            firstNameSpan.SetBinding(Span.TextProperty, "StudentFirstName");
+            var lastNameSpan = new Span();
+            lastNameSpan.SetBinding(Span.TextProperty, "StudentLastName");
+            var nameText = new FormattedString();
+            nameText.Spans.Add(firstNameSpan);
+            // Literal space between first and last name, e.g. "Ana" + " " + "Lopez".
+            nameText.Spans.Add(new Span { Text = " " });
+            nameText.Spans.Add(lastNameSpan);
+
+            var nameLabel = new Label
             {
-                new RowDefinition(GridLength.Auto),
-                new RowDefinition(new GridLength(70)),
-                new RowDefinition(GridLength.Auto),
-                new RowDefinition(GridLength.Auto),
-                new RowDefinition(GridLength.Auto),
-                new RowDefinition(GridLength.Star)
-            }
-        };
+                Margin = new Thickness(0, 2, 0, 0),
+                FontFamily = (string)GetResource("RegularFontFamily"),
+                FontSize = 14,
+                VerticalOptions = LayoutOptions.Center,
+                FormattedText = nameText
+            };
+            nameLabel.SetDynamicResource(Label.TextColorProperty, "DarkBlueColor");
+            rowGrid.Children.Add(nameLabel);
 
-        var navigationBar = new NavigationBar();
-        Grid.SetRow(navigationBar, 0);
-        navigationBar.SetBinding(NavigationBar.BackButtonCommandProperty, "BackButtonCommand");
-        navigationBar.SetValue(NavigationBar.BackIconVisibilityProperty, "true");
-        navigationBar.SetValue(NavigationBar.BurgerVisibilityProperty, "false");
-        navigationBar.SetValue(NavigationBar.InfoIsVisibleProperty, "false");
-        navigationBar.NavigationTitle = Translate("NewGradeEntry");
-        rootGrid.Children.Add(navigationBar);
-
-        var backgroundImage = new Image
-        {
-            HorizontalOptions = LayoutOptions.Start,
-            VerticalOptions = LayoutOptions.End,
-            ZIndex = 1
-        };
-        Grid.SetRow(backgroundImage, 1);
-        Grid.SetRowSpan(backgroundImage, 5);
-        backgroundImage.SetDynamicResource(Image.SourceProperty, "background_icon");
-        rootGrid.Children.Add(backgroundImage);
-
-        var headerLayout = new StackLayout
-        {
-            Padding = new Thickness(0, 13),
-            Spacing = 1,
-            ZIndex = 2
-        };
-        Grid.SetRow(headerLayout, 1);
-        headerLayout.SetDynamicResource(BackgroundColorProperty, "DarkBlueColorToBlue");
-
-        var courseSpan = new Span();
-        courseSpan.SetBinding(Span.TextProperty, "CourseName");
-        var lessonSpan = new Span();
-        lessonSpan.SetBinding(Span.TextProperty, "LessonName");
-        var titleLabel = new Label
-        {
-            Margin = new Thickness(20, 0),
-            FontFamily = GetStaticResource<string>("BoldFontFamily"),
-            FontSize = GetStaticResource<double>("LargeFontSize"),
-            HorizontalOptions = LayoutOptions.Center,
-            HorizontalTextAlignment = TextAlignment.Center,
-            LineBreakMode = LineBreakMode.TailTruncation,
-            MaxLines = 1,
-            TextColor = GetStaticResource<Color>("WhiteColor"),
-            FormattedText = new FormattedString
+            var gradeEntry = new Entry
             {
-                Spans =
+                Margin = new Thickness(0, 0, 0, -5),
+                FontFamily = (string)GetResource("RegularFontFamily"),
+                FontSize = 20,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HorizontalTextAlignment = TextAlignment.Center,
+                Keyboard = Keyboard.Numeric,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            gradeEntry.SetBinding(Entry.TextProperty, "CurrentGradeValue", BindingMode.TwoWay);
+            gradeEntry.SetDynamicResource(Entry.TextColorProperty, "DarkBlueColor");
+
+            var entryGrid = new Grid();
+            entryGrid.Children.Add(gradeEntry);
+
+            var gradeBorder = new Border
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                HeightRequest = 40,
+                Stroke = (Color)GetResource("AppColor"),
+                StrokeShape = new RoundRectangle { CornerRadius = new CornerRadius(5, 5, 5, 5) },
+                VerticalOptions = LayoutOptions.Center,
+                WidthRequest = 70,
+                Content = entryGrid
+            };
+            gradeBorder.SetBinding(VisualElement.IsVisibleProperty, "IsGrade");
+
+            var gradeGrid = new Grid();
+            Grid.SetColumn(gradeGrid, 1);
+            gradeGrid.Children.Add(gradeBorder);
+            rowGrid.Children.Add(gradeGrid);
+
+            var gradePicker = new Picker
+            {
+                BackgroundColor = Colors.Transparent,
+                FontFamily = (string)GetResource("RegularFontFamily"),
+                HorizontalTextAlignment = TextAlignment.Center,
+                TitleColor = Colors.Transparent
+            };
+            // Picker items come from the page-level view model, not the row, so the binding is
+            // sourced from listView's BindingContext; a row's own context is the student item and
+            // has no GradeList.
+            gradePicker.SetBinding(Picker.ItemsSourceProperty, new Binding("BindingContext.GradeList", source: listView));
+            // Picker and numeric entry both write CurrentGradeValue two-way, so either input edits
+            // the same grade; IsGrade and IsList pick which of them is shown.
+            gradePicker.SetBinding(Picker.SelectedItemProperty, "CurrentGradeValue", BindingMode.TwoWay);
+            gradePicker.SetDynamicResource(Picker.TextColorProperty, "DarkBlueColor");
+
+            var gradeInputLayout = new SfTextInputLayout
+            {
+                VerticalOptions = LayoutOptions.Start,
+                WidthRequest = 70,
+                HintLabelStyle = new LabelStyle
                 {
-                    courseSpan,
-                    new Span { Text = " | " },
-                    lessonSpan
-                }
-            }
-        };
-        headerLayout.Children.Add(titleLabel);
+                    FontFamily = (string)GetResource("RegularFontFamily"),
+                    FontSize = (double)GetResource("BaseFontSize")
+                },
+                Content = gradePicker
+            };
+            // Shares column 1 with gradeGrid; the two overlap, so only one should be visible at a
+            // time through IsGrade and IsList.
+            Grid.SetColumn(gradeInputLayout, 1);
+            gradeInputLayout.SetBinding(VisualElement.IsVisibleProperty, "IsList");
+            rowGrid.Children.Add(gradeInputLayout);
 
-        var evaluationLabel = new Label
-        {
-            FontFamily = GetStaticResource<string>("RegularFontFamily"),
-            FontSize = 14,
-            HorizontalOptions = LayoutOptions.Center,
-            HorizontalTextAlignment = TextAlignment.Center,
-            Opacity = 0.5,
-            TextColor = GetStaticResource<Color>("WhiteColor")
-        };
-        evaluationLabel.SetBinding(Label.TextProperty, "Evaluation");
-        headerLayout.Children.Add(evaluationLabel);
-        rootGrid.Children.Add(headerLayout);
+            var notesTap = new TapGestureRecognizer();
+            // NotesCommand lives on the page view model; "." below passes the row's student item
+            // as the parameter so the command knows whose notes to open.
+            notesTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NotesCommand", source: listView));
+            notesTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
-        var evaluationDateTitleLabel = new Label
-        {
-            Margin = new Thickness(0, 30, 0, 0),
-            FontFamily = GetStaticResource<string>("BoldFontFamily"),
-            FontSize = GetStaticResource<double>("BaseFontSize"),
-            HorizontalOptions = LayoutOptions.Center,
-            HorizontalTextAlignment = TextAlignment.Center,
-            Text = Translate("EvaluationDate"),
-            TextColor = GetStaticResource<Color>("AppColor"),
-            ZIndex = 2
-        };
-        Grid.SetRow(evaluationDateTitleLabel, 2);
-        rootGrid.Children.Add(evaluationDateTitleLabel);
+            var tintBehavior = new IconTintColorBehavior();
+            ((IDynamicResourceHandler)tintBehavior).SetDynamicResource(IconTintColorBehavior.TintColorProperty, "DarkBlueColor");
 
-        var evaluationDateLabel = new Label
-        {
-            FontFamily = GetStaticResource<string>("RegularFontFamily"),
-            FontSize = GetStaticResource<double>("BaseFontSize"),
-            HorizontalOptions = LayoutOptions.Center
-        };
-        evaluationDateLabel.SetBinding(Label.TextProperty, new Binding("EvaluationDate", stringFormat: "{0:dd/MM/yyyy}"));
-        evaluationDateLabel.SetDynamicResource(Label.TextColorProperty, "DarkBlueColor");
-
-        var openDiaryTap = new TapGestureRecognizer();
-        openDiaryTap.SetBinding(TapGestureRecognizer.CommandProperty, "OpenDiaryCommand");
-        var evaluationDateInput = new SfTextInputLayout
-        {
-            WidthRequest = 120,
-            ZIndex = 2,
-            HintLabelStyle = new LabelStyle
+            var commentImage = new Image
             {
-                FontFamily = GetStaticResource<string>("RegularFontFamily"),
-                FontSize = GetStaticResource<double>("BaseFontSize")
-            },
-            Content = evaluationDateLabel
-        };
-        Grid.SetRow(evaluationDateInput, 3);
-        evaluationDateInput.GestureRecognizers.Add(openDiaryTap);
-        rootGrid.Children.Add(evaluationDateInput);
+                BackgroundColor = Colors.Transparent,
+                HeightRequest = 22,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                WidthRequest = 20
+            };
+            commentImage.SetBinding(Image.SourceProperty, "CommentIcon", BindingMode.TwoWay);
+            commentImage.Behaviors.Add(tintBehavior);
 
-        listView = new SfListView
-        {
-            Margin = new Thickness(13, 17, 13, 0),
-            AutoFitMode = AutoFitMode.DynamicHeight,
-            Background = Brush.Transparent,
-            ItemSpacing = new Thickness(10),
-            SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple,
-            ZIndex = 2,
-            ItemTemplate = new DataTemplate(CreateStudentGradeTemplate)
-        };
-        Grid.SetRow(listView, 4);
-        listView.SetBinding(SfListView.ItemsSourceProperty, "StudentGrades");
-        rootGrid.Children.Add(listView);
+            var notesFrame = new Frame
+            {
+                Margin = new Thickness(0, 5, 0, 0),
+                Padding = new Thickness(10, 0, 0, 0),
+                BackgroundColor = Colors.Transparent,
+                HasShadow = false,
+                VerticalOptions = LayoutOptions.Center,
+                Content = commentImage
+            };
+            Grid.SetColumn(notesFrame, 3);
+            notesFrame.GestureRecognizers.Add(notesTap);
+            rowGrid.Children.Add(notesFrame);
 
-        var saveLabel = new Label
-        {
-            HorizontalOptions = LayoutOptions.Center,
-            Text = Translate("Save"),
-            VerticalOptions = LayoutOptions.Center
-        };
-        saveLabel.SetDynamicResource(Label.TextColorProperty, "AppColorToWhite");
-        var saveContent = new Grid();
-        saveContent.Children.Add(saveLabel);
-
-        var saveTap = new TapGestureRecognizer();
-        saveTap.SetBinding(TapGestureRecognizer.CommandProperty, "SaveGradesCommand");
-        var saveBorder = new Border
-        {
-            Margin = new Thickness(40, 0, 40, 20),
-            HeightRequest = 50,
-            Stroke = GetStaticResource<Brush>("SyncPrimaryColor"),
-            StrokeShape = new RoundRectangle { CornerRadius = new CornerRadius(4, 4, 4, 4) },
-            StrokeThickness = 2,
-            VerticalOptions = LayoutOptions.End,
-            ZIndex = 2,
-            Content = saveContent
-        };
-        Grid.SetRow(saveBorder, 5);
-        saveBorder.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
-        saveBorder.GestureRecognizers.Add(saveTap);
-        rootGrid.Children.Add(saveBorder);
-
-        Content = new ScrollView { Content = rootGrid };
-    }
-
-    private static T GetStaticResource<T>(string key)
-    {
-        // Throws KeyNotFoundException when the key is missing and InvalidCastException when the
-        // stored value isn't T, so every key read through here must exist in application
-        // resources.
-        return (T)Application.Current!.Resources[key];
-    }
-
-    private static string Translate(string key)
-    {
-        return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null!);
+            return rowGrid;
+        });
     }
 }

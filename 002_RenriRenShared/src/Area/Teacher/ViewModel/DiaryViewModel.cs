@@ -180,7 +180,7 @@ public class DiaryViewModel : BasePageViewModel
         if (string.IsNullOrEmpty(parameters.LessonVideo))
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, parameters.LessonVideo)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, parameters.LessonVideo, string.Empty)).ConfigureAwait(false);
     }
 
     async Task OpenPdfAsync(object args)
@@ -191,7 +191,7 @@ public class DiaryViewModel : BasePageViewModel
         if (diaryModel.LessonPdfId is null || diaryModel.LessonPdfId == Guid.Empty)
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.Pdf, string.Empty, fileId: $"{diaryModel.LessonPdfId.Value}")).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.PDF, string.Empty, pdfId: $"{diaryModel.LessonPdfId.Value}")).ConfigureAwait(false);
     }
 
     async Task OpenDiary()

@@ -4,28 +4,16 @@ using System.Windows.Input;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using ABPConnector;
-using Query;
 using RenriRen.Shared.Dtos;
-using RenriRen.Shared.ExternalModels;
 using RenriRen.Shared.Helpers;
-using RenriRen.Shared.Infrastructure.BaseServiceCalls;
 using RenriRen.Shared.Infrastructure.BaseUI;
-using RenriRen.Shared.Infrastructure.Exceptions.FriendlyException;
-using RenriRen.Shared.Infrastructure.Exceptions.Policity;
-using RenriRen.Shared.Infrastructure.Fonts;
 using RenriRen.Shared.Infrastructure.Interfaces;
 using RenriRen.Shared.Localize;
-using RenriRen.Shared.Mappers.Mascot;
-using RenriRen.Shared.Mappers.Teacher;
 using RenriRen.Shared.Models;
-using RenriRen.Shared.Models.Academic.Attendance;
 using RenriRen.Shared.Models.Grades;
 using RenriRen.Shared.Services.Interfaces;
-using RenriRen.Shared.Services.Snackbar;
-using RenriRen.Shared.Standard;
 using RDC.Maui.Common;
 using RDC.Maui.Common.Interfaces;
-using RDC.Maui.Common.Popups;
 
 namespace RenriRen.Shared.Area.Teacher.ViewModel
 {

@@ -1,7 +1,5 @@
 using RenriRen.Shared.Area.Dashboard.ViewModel.FlyoutItemsViewModel;
-using RenriRen.Shared.ClassCreator;
 using RenriRen.Shared.Infrastructure.BaseUI;
-using RenriRen.Shared.LocalDataService.Service;
 
 namespace RenriRen.Shared.Area.Dashboard.View.FlyoutItemsView;
 

@@ -1,0 +1,9 @@
+namespace RenriRen.Resources.Styles;
+
+public partial class DarkTheme : ResourceDictionary
+{
+    public DarkTheme()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,21 @@
+// The namespaces that the view models of the shared project use throughout.
+global using System.Windows.Input;
+global using CommunityToolkit.Mvvm.Messaging;
+global using MvvmHelpers;
+global using MvvmHelpers.Commands;
+global using Nelibur.ObjectMapper;
+global using RDC.Maui.Common;
+global using RDC.Maui.Common.Interfaces;
+global using RenriRen.Shared.Area.ParentAndStudent.View;
+global using RenriRen.Shared.Dtos;
+global using RenriRen.Shared.Infrastructure.BaseUI;
+global using RenriRen.Shared.Infrastructure.Interfaces;
+global using RenriRen.Shared.Localize;
+global using RenriRen.Shared.Models;
+global using RenriRen.Shared.Models.Absences;
+global using RenriRen.Shared.Models.Grades;
+global using RenriRen.Shared.Models.MessengerParameters;
+global using RenriRen.Shared.Models.Users;
+global using RenriRen.Shared.Services;
+global using RenriRen.Shared.Services.Databases;
+global using RenriRen.Shared.Services.Interfaces;
