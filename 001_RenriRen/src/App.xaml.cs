@@ -5,6 +5,8 @@ using System.Diagnostics;
 using RenriRen.Shared.Styles;
 using Syncfusion.Licensing;
 using RenriRen.Shared;
+using RenriRen.Shared.Infrastructure.Interfaces;
+using RDC.Maui.Common;
 using Microsoft.Maui.Devices;
 
 namespace RenriRen
@@ -90,7 +92,9 @@ namespace RenriRen
 
         protected override async void OnStart()
         {
-
+            // The loading screen does its work once it is the root of the navigation, where it is
+            // told that it was navigated to.
+            await ServiceHelper.GetService<INavigationService>().InitializeAsync();
         }
 
         private void MauiExceptions_UnhandledException(object sender, UnhandledExceptionEventArgs e)

@@ -41,6 +41,9 @@ public static class Dialogs
 
     internal static void Remove(Dialog d) { lock (pending) pending.Remove(d); }
 
+    /// <summary>Forgets every dialog (a new app start: the old window's dialogs are gone with it).</summary>
+    public static void Clear() { lock (pending) pending.Clear(); }
+
     static void Show(Dialog d)
     {
         lock (pending) pending.Add(d);

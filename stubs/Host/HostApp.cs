@@ -15,6 +15,7 @@ public sealed class HostApp
     /// <summary>Runs <paramref name="create"/> on the UI loop, then creates the app's window (DeviceServices.Install first).</summary>
     public static HostApp Start(Func<MauiApp> create) => UiLoop.Main.Invoke(() =>
     {
+        Dialogs.Clear();
         var mauiApp = create();
         var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
         var context = new MauiContext(mauiApp.Services);

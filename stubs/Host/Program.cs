@@ -1,5 +1,4 @@
 // Stand-in for the phone (the device), part of the test host: starts the app against a server and reads commands.
-using Microsoft.Extensions.DependencyInjection;
 using RenriRen.Host;
 
 var server = "http://127.0.0.1:5080/";
@@ -14,13 +13,11 @@ if (!server.EndsWith('/')) server += "/";
 DeviceServices.Install(data);
 RenriRen.Shared.Constants.BaseUrl = server;
 
-// ADAPTER HOOK: once the popup and toast stand-ins exist, wire them here, e.g.
-//   Screen.PopupSources.Add(new(() => MopupService.Instance.PopupStack, p => MopupService.Instance.RemovePageAsync((PopupPage)p)));
-//   CommunityToolkit.Maui.Alerts.Toast.Shown += Screen.Toast;
+// ADAPTER HOOK: where the screen finds the popup and toast stand-ins' state (last source = drawn on top).
+Screen.PopupSources.Add(new(() => Mopups.Services.MopupService.Instance.PopupStack, _ => Mopups.Services.MopupService.Instance.PopAsync()));
+Screen.PopupSources.Add(new(() => CommunityToolkit.Maui.Views.Popup.CurrentPopups, p => { ((CommunityToolkit.Maui.Views.Popup)p).Close(); return Task.CompletedTask; }));
+CommunityToolkit.Maui.Alerts.Toast.Shown += Screen.Toast;
 
-var app = HostApp.Start(() => RenriRen.MauiProgram.CreateMauiApp(services => services.AddSingleton<RenriRen.IAppHandler, HostAppHandler>()));
+var app = HostApp.Start(() => RenriRen.MauiProgram.CreateMauiApp(PlatformServices.Add));
 new Screen(app).Run(Console.In);
 return 0;
-
-/// <summary>The platform's hooks into the app (App takes one; it asks nothing of it yet).</summary>
-sealed class HostAppHandler : RenriRen.IAppHandler { }

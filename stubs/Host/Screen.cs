@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Windows.Input;
 
 namespace RenriRen.Host;
 
@@ -20,10 +19,7 @@ public sealed class Screen(HostApp app)
     /// <summary>Where screens and host messages go.</summary>
     public static TextWriter Out { get; set; } = Console.Out;
 
-    /// <summary>
-    /// ADAPTER HOOK: the popup stand-ins (Mopups' popup stack, CommunityToolkit popups) are added here by Program,
-    /// e.g. <c>Screen.PopupSources.Add(new(() => MopupService.Instance.PopupStack, p => MopupService.Instance.RemovePageAsync((PopupPage)p)))</c>.
-    /// </summary>
+    /// <summary>ADAPTER HOOK: the popup stand-ins (Mopups' stack, CommunityToolkit's popups); Program adds them, tests may too.</summary>
     public static List<PopupSource> PopupSources { get; } = new();
 
     /// <summary>Toast messages shown so far; the toast stand-in reaches them through <see cref="Toast"/>.</summary>
@@ -38,7 +34,7 @@ public sealed class Screen(HostApp app)
 
     List<ScreenItem> items = new();
     StringBuilder text;
-    readonly ConditionalWeakTable<Element, Dictionary<object, Element>> realised = new();
+    readonly ConditionalWeakTable<Element, Dictionary<(DataTemplate, object), Element>> realised = new();
 
     /// <summary>Reads commands until "quit" or the end of input, printing the screen after each.</summary>
     public void Run(TextReader input)
@@ -58,13 +54,16 @@ public sealed class Screen(HostApp app)
     public string Show()
     {
         if (!UiLoop.Main.WaitIdle()) Print("[host] still busy after 10 s");
-        return UiLoop.Main.Invoke(Render);
+        try { return UiLoop.Main.Invoke(Render); }
+        catch (Exception e) { return "[error] " + e; }
     }
 
     /// <summary>Carries out one command on the UI loop, waits until idle, and gives the screen after it.</summary>
     public string Command(string line)
     {
-        var answer = UiLoop.Main.Invoke(() => Execute(line));
+        string answer;
+        try { answer = UiLoop.Main.Invoke(() => Execute(line)); }
+        catch (Exception e) { answer = "[error] " + e; }
         if (answer != null) Print(answer);
         return Show();
     }
@@ -103,14 +102,9 @@ public sealed class Screen(HostApp app)
         if (Dialogs.Top is { } d) { d.Cancel(); return true; }
         if (TopPopup() is { } popup) { _ = popup.source.Close(popup.element); return true; }
         if (((IWindow)app.Window).BackButtonClicked()) return true;
-        var root = app.RootPage;
         if (app.Window.Navigation.ModalStack.Count > 0) { _ = app.Window.Navigation.PopModalAsync(); return true; }
-        for (Page p = root; p != null; p = p is Shell s ? s.CurrentPage : (p as NavigationPage)?.CurrentPage)
-        {
-            if (p is Shell shell && shell.Navigation.NavigationStack.Count > 1) { _ = shell.GoToAsync(".."); return true; }
-            if (p is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1) { _ = nav.PopAsync(); return true; }
-            if (p is not (Shell or NavigationPage)) break;
-        }
+        if (app.RootPage is Shell shell && shell.Navigation.NavigationStack.Count > 1) { _ = shell.GoToAsync(".."); return true; }
+        if (app.CurrentPage.Navigation.NavigationStack.Count > 1) { _ = app.CurrentPage.Navigation.PopAsync(); return true; }
         return false;
     }
 
@@ -233,7 +227,8 @@ public sealed class Screen(HostApp app)
         }
         if (GenericList(e) is { } g)
         {
-            WalkList(e, g.source, g.template, false, null, null, g.tap, depth, inTap);
+            if (Children(e).Any()) WalkOwnItems(e, g.tap, depth, inTap);
+            else WalkList(e, g.source, g.template, false, null, null, g.tap, depth, inTap);
             return;
         }
         if (app.RootPage is Shell shell && IsNavigationHost(e))
@@ -358,16 +353,38 @@ public sealed class Screen(HostApp app)
         if (value is string s && !inTap) Line(depth, s);
     }
 
-    /// <summary>Any other list control (a stand-in's) with ItemsSource and ItemTemplate and no children of its own.</summary>
+    /// <summary>
+    /// Any other list control (a stand-in's) with ItemsSource and ItemTemplate. A tap on an item calls its SelectItem(item)
+    /// if it has one, else sets SelectedItem (not with SelectionMode None).
+    /// </summary>
     static (IEnumerable source, DataTemplate template, Action<object, Element, int, int> tap)? GenericList(Element e)
     {
         var t = e.GetType();
-        if (t.GetProperty("ItemsSource")?.GetValue(e) is not IEnumerable source || t.GetProperty("ItemTemplate")?.GetValue(e) is not DataTemplate template
-            || Children(e).Any()) return null;
-        var selected = t.GetProperty("SelectedItem");
-        var none = t.GetProperty("SelectionMode")?.GetValue(e)?.ToString() == "None";
-        Action<object, Element, int, int> tap = selected?.CanWrite == true && !none ? (item, _, _, _) => selected.SetValue(e, item) : null;
-        return (source, template, tap);
+        if (t.GetProperty("ItemsSource")?.GetValue(e) is not IEnumerable source || t.GetProperty("ItemTemplate") is not { } template) return null;
+        Action<object, Element, int, int> tap = null;
+        if (t.GetProperty("SelectionMode")?.GetValue(e)?.ToString() != "None")
+        {
+            if (t.GetMethod("SelectItem", [typeof(object)]) is { } select) tap = (item, _, _, _) => select.Invoke(e, [item]);
+            else if (t.GetProperty("SelectedItem") is { CanWrite: true } selected) tap = (item, _, _, _) => selected.SetValue(e, item);
+        }
+        return (source, template.GetValue(e) as DataTemplate, tap);
+    }
+
+    /// <summary>A list control that made its own children: each child with an item as BindingContext is that item.</summary>
+    void WalkOwnItems(Element list, Action<object, Element, int, int> tap, int depth, bool inTap)
+    {
+        var i = 0;
+        foreach (var child in Children(list))
+        {
+            if (tap != null && child is not VisualElement { IsVisible: false })
+            {
+                var (item, index) = (child.BindingContext, i);
+                Add(depth, "- " + Readable(child), child, () => tap(item, child, 0, index), null);
+                Walk(child, depth + 1, true);
+            }
+            else Walk(child, depth, inTap);
+            i++;
+        }
     }
 
     /// <summary>Lays out a list through its item template; returns whether it had any item.</summary>
@@ -376,16 +393,15 @@ public sealed class Screen(HostApp app)
     {
         if (source == null) return false;
         var any = false;
-        var seen = new HashSet<object>();
         var groups = grouped ? source.Cast<object>().ToList() : [source];
         for (var gi = 0; gi < groups.Count; gi++)
         {
-            if (grouped && groupHeader != null) Walk(Realise(list, groups[gi], groupHeader, seen), depth, inTap);
+            if (grouped && groupHeader != null) Walk(Realise(list, groups[gi], groupHeader), depth, inTap);
             var ii = 0;
             foreach (var item in (groups[gi] as IEnumerable ?? Array.Empty<object>()).Cast<object>().ToList())
             {
                 any = true;
-                var view = Realise(list, item, template, seen);
+                var view = Realise(list, item, template);
                 if (tap != null && view is not VisualElement { IsVisible: false })
                 {
                     var (g, i) = (gi, ii);
@@ -395,19 +411,16 @@ public sealed class Screen(HostApp app)
                 else Walk(view, depth, inTap);
                 ii++;
             }
-            if (grouped && groupFooter != null) Walk(Realise(list, groups[gi], groupFooter, seen), depth, inTap);
+            if (grouped && groupFooter != null) Walk(Realise(list, groups[gi], groupFooter), depth, inTap);
         }
-        if (realised.TryGetValue(list, out var cache))
-            foreach (var k in cache.Keys.Where(k => !seen.Contains(k)).ToList()) cache.Remove(k);
         return any;
     }
 
-    /// <summary>The template's content for an item, made once per list and item, with the item as BindingContext.</summary>
-    Element Realise(Element list, object item, DataTemplate template, HashSet<object> seen = null)
+    /// <summary>The template's content for an item, made once per list, template and item, with the item as BindingContext.</summary>
+    Element Realise(Element list, object item, DataTemplate template)
     {
         var cache = realised.GetOrCreateValue(list);
-        var key = item ?? list;
-        seen?.Add(key);
+        var key = (template, item ?? list);
         if (cache.TryGetValue(key, out var done)) return done;
         var chosen = template is DataTemplateSelector sel ? sel.SelectTemplate(item, list) : template;
         var content = chosen?.CreateContent() as Element ?? new Label { Text = item?.ToString() };

@@ -57,7 +57,7 @@ public sealed class UiLoop
         if (IsUiThread) return work();
         var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         Post(() => { try { done.SetResult(work()); } catch (Exception e) { done.SetException(e); } });
-        if (!done.Task.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("The UI thread did not answer within 30 s.");
+        if (!((IAsyncResult)done.Task).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30))) throw new TimeoutException("The UI thread did not answer within 30 s.");
         return done.Task.GetAwaiter().GetResult();
     }
 

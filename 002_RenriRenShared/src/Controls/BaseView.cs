@@ -1,5 +1,7 @@
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
+using ScrollView = Microsoft.Maui.Controls.ScrollView;
 using Microsoft.Maui.Controls.Shapes;
 using RenriRen.Shared.Infrastructure.BaseUI;
 

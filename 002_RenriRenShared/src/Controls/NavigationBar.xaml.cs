@@ -19,7 +19,7 @@ public partial class NavigationBar : Grid
     /// </summary>
     public static readonly BindableProperty NavigationTitleProperty =
     BindableProperty.Create(nameof(NavigationTitle),
-                            propertyType: typeof(string),
+                            returnType: typeof(string),
                             declaringType: typeof(NavigationBar),
                             defaultValue: null,
                             defaultBindingMode: BindingMode.TwoWay,
@@ -55,7 +55,7 @@ public partial class NavigationBar : Grid
     /// </summary>
     public static readonly BindableProperty BurgerVisibilityProperty =
     BindableProperty.Create(nameof(BurgerVisibility),
-                            propertyType: typeof(string),
+                            returnType: typeof(string),
                             declaringType: typeof(NavigationBar),
                             defaultValue: null,
                             defaultBindingMode: BindingMode.TwoWay,
@@ -87,7 +87,7 @@ public partial class NavigationBar : Grid
 
     public static readonly BindableProperty InfoIsVisibleProperty =
     BindableProperty.Create(nameof(InfoIsVisible),
-                            propertyType: typeof(string),
+                            returnType: typeof(string),
                             declaringType: typeof(NavigationBar),
                             defaultValue: null,
                             defaultBindingMode: BindingMode.TwoWay,
@@ -127,7 +127,7 @@ public partial class NavigationBar : Grid
 
     public static readonly BindableProperty BackButtonCommandProperty =
     BindableProperty.Create(nameof(BackButtonCommand),
-                            propertyType: typeof(ICommand),
+                            returnType: typeof(ICommand),
                             declaringType: typeof(NavigationBar),
                             defaultValue: null,
                             defaultBindingMode: BindingMode.TwoWay,
@@ -152,7 +152,7 @@ public partial class NavigationBar : Grid
 
     public static readonly BindableProperty BackIconVisibilityProperty =
     BindableProperty.Create(nameof(BackIconVisibility),
-                            propertyType: typeof(string),
+                            returnType: typeof(string),
                             declaringType: typeof(NavigationBar),
                             defaultValue: null,
                             defaultBindingMode: BindingMode.TwoWay,

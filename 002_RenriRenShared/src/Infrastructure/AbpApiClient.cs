@@ -54,6 +54,13 @@ public class AbpApiClient : ISingletonAsSelf
         return await SendAsync<T>(() => request.PostAsync(JsonContent(body)), true);
     }
 
+    /// <summary>Posts a multipart form (a file upload) as it is.</summary>
+    public async Task PostFormAsync(string endpoint, HttpContent form)
+    {
+        var request = CreateRequest(endpoint).WithOAuthBearerToken(await GetAccessTokenAsync());
+        await SendAsync<object>(() => request.PostAsync(form), true);
+    }
+
     public Task<T> PostAnonymousAsync<T>(string endpoint, object body)
     {
         return SendAsync<T>(() => CreateRequest(endpoint).PostAsync(JsonContent(body)), true);

@@ -5,6 +5,8 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
+using ScrollView = Microsoft.Maui.Controls.ScrollView;
 using RDC.Maui.Common;
 using RDC.Maui.Common.BaseUI;
 using RDC.Maui.Common.BootStrap;

@@ -14,7 +14,7 @@ namespace RenriRen.Shared.Infrastructure.BootStrap
         public static void AddSingletonAsSelf(this MauiAppBuilder mauiAppBuilder)
         {
             mauiAppBuilder.Services.Scan(i =>
-                i.FromAssemblyOf<MauiProgramShared>()
+                i.FromAssembliesOf(typeof(MauiProgramShared))
                 .AddClasses(c => c.AssignableTo<ISingletonAsSelf>())
                     .AsSelf()
                     .WithSingletonLifetime());

@@ -15,6 +15,7 @@ using ABPConnector;
 using RenriRen.Shared.Area.Dashboard.View;
 using RenriRen.Shared.Infrastructure;
 using System.Net.Http.Headers;
+using Flurl.Http.Content;
 using RenriRen.Shared.Dtos.Profile;
 using RenriRen.Shared.Models.Users;
 using RenriRen.Shared.Styles;
@@ -24,11 +25,10 @@ using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.Graphics.Platform;
 using RenriRen.Shared.Models.MessengerParameters;
-using RenriRen.Shared.Models.Course;
 using Nelibur.ObjectMapper;
 using System.Collections.Generic;
 using RenriRen.Shared.Area.Notifications.View;
-using RenriRen.Shared.Models.Dashboard;
+using RDC.Maui.Common;
 using RDC.Maui.Common.Interfaces;
 using RenriRen.Shared.Area.Courses.View;
 using RenriRen.Shared.Area.ParentAndStudent.View;
@@ -709,7 +709,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
 
         private async Task GotoAbout()
         {
-            await this.NavigationService.NavigateToAsync<FlyoutItemsView.ContactView>().ConfigureAwait(false);
+            await this.NavigationService.NavigateToAsync<View.FlyoutItemsView.ContactView>().ConfigureAwait(false);
         }
 
         /// <summary>
@@ -821,8 +821,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             }
 
             await this.CallWithCallBackAsync(
-              fetchFunction: () => this.ProfileAppService.GetProfilePictureById(pictureId),
-              callBackFunction: (result) =>
+              func: () => this.ProfileAppService.GetProfilePictureById(pictureId),
+              successCallback: (result) =>
               {
                   if (!string.IsNullOrEmpty(result.ProfilePicture))
                   {
@@ -898,8 +898,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         private async Task SaveProfilePhoto(byte[] photoAsBytes, string fileName)
         {
             await SetBusyAsync(async () => await CallWithCallBackAsync(
-                fetchFunction: async () => await UpdateProfilePhoto(photoAsBytes, fileName),
-                callBackFunction: () =>
+                func: async () => await UpdateProfilePhoto(photoAsBytes, fileName),
+                successCallback: () =>
                 {
                     Photo = ImageSource.FromStream(() => new MemoryStream(photoAsBytes));
                     // Keeps a private copy so later changes to the caller's array do not alter the
@@ -1068,8 +1068,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             CardViewIsVisible = true;
 
             await this.CallWithCallBackAsync(
-              fetchFunction: async () => await this.MobileAppService.GetTeacherDashboardDiary(teacherDashboardDiaryInput),
-              callBackFunction: async (result) =>
+              func: async () => await this.MobileAppService.GetTeacherDashboardDiary(teacherDashboardDiaryInput),
+              successCallback: async (result) =>
               {
                   if (result == null)
                       return;
@@ -1193,12 +1193,12 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         {
 
             await this.CallWithCallBackAsync(
-             fetchFunction: async () => await this.MobileAppService.GetTeacherCurrentMonthHours(new TeacherDashboardDiaryInput
+             func: async () => await this.MobileAppService.GetTeacherCurrentMonthHours(new TeacherDashboardDiaryInput
              {
                  TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
                  AcademicPeriodId = (int)ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId,
              }),
-             callBackFunction: async (result) =>
+             successCallback: async (result) =>
              {
                  // Login info is saved to the database only when the hours text actually changed,
                  // which avoids a write on every visit.
@@ -1260,8 +1260,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                 ParentId = Convert.ToInt32(ApplicationContext.LoginInfo.User.ParentId)
             };
             await this.CallWithCallBackAsync(
-                   fetchFunction: async () => await this.MobileAppService.GetParentStudents(parentStudentInput),
-                   callBackFunction: async (result) =>
+                   func: async () => await this.MobileAppService.GetParentStudents(parentStudentInput),
+                   successCallback: async (result) =>
                    {
                        // A null or empty result keeps the previously shown children and leaves
                        // AppShared.Childrens unchanged.
@@ -1337,8 +1337,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             GetProfilePictureOutput profilePictureNullable = new GetProfilePictureOutput(null);
 
             await this.CallWithCallBackAsync(
-              fetchFunction: async () => await this.ProfileAppService.GetProfilePictureById(pictureId),
-              callBackFunction: (result) =>
+              func: async () => await this.ProfileAppService.GetProfilePictureById(pictureId),
+              successCallback: (result) =>
               {
                   profilePictureNullable = result;
                   return Task.CompletedTask;
@@ -1404,8 +1404,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             };
 
             await this.CallWithCallBackAsync(
-             fetchFunction: async () => await this.MobileAppService.GetStudentDashboardDiary(studentDashboardDiaryInput),
-             callBackFunction: async (result) =>
+             func: async () => await this.MobileAppService.GetStudentDashboardDiary(studentDashboardDiaryInput),
+             successCallback: async (result) =>
              {
                  await MainThreadHelper.ExecuteOnMainThread(() =>
                  {
@@ -1529,8 +1529,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         private async Task GetTenantInformation()
         {
             await this.CallWithCallBackAsync(
-                fetchFunction: () => this.MobileAppService.GetOrganizationData(ApplicationContext.CurrentTenant.TenantId),
-                callBackFunction: async (organizationDataDto) =>
+                func: () => this.MobileAppService.GetOrganizationData(ApplicationContext.CurrentTenant.TenantId),
+                successCallback: async (organizationDataDto) =>
                 {
                     if (organizationDataDto == null)
                         return;
@@ -1610,8 +1610,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         private async Task GetNotifications()
         {
             await this.CallWithCallBackAsync(
-                fetchFunction: () => this.MobileAppService.GetUserNotifications(ApplicationContext.LoginInfo.User.Id),
-                callBackFunction: async (results) =>
+                func: () => this.MobileAppService.GetUserNotifications(ApplicationContext.LoginInfo.User.Id),
+                successCallback: async (results) =>
                 {
                     await MainThreadHelper.ExecuteOnMainThread(() =>
                     {
@@ -1637,14 +1637,47 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         }
 
         /// <summary>
+        /// Dismisses a notification from the strip: it is marked read on the server, then leaves
+        /// the strip.
+        /// </summary>
+        public async Task NotificationClosedAction(NotificationsListItem notification)
+        {
+            if (notification == null)
+                return;
+
+            var setNotification = new SetNotificationInput() { UserId = ApplicationContext.LoginInfo.User.Id, NotificationId = notification.notificationsDto.Id, IsDeleted = false, IsRead = true };
+            await this.CallWithCallBackAsync(() => this.MobileAppService.SetUserNotifications(setNotification), () =>
+                MainThreadHelper.ExecuteOnMainThread(() =>
+                {
+                    lock (Notifications)
+                    {
+                        Notifications.Remove(notification);
+                        HasNotifications = Notifications.Any();
+                    }
+                    return Task.CompletedTask;
+                })).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Opens the burger's menu popup (the one instance the dashboard also watches) unless it is
+        /// already open.
+        /// </summary>
+        public async Task UtilityFiltering()
+        {
+            var flyoutMenuView = ServiceHelper.GetService<FlyoutMenuView>();
+            if (!PopupNavigation.PopupStack.Contains(flyoutMenuView))
+                await PopupNavigation.PushAsync(flyoutMenuView, true).ConfigureAwait(false);
+        }
+
+        /// <summary>
         /// Refreshes role details and the current academic period. Both login and tenant info are
         /// saved afterwards, whether or not anything changed.
         /// </summary>
         private async Task GetUserInformation()
         {
             await this.CallWithCallBackAsync(
-                fetchFunction: async () => await this.MobileAppService.GetUserInfo(Convert.ToInt32(ApplicationContext.LoginInfo.User.Id)),
-                callBackFunction: async (result) =>
+                func: async () => await this.MobileAppService.GetUserInfo(Convert.ToInt32(ApplicationContext.LoginInfo.User.Id)),
+                successCallback: async (result) =>
                 {
                     // Role is compared with the exact lowercase text "student". Only that role
                     // shows class and group labels.

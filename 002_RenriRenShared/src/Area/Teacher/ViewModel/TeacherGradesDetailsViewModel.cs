@@ -1,7 +1,6 @@
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using RenriRen.Shared.Area.Teacher.View;
-using RenriRen.Shared.Extensions;
 using RenriRen.Shared.Infrastructure.BaseUI;
 using RenriRen.Shared.Infrastructure.Interfaces;
 using RenriRen.Shared.Infrastructure.Threading;
