@@ -19,5 +19,8 @@ Screen.PopupSources.Add(new(() => CommunityToolkit.Maui.Views.Popup.CurrentPopup
 CommunityToolkit.Maui.Alerts.Toast.Shown += Screen.Toast;
 
 var app = HostApp.Start(() => RenriRen.MauiProgram.CreateMauiApp(PlatformServices.Add));
-new Screen(app).Run(Console.In);
+var screen = new Screen(app);
+// The first screen as it is at once (the splash), before the app's start-up work has finished.
+Screen.Print(UiLoop.Main.Invoke(screen.Render));
+screen.Run(Console.In);
 return 0;
