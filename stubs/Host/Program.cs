@@ -13,11 +13,6 @@ if (!server.EndsWith('/')) server += "/";
 DeviceServices.Install(data);
 RenriRen.Shared.Constants.BaseUrl = server;
 
-// ADAPTER HOOK: where the screen finds the popup and toast stand-ins' state (last source = drawn on top).
-Screen.PopupSources.Add(new(() => Mopups.Services.MopupService.Instance.PopupStack, _ => Mopups.Services.MopupService.Instance.PopAsync()));
-Screen.PopupSources.Add(new(() => CommunityToolkit.Maui.Views.Popup.CurrentPopups, p => { ((CommunityToolkit.Maui.Views.Popup)p).Close(); return Task.CompletedTask; }));
-CommunityToolkit.Maui.Alerts.Toast.Shown += Screen.Toast;
-
 var app = HostApp.Start(() => RenriRen.MauiProgram.CreateMauiApp(PlatformServices.Add));
 var screen = new Screen(app);
 // The first screen as it is at once (the splash), before the app's start-up work has finished.

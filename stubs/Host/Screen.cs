@@ -19,8 +19,14 @@ public sealed class Screen(HostApp app)
     /// <summary>Where screens and host messages go.</summary>
     public static TextWriter Out { get; set; } = Console.Out;
 
-    /// <summary>ADAPTER HOOK: the popup stand-ins (Mopups' stack, CommunityToolkit's popups); Program adds them, tests may too.</summary>
-    public static List<PopupSource> PopupSources { get; } = new();
+    /// <summary>The popup stand-ins' state (last source = drawn on top): Mopups' stack, CommunityToolkit's popups.</summary>
+    public static List<PopupSource> PopupSources { get; } = new()
+    {
+        new(() => Mopups.Services.MopupService.Instance.PopupStack, _ => Mopups.Services.MopupService.Instance.PopAsync()),
+        new(() => CommunityToolkit.Maui.Views.Popup.CurrentPopups, p => { ((CommunityToolkit.Maui.Views.Popup)p).Close(); return Task.CompletedTask; }),
+    };
+
+    static Screen() => CommunityToolkit.Maui.Alerts.Toast.Shown += Toast;
 
     /// <summary>Toast messages shown so far; the toast stand-in reaches them through <see cref="Toast"/>.</summary>
     public static ConcurrentQueue<string> Toasts { get; } = new();

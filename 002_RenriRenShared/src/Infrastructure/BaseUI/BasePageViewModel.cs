@@ -1,3 +1,4 @@
+using AbpFramework.Models;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Extensions.DependencyInjection;
@@ -365,6 +366,32 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             var cancellationTokenSource = new CancellationTokenSource();
             var toast = CommunityToolkit.Maui.Alerts.Toast.Make(message, ToastDuration.Long, 14);
             await toast.Show(cancellationTokenSource.Token).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Acts on the school's availability: an available school becomes the tenant and its server
+        /// the one called; otherwise the user is told why.
+        /// </summary>
+        protected async Task IsTenantAvailableExecuted(IsTenantAvailableOutput result, string tenancyName)
+        {
+            switch (result.State)
+            {
+                case TenantAvailabilityState.Available:
+                    // Switching the tenant and the base URL here, before the next call runs, sends
+                    // that call to the school's own server. Value throws if TenantId is null.
+                    ApplicationContext.SetAsTenant(tenancyName, result.TenantId.Value, result.OrganizationName);
+                    Constants.ChangeBaseUrl(result.ServerRootAddress);
+                    break;
+                case TenantAvailabilityState.InActive:
+                    await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("TenantIsNotActive", tenancyName), "OK");
+                    break;
+                case TenantAvailabilityState.NotFound:
+                    await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("ThereIsNoTenantDefinedWithName{0}", tenancyName), "OK");
+                    break;
+                default:
+                    // Any state not handled above is treated as an error, not ignored.
+                    throw new ArgumentOutOfRangeException();
+            }
         }
 
         /// <summary>

@@ -97,16 +97,9 @@ public class LoginViewModel : BasePageViewModel
                 () => AccountService.IsTenantAvailableByOrganizationalCode(new IsTenantAvailableInput { TenancyName = tenancyName }),
                 async result =>
                 {
+                    await IsTenantAvailableExecuted(result, tenancyName);
                     if (result.State != TenantAvailabilityState.Available)
-                    {
-                        ShowAlert(LocalizeText.GetLocalize("AppName"), result.State == TenantAvailabilityState.InActive
-                            ? LocalizeText.GetLocalize("TenantIsNotActive", tenancyName)
-                            : LocalizeText.GetLocalize("ThereIsNoTenantDefinedWithName{0}", tenancyName));
                         return;
-                    }
-
-                    ApplicationContext.SetAsTenant(tenancyName, result.TenantId.Value, result.OrganizationName);
-                    Constants.ChangeBaseUrl(result.ServerRootAddress);
 
                     var authenticateResult = (AbpAuthenticateResultModel)await AccessTokenManager.LoginAsync(
                         new AbpAuthenticateModel { UserNameOrEmailAddress = UserName, Password = Password });

@@ -165,26 +165,4 @@ public class RegisterViewModel : BasePageViewModel
     }
 
     #endregion
-
-    private async Task IsTenantAvailableExecuted(IsTenantAvailableOutput result, string tenancyName)
-    {
-        switch (result.State)
-        {
-            case TenantAvailabilityState.Available:
-                // Switching the tenant and the base URL here, before CanRegisterUserAsync runs,
-                // sends that call to the school's own server. Value throws if TenantId is null.
-                ApplicationContext.SetAsTenant(tenancyName, result.TenantId.Value, result.OrganizationName);
-                Constants.ChangeBaseUrl(result.ServerRootAddress);
-                break;
-            case TenantAvailabilityState.InActive:
-                await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("TenantIsNotActive", tenancyName), "OK");
-                break;
-            case TenantAvailabilityState.NotFound:
-                await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("ThereIsNoTenantDefinedWithName{0}", tenancyName), "OK");
-                break;
-            default:
-                // Any state not handled above is treated as an error, not ignored.
-                throw new ArgumentOutOfRangeException();
-        }
-    }
 }
