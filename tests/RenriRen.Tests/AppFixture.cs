@@ -1,28 +1,97 @@
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
 using RenriRen.Host;
+using RenriRen.Server;
+using RenriRen.Shared;
+
+// MAUI keeps the app and the device services in statics: one app at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RenriRen.Tests;
 
+/// <summary>The school's server, in process on 127.0.0.1 and a free port, over this folder's school.json.</summary>
+public static class TestServer
+{
+    /// <summary>Starts a fresh server (optionally over a changed copy of the data) and points the app at it.</summary>
+    public static async Task<WebApplication> StartAsync(Action<JsonObject> change = null)
+    {
+        var path = Path.Combine(AppContext.BaseDirectory, "TestData", "school.json");
+        if (change != null)
+        {
+            var data = JsonNode.Parse(File.ReadAllText(path))!.AsObject();
+            change(data);
+            path = Path.Combine(Directory.CreateTempSubdirectory("renriren-data").FullName, "school.json");
+            File.WriteAllText(path, data.ToJsonString());
+        }
+        var server = SchoolServer.Create(path, "--urls", "http://127.0.0.1:0");
+        await server.StartAsync();
+        var address = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
+        Constants.BaseUrl = address.TrimEnd('/') + "/";
+        return server;
+    }
+}
+
 /// <summary>
-/// The phone's services, installed once for the test process (MAUI keeps them in statics), with a
-/// fresh data folder; each test starts the app through its real MauiProgram.
+/// The phone: the device services are installed once for the test process; each start runs the app's
+/// real MauiProgram, and the screen is driven as a user drives the host.
 /// </summary>
-public static class TestApp
+public sealed class Phone
 {
     private static readonly object Gate = new();
     private static bool installed;
 
-    public static HostApp Start(string dataDir = null)
+    public HostApp App { get; private init; }
+    public Screen Screen { get; private init; }
+
+    /// <summary>Starts the app; without keepSession the data a former start saved is gone (a new install).</summary>
+    public static Phone Start(bool keepSession = false)
     {
         lock (Gate)
         {
             if (!installed)
             {
-                DeviceServices.Install(dataDir ?? Directory.CreateTempSubdirectory("renriren-tests").FullName);
+                DeviceServices.Install(Directory.CreateTempSubdirectory("renriren-tests").FullName);
+                Screen.Out = TextWriter.Null;
                 installed = true;
             }
         }
+        if (!keepSession)
+        {
+            SQLite.SQLiteAsyncConnection.ResetPool();
+            File.Delete(Constants.DatabasePath);
+        }
         var app = HostApp.Start(() => MauiProgram.CreateMauiApp(PlatformServices.Add));
-        UiLoop.Main.WaitIdle();
-        return app;
+        var phone = new Phone { App = app, Screen = new Screen(app) };
+        phone.Show();
+        return phone;
+    }
+
+    public Page Page => App.CurrentPage;
+
+    public string Show() => Screen.Show();
+
+    /// <summary>Taps the first thing on the screen whose text holds <paramref name="text"/>.</summary>
+    public string Tap(string text) => Screen.Command($"tap {Find(text)}");
+
+    /// <summary>Types into the first field whose hint holds <paramref name="hint"/>.</summary>
+    public string Type(string hint, string value) => Screen.Command($"type {Find(hint)} {value}");
+
+    private int Find(string text)
+    {
+        Show();
+        var number = Screen.Number(text);
+        Assert.True(number > 0, $"nothing with \"{text}\" on the screen:\n{Show()}");
+        return number;
+    }
+
+    /// <summary>Logs in from the login page; the dashboard's alerts are answered.</summary>
+    public string LogIn(string userName, string password)
+    {
+        Type("UserName", userName);
+        Type("Password", password);
+        return Tap("LogIn");
     }
 }

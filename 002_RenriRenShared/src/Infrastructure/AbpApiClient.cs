@@ -31,10 +31,9 @@ public class AbpApiClient : ISingletonAsSelf
     public Task<T> GetAsync<T>(string endpoint, object query = null) => GetAsync<T>(endpoint, query, true);
 
     /// <summary>wrapped: whether the answer comes in ABP's envelope.</summary>
-    public async Task<T> GetAsync<T>(string endpoint, object query, bool wrapped)
+    public Task<T> GetAsync<T>(string endpoint, object query, bool wrapped)
     {
-        var request = CreateRequest(endpoint, query).WithOAuthBearerToken(await GetAccessTokenAsync());
-        return await SendAsync<T>(() => request.GetAsync(), wrapped);
+        return SendAuthorizedAsync<T>(CreateRequest(endpoint, query), request => request.GetAsync(), wrapped);
     }
 
     /// <summary>Sends the given bearer token; none when it is null.</summary>
@@ -48,17 +47,15 @@ public class AbpApiClient : ISingletonAsSelf
 
     public Task PostAsync(string endpoint, object body) => PostAsync<object>(endpoint, body);
 
-    public async Task<T> PostAsync<T>(string endpoint, object body)
+    public Task<T> PostAsync<T>(string endpoint, object body)
     {
-        var request = CreateRequest(endpoint).WithOAuthBearerToken(await GetAccessTokenAsync());
-        return await SendAsync<T>(() => request.PostAsync(JsonContent(body)), true);
+        return SendAuthorizedAsync<T>(CreateRequest(endpoint), request => request.PostAsync(JsonContent(body)));
     }
 
     /// <summary>Posts a multipart form (a file upload) as it is.</summary>
-    public async Task PostFormAsync(string endpoint, HttpContent form)
+    public Task PostFormAsync(string endpoint, HttpContent form)
     {
-        var request = CreateRequest(endpoint).WithOAuthBearerToken(await GetAccessTokenAsync());
-        await SendAsync<object>(() => request.PostAsync(form), true);
+        return SendAuthorizedAsync<object>(CreateRequest(endpoint), request => request.PostAsync(form));
     }
 
     public Task<T> PostAnonymousAsync<T>(string endpoint, object body)
@@ -66,10 +63,27 @@ public class AbpApiClient : ISingletonAsSelf
         return SendAsync<T>(() => CreateRequest(endpoint).PostAsync(JsonContent(body)), true);
     }
 
-    public async Task<T> PutAsync<T>(string endpoint, object body = null)
+    public Task<T> PutAsync<T>(string endpoint, object body = null)
     {
-        var request = CreateRequest(endpoint).WithOAuthBearerToken(await GetAccessTokenAsync());
-        return await SendAsync<T>(() => request.PutAsync(JsonContent(body)), true);
+        return SendAuthorizedAsync<T>(CreateRequest(endpoint), request => request.PutAsync(JsonContent(body)));
+    }
+
+    /// <summary>
+    /// Sends with the user's access token; when the server no longer takes it (401) the token is
+    /// refreshed once and the call sent again.
+    /// </summary>
+    private async Task<T> SendAuthorizedAsync<T>(IFlurlRequest request, Func<IFlurlRequest, Task<IFlurlResponse>> send, bool wrapped = true)
+    {
+        var accessToken = await GetAccessTokenAsync();
+        try
+        {
+            return await SendAsync<T>(() => send(request.WithOAuthBearerToken(accessToken)), wrapped);
+        }
+        catch (HttpExceptionHandler ex) when (ex.StatusCode == HttpStatusCode.Unauthorized)
+        {
+            accessToken = await RefreshAccessTokenAsync();
+            return await SendAsync<T>(() => send(request.WithOAuthBearerToken(accessToken)), wrapped);
+        }
     }
 
     private IFlurlRequest CreateRequest(string endpoint, object query = null)
@@ -85,8 +99,21 @@ public class AbpApiClient : ISingletonAsSelf
         if (_accessTokenManager.IsRefreshTokenExpired)
             throw new RefreshTokenExpiredException();
         if (_accessTokenManager.IsAccessTokenExpired)
-            return await _accessTokenManager.RefreshTokenAsync();
+            return await RefreshAccessTokenAsync();
         return _accessTokenManager.GetAccessToken();
+    }
+
+    /// <summary>A refresh that the server refuses ends the session: the user has to sign in again.</summary>
+    private async Task<string> RefreshAccessTokenAsync()
+    {
+        try
+        {
+            return await _accessTokenManager.RefreshTokenAsync();
+        }
+        catch (Exception ex) when (ex is UserFriendlyException or ApplicationException)
+        {
+            throw new RefreshTokenExpiredException(ex.Message);
+        }
     }
 
     private static HttpContent JsonContent(object body)
@@ -101,6 +128,12 @@ public class AbpApiClient : ISingletonAsSelf
         {
             var response = await send();
             answer = await response.GetStringAsync();
+        }
+        catch (FlurlHttpException ex) when (ex.StatusCode == null)
+        {
+            // No answer came (no connection, a time-out): the shown message says which call failed and why.
+            var error = new AbpInternalServerError { error = new AbpInternalServerErrorInfo { message = ex.Message } };
+            throw new HttpExceptionHandler(0, JsonConvert.SerializeObject(error));
         }
         catch (FlurlHttpException ex)
         {

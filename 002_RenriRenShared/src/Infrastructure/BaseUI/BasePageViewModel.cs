@@ -301,9 +301,17 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             };
             // The cleanup lambda is an async Action, so CallWithCallBackAsync does not await it
             // and LogOut can return before navigation completes.
-            await CallWithCallBackAsync(() =>
+            await CallWithCallBackAsync(async () =>
             {
-                return mobileService.CreateOrUpdatePushNotificationRegistration(entityModel);
+                try
+                {
+                    await mobileService.CreateOrUpdatePushNotificationRegistration(entityModel);
+                }
+                catch (AbpFramework.RefreshTokenExpiredException)
+                {
+                    // The session has ended already: there is nothing to sign out of on the server,
+                    // and handing this on would start another LogOut.
+                }
             }, null, null, async () =>
             {
                 await GenericDataDatabaseService.RemoveAccount().ConfigureAwait(false);

@@ -129,7 +129,8 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task RemoveAccount()
     {
         GenericDbModel accountDbModel = await GetAccountDbModelAsync().ConfigureAwait(false);
-        await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        if (accountDbModel != null)
+            await DeleteAsync(accountDbModel).ConfigureAwait(false);
     }
 
 

@@ -50,11 +50,14 @@ public class CreatePasswordViewModel : BasePageViewModel
     }
 
     /// <summary>
-    /// The view model is a singleton, so the entries of an earlier visit are cleared.
+    /// The view model is a singleton, so the entries of an earlier visit are cleared. Outside the
+    /// Shell the register step's model arrives as Parameter, as ChangePasswordViewModel reads it.
     /// </summary>
     public override void OnNavigatedTo()
     {
         base.OnNavigatedTo();
+        if (Parameter is RegisterParameter registerParameter)
+            abpRegisterModel = registerParameter.abpRegisterModel;
         Password = string.Empty;
         ConfirmPassword = string.Empty;
         Validation();

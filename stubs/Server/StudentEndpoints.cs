@@ -1,0 +1,283 @@
+// Stand-in for the school's server (not the real one): the student's and parent's diary, grades and absences (api/services/app/Mobile/...).
+namespace RenriRen.Server;
+
+public static class StudentEndpoints
+{
+    const string Mobile = "api/services/app/Mobile/";
+
+    class StudentInput
+    {
+        public int StudentId { get; set; }
+        public DateTime Date { get; set; }
+    }
+
+    class GradeInput
+    {
+        public int StudentId { get; set; }
+        public int AcademicPeriodId { get; set; }
+        public int GradePeriodId { get; set; }
+        public int EvaluationId { get; set; }
+        public int LessonId { get; set; }
+    }
+
+    class AbsenceInput
+    {
+        public int StudentId { get; set; }
+        public int AcademicPeriodId { get; set; }
+        public int LessonId { get; set; }
+        public int AbsenceTypeId { get; set; }
+    }
+
+    class EntityDiaryInput
+    {
+        public int AcademicPeriodId { get; set; }
+        public int EntityId { get; set; }
+        public int EntityType { get; set; }
+        public int Month { get; set; }
+        public int Year { get; set; }
+    }
+
+    /// <summary>The fields of the app's StudentDiaryItem (the dashboard's per-entry item).</summary>
+    class DiaryItem
+    {
+        public string LessonName { get; set; }
+        public string LessonType { get; set; }
+        public int LessonState { get; set; }
+        public string LessonStart { get; set; }
+        public string LessonEnd { get; set; }
+        public string ClassRoom { get; set; }
+        public string Course { get; set; }
+        public string LiveParameters { get; set; }
+        public bool HasLive { get; set; }
+    }
+
+    /// <summary>StudentDiaryDto: one entry of a day, the item's fields plus notes, video, PDF, date and teacher.</summary>
+    class DiaryDto : DiaryItem
+    {
+        public string LessonNotes { get; set; }
+        public string LessonVideo { get; set; }
+        public Guid? LessonPdfId { get; set; }
+        public DateTime DiaryDate { get; set; }
+        public string TeacherFirstName { get; set; }
+        public string TeacherLastName { get; set; }
+    }
+
+    record Pair(string Key, int Value);
+
+    public static void Map(WebApplication app, School school)
+    {
+        app.MapGet(Mobile + "GetStudentDiary", (HttpContext ctx) =>
+        {
+            var input = Api.Query<StudentInput>(ctx);
+            var student = StudentFor(ctx, school, input.StudentId);
+            var courseIds = CourseIds(school, student);
+            var items = school.DiaryEntries
+                .Where(e => e.TenantId == student.TenantId && courseIds.Contains(e.CourseId) && e.Date == input.Date.Date)
+                .OrderBy(e => e.Start)
+                .Select(e =>
+                {
+                    var teacher = school.Teachers.FirstOrDefault(t => t.Id == e.TeacherId);
+                    var dto = new DiaryDto
+                    {
+                        LessonNotes = e.LessonNotes,
+                        LessonVideo = e.LessonVideo,
+                        LessonPdfId = e.LessonPdfId,
+                        DiaryDate = e.Date,
+                        TeacherFirstName = teacher?.FirstName,
+                        TeacherLastName = teacher?.LastName
+                    };
+                    FillItem(school, dto, e);
+                    return dto;
+                })
+                .ToList();
+            return Api.Ok(new { items });
+        });
+
+        app.MapGet(Mobile + "GetStudentGradeFilters", (HttpContext ctx) =>
+        {
+            var input = Api.Query<StudentInput>(ctx);
+            var student = StudentFor(ctx, school, input.StudentId);
+            var items = PeriodsOf(school, student).Select(p =>
+            {
+                var lessons = LessonsOf(school, student, p.Id);
+                var usedEvaluations = school.Grades.Where(g => g.StudentId == student.Id && g.AcademicPeriodId == p.Id).Select(g => g.EvaluationId).ToHashSet();
+                var evaluations = school.Evaluations
+                    .Where(v => v.TenantId == student.TenantId && (usedEvaluations.Contains(v.Id)
+                        || ((v.AcademicPeriodId == null || v.AcademicPeriodId == p.Id) && (v.LessonId == null || lessons.Any(l => l.Id == v.LessonId)))))
+                    .OrderBy(v => v.Id);
+                return new
+                {
+                    academicPeriod = new Pair(p.Name, p.Id),
+                    gradePeriods = school.GradePeriods.Where(g => g.AcademicPeriodId == p.Id).OrderBy(g => g.Start).Select(g => new Pair(g.Name, g.Id)).ToList(),
+                    lessons = lessons.Select(l => new Pair(l.Name, l.Id)).ToList(),
+                    evaluations = evaluations.Select(v => new Pair(v.Title, v.Id)).ToList()
+                };
+            }).ToList();
+            return Api.Ok(new { items });
+        });
+
+        app.MapGet(Mobile + "GetStudentGrade", (HttpContext ctx) =>
+        {
+            var input = Api.Query<GradeInput>(ctx);
+            var student = StudentFor(ctx, school, input.StudentId);
+            var items = school.Grades
+                .Where(g => g.StudentId == student.Id && g.TenantId == student.TenantId
+                    && (input.AcademicPeriodId <= 0 || g.AcademicPeriodId == input.AcademicPeriodId)
+                    && (input.GradePeriodId <= 0 || g.GradePeriodId == input.GradePeriodId)
+                    && (input.EvaluationId <= 0 || g.EvaluationId == input.EvaluationId)
+                    && (input.LessonId <= 0 || g.LessonId == input.LessonId))
+                .OrderByDescending(g => g.EvaluationDate).ThenByDescending(g => g.GradeDate)
+                .Select(g =>
+                {
+                    var evaluation = school.Evaluations.FirstOrDefault(v => v.Id == g.EvaluationId);
+                    var teacher = school.Teachers.FirstOrDefault(t => t.Id == g.TeacherId);
+                    return new
+                    {
+                        lessonName = school.Lessons.FirstOrDefault(l => l.Id == g.LessonId)?.Name,
+                        evaluationName = evaluation?.Title,
+                        evaluationTypeMax = evaluation?.EvaluationTypeId == 1 ? evaluation.MaxEvaluation : null,
+                        gradeValue = g.GradeValue,
+                        evaluationDate = g.EvaluationDate,
+                        gradeDate = g.GradeDate,
+                        teacherFirstName = teacher?.FirstName,
+                        teacherLastName = teacher?.LastName,
+                        teacherPictureId = teacher?.PictureId,
+                        gradeNotes = g.Notes,
+                        academicPeriodName = school.AcademicPeriods.FirstOrDefault(p => p.Id == g.AcademicPeriodId)?.Name,
+                        gradePeriodName = school.GradePeriods.FirstOrDefault(p => p.Id == g.GradePeriodId)?.Name,
+                        evaluationTypeId = evaluation?.EvaluationTypeId ?? 0
+                    };
+                })
+                .ToList();
+            return Api.Ok(new { items });
+        });
+
+        app.MapGet(Mobile + "GetStudentAbsenceFilters", (HttpContext ctx) =>
+        {
+            var input = Api.Query<StudentInput>(ctx);
+            var student = StudentFor(ctx, school, input.StudentId);
+            var types = school.AbsenceTypes.Where(t => t.TenantId == student.TenantId).OrderBy(t => t.Id).Select(t => new Pair(t.Name, t.Id)).ToList();
+            var items = PeriodsOf(school, student).Select(p => new
+            {
+                academicPeriod = new Pair(p.Name, p.Id),
+                lessons = LessonsOf(school, student, p.Id).Select(l => new Pair(l.Name, l.Id)).ToList(),
+                absenceTypes = types
+            }).ToList();
+            return Api.Ok(new { items });
+        });
+
+        app.MapGet(Mobile + "GetStudentAbsence", (HttpContext ctx) =>
+        {
+            var input = Api.Query<AbsenceInput>(ctx);
+            var student = StudentFor(ctx, school, input.StudentId);
+            var items = school.Absences
+                .Where(a => a.StudentId == student.Id && (input.AbsenceTypeId <= 0 || a.AbsenceTypeId == input.AbsenceTypeId))
+                .Select(a => (Absence: a, Entry: school.DiaryEntries.FirstOrDefault(e => e.Id == a.DiaryEntryId)))
+                .Where(x => x.Entry != null && x.Entry.TenantId == student.TenantId
+                    && (input.AcademicPeriodId <= 0 || x.Entry.AcademicPeriodId == input.AcademicPeriodId)
+                    && (input.LessonId <= 0 || x.Entry.LessonId == input.LessonId))
+                .OrderByDescending(x => School.StartOf(x.Entry))
+                .Select(x => new
+                {
+                    id = x.Absence.Id,
+                    absenseDate = x.Entry.Date,
+                    absenseTimeFrom = School.StartOf(x.Entry),
+                    absenseTimeTo = School.EndOf(x.Entry),
+                    absenceTypeId = x.Absence.AbsenceTypeId,
+                    absenceType = school.AbsenceTypes.FirstOrDefault(t => t.Id == x.Absence.AbsenceTypeId)?.Name,
+                    absenceHours = x.Absence.Hours,
+                    lessonName = school.Lessons.FirstOrDefault(l => l.Id == x.Entry.LessonId)?.Name
+                })
+                .ToList();
+            return Api.Bare(new { items });
+        });
+
+        app.MapGet(Mobile + "GetEntityDiary", (HttpContext ctx) =>
+        {
+            var input = Api.Query<EntityDiaryInput>(ctx);
+            var user = Auth.RequireUser(ctx, school);
+            IEnumerable<DiaryEntry> entries;
+            if (input.EntityType == 1)
+            {
+                var courseIds = CourseIds(school, StudentFor(ctx, school, input.EntityId));
+                entries = school.DiaryEntries.Where(e => courseIds.Contains(e.CourseId));
+            }
+            else if (input.EntityType == 2)
+            {
+                if (school.TeacherOf(user)?.Id != input.EntityId) throw new ApiException(403, "You can only see your own diary");
+                entries = school.DiaryEntries.Where(e => e.TeacherId == input.EntityId);
+            }
+            else throw new ApiException(400, "EntityType must be 1 (student) or 2 (teacher)");
+            var items = entries
+                .Where(e => e.TenantId == user.TenantId
+                    && (input.AcademicPeriodId <= 0 || e.AcademicPeriodId == input.AcademicPeriodId)
+                    && (input.Year <= 0 || e.Date.Year == input.Year)
+                    && (input.Month <= 0 || e.Date.Month == input.Month))
+                .Select(e => e.Date).Distinct().Order()
+                .Select(d => new { diaryDate = d })
+                .ToList();
+            return Api.Ok(new { items });
+        });
+    }
+
+    /// <summary>The student, when the caller is that student or one of their parents; else 403.</summary>
+    static Student StudentFor(HttpContext ctx, School school, int studentId)
+    {
+        var user = Auth.RequireUser(ctx, school);
+        var student = school.Students.FirstOrDefault(s => s.Id == studentId && s.TenantId == user.TenantId);
+        var parent = school.ParentOf(user);
+        var allowed = student != null && (student.UserId == user.Id
+            || parent != null && school.ParentStudents.Any(l => l.ParentId == parent.Id && l.StudentId == student.Id));
+        return allowed ? student : throw new ApiException(403, "You can only see your own or your children's data");
+    }
+
+    static HashSet<int> CourseIds(School school, Student student) =>
+        school.Enrollments.Where(e => e.StudentId == student.Id).Select(e => e.CourseId).ToHashSet();
+
+    /// <summary>The periods the student is enrolled in, and the current one, newest first.</summary>
+    static List<AcademicPeriod> PeriodsOf(School school, Student student)
+    {
+        var courseIds = CourseIds(school, student);
+        var current = school.CurrentPeriod(student.TenantId);
+        return school.AcademicPeriods
+            .Where(p => p.TenantId == student.TenantId
+                && (p == current || school.Courses.Any(c => c.AcademicPeriodId == p.Id && courseIds.Contains(c.Id))))
+            .OrderByDescending(p => p.Start)
+            .ToList();
+    }
+
+    /// <summary>The lessons taught, held or graded in the student's courses of the period, by name.</summary>
+    static List<Lesson> LessonsOf(School school, Student student, int academicPeriodId)
+    {
+        var courseIds = school.CoursesOf(student, academicPeriodId).Select(c => c.Id).ToHashSet();
+        var lessonIds = school.TeachingAssignments.Where(t => courseIds.Contains(t.CourseId)).Select(t => t.LessonId)
+            .Concat(school.DiaryEntries.Where(e => courseIds.Contains(e.CourseId)).Select(e => e.LessonId))
+            .Concat(school.Grades.Where(g => g.StudentId == student.Id && g.AcademicPeriodId == academicPeriodId).Select(g => g.LessonId))
+            .ToHashSet();
+        return school.Lessons.Where(l => lessonIds.Contains(l.Id)).OrderBy(l => l.Name).ToList();
+    }
+
+    /// <summary>The StudentDiaryItem fields of one entry; the dashboard's items must carry the same values.</summary>
+    static void FillItem(School school, DiaryItem item, DiaryEntry e)
+    {
+        var lesson = school.Lessons.FirstOrDefault(l => l.Id == e.LessonId);
+        item.LessonName = lesson?.Name;
+        item.LessonType = lesson?.LessonType;
+        item.LessonState = State(e);
+        item.LessonStart = e.Start;
+        item.LessonEnd = e.End;
+        item.ClassRoom = e.ClassRoom;
+        item.Course = school.Courses.FirstOrDefault(c => c.Id == e.CourseId)?.Name;
+        item.LiveParameters = e.LiveParameters;
+        item.HasLive = !string.IsNullOrEmpty(e.LiveParameters);
+    }
+
+    /// <summary>Cancelled 30, before the start 10, from start to end 40, after the end 20.</summary>
+    static int State(DiaryEntry e)
+    {
+        var now = School.Now;
+        if (e.IsCancelled) return 30;
+        if (now < School.StartOf(e)) return 10;
+        return now <= School.EndOf(e) ? 40 : 20;
+    }
+}
