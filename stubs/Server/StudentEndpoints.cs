@@ -37,31 +37,6 @@ public static class StudentEndpoints
         public int Year { get; set; }
     }
 
-    /// <summary>The fields of the app's StudentDiaryItem (the dashboard's per-entry item).</summary>
-    class DiaryItem
-    {
-        public string LessonName { get; set; }
-        public string LessonType { get; set; }
-        public int LessonState { get; set; }
-        public string LessonStart { get; set; }
-        public string LessonEnd { get; set; }
-        public string ClassRoom { get; set; }
-        public string Course { get; set; }
-        public string LiveParameters { get; set; }
-        public bool HasLive { get; set; }
-    }
-
-    /// <summary>StudentDiaryDto: one entry of a day, the item's fields plus notes, video, PDF, date and teacher.</summary>
-    class DiaryDto : DiaryItem
-    {
-        public string LessonNotes { get; set; }
-        public string LessonVideo { get; set; }
-        public Guid? LessonPdfId { get; set; }
-        public DateTime DiaryDate { get; set; }
-        public string TeacherFirstName { get; set; }
-        public string TeacherLastName { get; set; }
-    }
-
     record Pair(string Key, int Value);
 
     public static void Map(WebApplication app, School school)
@@ -77,16 +52,13 @@ public static class StudentEndpoints
                 .Select(e =>
                 {
                     var teacher = school.Teachers.FirstOrDefault(t => t.Id == e.TeacherId);
-                    var dto = new DiaryDto
-                    {
-                        LessonNotes = e.LessonNotes,
-                        LessonVideo = e.LessonVideo,
-                        LessonPdfId = e.LessonPdfId,
-                        DiaryDate = e.Date,
-                        TeacherFirstName = teacher?.FirstName,
-                        TeacherLastName = teacher?.LastName
-                    };
-                    FillItem(school, dto, e);
+                    var dto = TeacherEndpoints.DiaryItem(school, e);
+                    dto["lessonNotes"] = e.LessonNotes;
+                    dto["lessonVideo"] = e.LessonVideo;
+                    dto["lessonPdfId"] = e.LessonPdfId;
+                    dto["diaryDate"] = e.Date;
+                    dto["teacherFirstName"] = teacher?.FirstName;
+                    dto["teacherLastName"] = teacher?.LastName;
                     return dto;
                 })
                 .ToList();
@@ -255,29 +227,5 @@ public static class StudentEndpoints
             .Concat(school.Grades.Where(g => g.StudentId == student.Id && g.AcademicPeriodId == academicPeriodId).Select(g => g.LessonId))
             .ToHashSet();
         return school.Lessons.Where(l => lessonIds.Contains(l.Id)).OrderBy(l => l.Name).ToList();
-    }
-
-    /// <summary>The StudentDiaryItem fields of one entry; the dashboard's items must carry the same values.</summary>
-    static void FillItem(School school, DiaryItem item, DiaryEntry e)
-    {
-        var lesson = school.Lessons.FirstOrDefault(l => l.Id == e.LessonId);
-        item.LessonName = lesson?.Name;
-        item.LessonType = lesson?.LessonType;
-        item.LessonState = State(e);
-        item.LessonStart = e.Start;
-        item.LessonEnd = e.End;
-        item.ClassRoom = e.ClassRoom;
-        item.Course = school.Courses.FirstOrDefault(c => c.Id == e.CourseId)?.Name;
-        item.LiveParameters = e.LiveParameters;
-        item.HasLive = !string.IsNullOrEmpty(e.LiveParameters);
-    }
-
-    /// <summary>Cancelled 30, before the start 10, from start to end 40, after the end 20.</summary>
-    static int State(DiaryEntry e)
-    {
-        var now = School.Now;
-        if (e.IsCancelled) return 30;
-        if (now < School.StartOf(e)) return 10;
-        return now <= School.EndOf(e) ? 40 : 20;
     }
 }

@@ -298,10 +298,6 @@ public static class TeacherEndpoints
         return teacher;
     }
 
-    /// <summary>DiaryState: cancelled 30, before the start 10, from start to end 40, after the end 20.</summary>
-    static int State(DiaryEntry e) =>
-        e.IsCancelled ? 30 : School.Now < School.StartOf(e) ? 10 : School.Now <= School.EndOf(e) ? 40 : 20;
-
     static Lesson LessonOf(School school, int id) => school.Lessons.FirstOrDefault(l => l.Id == id);
     static string CourseName(School school, int id) => school.Courses.FirstOrDefault(c => c.Id == id)?.Name;
     static Evaluation EvaluationOf(School school, int id) => school.Evaluations.FirstOrDefault(e => e.Id == id);
@@ -325,26 +321,10 @@ public static class TeacherEndpoints
             ?? throw Api.Fail("The absences were not saved", "The school has no absence types")).Id;
     }
 
-    /// <summary>
-    /// The fields of the app's TeacherDiaryItem for one entry: lessonName, lessonType, lessonState, lessonStart,
-    /// lessonEnd, classRoom, course, liveParameters, hasLive. The dashboard strip must give the same values.
-    /// </summary>
-    static Dictionary<string, object> DiaryItem(School school, DiaryEntry e)
-    {
-        var lesson = LessonOf(school, e.LessonId);
-        return new()
-        {
-            ["lessonName"] = lesson?.Name,
-            ["lessonType"] = lesson?.LessonType,
-            ["lessonState"] = State(e),
-            ["lessonStart"] = e.Start,
-            ["lessonEnd"] = e.End,
-            ["classRoom"] = e.ClassRoom,
-            ["course"] = CourseName(school, e.CourseId),
-            ["liveParameters"] = e.LiveParameters,
-            ["hasLive"] = !string.IsNullOrEmpty(e.LiveParameters)
-        };
-    }
+    /// <summary>The dashboard's diary item of one entry as named fields, for the per-day diaries to add theirs to.</summary>
+    internal static Dictionary<string, object> DiaryItem(School school, DiaryEntry e) =>
+        JsonSerializer.SerializeToElement(DashboardEndpoints.TeacherDiaryItem(school, e), Api.Json)
+            .EnumerateObject().ToDictionary(p => p.Name, p => (object)p.Value);
 
     /// <summary>One TeacherDiaryDto: the item fields plus the entry's id, date, notes, files and one absence row per enrolled student.</summary>
     static Dictionary<string, object> Diary(School school, DiaryEntry e)
