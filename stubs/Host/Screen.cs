@@ -225,6 +225,12 @@ public sealed class Screen(HostApp app)
             case ItemsView iv:
                 WalkItemsView(iv, depth, inTap);
                 return;
+            case SwipeView sw:
+                // A swipe that reveals an item and then taps it is one tap here.
+                Walk(sw.Content, depth, inTap);
+                foreach (var si in new[] { sw.LeftItems, sw.RightItems, sw.TopItems, sw.BottomItems }.SelectMany(s => s ?? []).OfType<Element>())
+                    Add(depth, "swipe: " + Readable(si), si, ((Microsoft.Maui.ISwipeItem)si).OnInvoked, null);
+                return;
         }
         if (e is View && Bool(e, "IsChecked") is { } isChecked)
         {

@@ -66,12 +66,12 @@ public class NotificationsViewModel : BasePageViewModel
             var setNotification = new SetNotificationInput() { UserId = ApplicationContext.LoginInfo.User.Id, NotificationId = notificationsListItem.notificationsDto.Id, IsDeleted = true, IsRead = notificationsListItem.notificationsDto.IsRead };
 
             // The item leaves the list only in the success callback, so a failed server call
-            // leaves it visible.
-            await base.CallWithCallBackAsync(() => MobileAppService.SetUserNotifications(setNotification), () =>
+            // leaves it visible. The collection is bound to the UI, so Remove runs on the main thread.
+            await base.CallWithCallBackAsync(() => MobileAppService.SetUserNotifications(setNotification), () => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 this.Notifications.Remove(notificationsListItem);
                 return Task.CompletedTask;
-            }).ConfigureAwait(false); ;
+            })).ConfigureAwait(false); ;
         }
     }
 
