@@ -207,7 +207,8 @@ public sealed class Screen(HostApp app)
                 Add(depth, Readable(b), b, b.SendClicked, null);
                 return;
             case ImageButton ib:
-                Add(depth, Readable(ib), ib, ib.SendClicked, null);
+                // A tap reaches both the button's Clicked and its own tap gestures, as on the phone.
+                Add(depth, Readable(ib), ib, () => { ib.SendClicked(); Tap(ib); }, null);
                 return;
             case Switch sw:
                 Add(depth, $"switch {(sw.IsToggled ? "on" : "off")}", sw, () => sw.IsToggled = !sw.IsToggled, null);
