@@ -37,6 +37,7 @@ public static class DeviceServices
         Hook(typeof(Browser), "SetDefault", new PrintingBrowser());
         Hook(typeof(Launcher), "SetDefault", new PrintingLauncher());
         Hook(typeof(MediaPicker), "SetDefault", new TypedPathMediaPicker());
+        DevicePhotos.Install();
         Hook(typeof(VersionTracking), "SetDefault", new HostVersionTracking());
     }
 
