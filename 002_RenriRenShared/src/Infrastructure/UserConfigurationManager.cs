@@ -19,10 +19,10 @@ namespace RenriRen.Shared.Infrastructure;
 public static class UserConfigurationManager
 {
     /// <summary>
-    /// The context is resolved once on first use; the token manager is resolved again on each
-    /// access.
+    /// The context and the token manager are resolved on each access, so they are those of the app
+    /// that runs now.
     /// </summary>
-    private static readonly Lazy<IApplicationContext> AppContext = new (() => ServiceHelper.GetService<IApplicationContext>());
+    private static IApplicationContext AppContext => ServiceHelper.GetService<IApplicationContext>();
     
     private static IAccessTokenManager AccessTokenManager => ServiceHelper.GetService<IAccessTokenManager>();
     /// <summary>
@@ -30,7 +30,7 @@ public static class UserConfigurationManager
     /// </summary>
     public static async Task GetIfNeedsAsync()
     {
-        if (AppContext.Value.Configuration != null && AppContext.Value.CurrentLanguage != null)
+        if (AppContext.Configuration != null && AppContext.CurrentLanguage != null)
         {
             return;
         }
@@ -45,17 +45,17 @@ public static class UserConfigurationManager
 
         // The configuration is stored first because the culture lookup and the text lookup below
         // read it back from the context.
-        AppContext.Value.SetConfiguration(result);
+        AppContext.SetConfiguration(result);
 
         SetCurrentCulture();
 
-        AppContext.Value.SetCurrentLanguage(result.Localization.CurrentLanguage);
+        AppContext.SetCurrentLanguage(result.Localization.CurrentLanguage);
         
         // Texts are replaced only when the "PelsaNia" source is present; otherwise the earlier
         // LocalizeText.Resources stay.
-        if (AppContext.Value.Configuration.Localization.Values.ContainsKey("PelsaNia"))
+        if (AppContext.Configuration.Localization.Values.ContainsKey("PelsaNia"))
         {
-            LocalizeText.Resources = AppContext.Value.Configuration.Localization.Values.Where(w => w.Key == "PelsaNia")
+            LocalizeText.Resources = AppContext.Configuration.Localization.Values.Where(w => w.Key == "PelsaNia")
                 .FirstOrDefault().Value.Select(s => new LanguageDbModel() { Name = s.Key, Value = s.Value}).ToList();
         }
         
@@ -69,7 +69,7 @@ public static class UserConfigurationManager
             return;
         }
         
-        if (!(AppContext.Value.Configuration.Auth.GrantedPermissions?.Any() ?? false))
+        if (!(AppContext.Configuration.Auth.GrantedPermissions?.Any() ?? false))
         {
         }
     }
@@ -89,14 +89,14 @@ public static class UserConfigurationManager
     /// </summary>
     private static System.Globalization.CultureInfo GetUserCulture(ILocale locale)
     {
-        if (AppContext.Value.Configuration.Localization.CurrentCulture.Name == null)
+        if (AppContext.Configuration.Localization.CurrentCulture.Name == null)
         {
             return locale.GetCurrentCultureInfo();
         }
         
         try
         {
-            return new System.Globalization.CultureInfo(AppContext.Value.Configuration.Localization.CurrentCulture.Name);
+            return new System.Globalization.CultureInfo(AppContext.Configuration.Localization.CurrentCulture.Name);
         }
         catch (System.Globalization.CultureNotFoundException)
         {
