@@ -9,6 +9,8 @@ for (var i = 0; i + 1 < args.Length; i++)
     else if (args[i] == "--data") data = args[++i];
 }
 if (!server.EndsWith('/')) server += "/";
+// The app runs in a process of its own, which the host starts again when the app asks Android to (am start).
+if (!ActivityManager.IsApp) return ActivityManager.Run(args, data);
 
 DeviceServices.Install(data);
 RenriRen.Shared.Constants.BaseUrl = server;
@@ -17,5 +19,5 @@ var app = HostApp.Start(() => RenriRen.MauiProgram.CreateMauiApp(PlatformService
 var screen = new Screen(app);
 // The first screen as it is at once (the splash), before the app's start-up work has finished.
 Screen.Print(UiLoop.Main.Invoke(screen.Render));
-screen.Run(Console.In);
+screen.Run(new ActivityManager.LineReader(Console.OpenStandardInput()));
 return 0;
