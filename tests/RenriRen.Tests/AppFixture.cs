@@ -63,6 +63,8 @@ public sealed class Phone
             SQLite.SQLiteAsyncConnection.ResetPool();
             File.Delete(Constants.DatabasePath);
         }
+        // A new start is a new process on the phone: no popup of the former app is left on the screen.
+        UiLoop.Main.Invoke(() => { while (Mopups.Services.MopupService.Instance.PopAsync().Result) { } });
         var app = HostApp.Start(() => MauiProgram.CreateMauiApp(PlatformServices.Add));
         var phone = new Phone { App = app, Screen = new Screen(app) };
         phone.Show();

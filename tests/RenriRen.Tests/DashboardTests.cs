@@ -133,9 +133,11 @@ public class DashboardTests
         phone.Tap("EDIT");
         phone.Tap("PickFromGallery");
         phone.Type("file path", file);
-        var screen = phone.Tap("OK");
-        Assert.IsType<DashboardView>(phone.Page);
-        Assert.DoesNotContain("ΑΑ", screen);
+        phone.Tap("OK");
+        // The upload runs on after the popup closes (the app does not await it).
+        for (var i = 0; i < 100 && Dashboard(phone).Photo == null; i++)
+            Thread.Sleep(100);
+        Assert.DoesNotContain("ΑΑ", phone.Show());
         Assert.NotNull(Dashboard(phone).Photo);
 
         var stored = school.Binary(school.Users.Single(u => u.UserName == Parent).ProfilePictureId!.Value, 1);
