@@ -53,6 +53,25 @@ public static class Auth
     public static User RequireUser(HttpContext ctx, School school) =>
         CurrentUser(ctx, school) ?? throw new ApiException(401, "Current user did not login to the application!");
 
+    /// <summary>The caller's teacher, which teacherId must name; else 403.</summary>
+    public static Teacher OwnTeacher(HttpContext ctx, School school, int teacherId)
+    {
+        var teacher = school.TeacherOf(RequireUser(ctx, school));
+        if (teacher == null || teacher.Id != teacherId) throw new ApiException(403, "You can only see and change your own teacher data");
+        return teacher;
+    }
+
+    /// <summary>The student, when the caller is that student or one of their parents; else 403.</summary>
+    public static Student ReadableStudent(HttpContext ctx, School school, int studentId)
+    {
+        var user = RequireUser(ctx, school);
+        var student = school.Students.FirstOrDefault(s => s.Id == studentId && s.TenantId == user.TenantId);
+        var parent = school.ParentOf(user);
+        var allowed = student != null && (student.UserId == user.Id
+            || parent != null && school.ParentStudents.Any(l => l.ParentId == parent.Id && l.StudentId == student.Id));
+        return allowed ? student : throw new ApiException(403, "You can only see your own or your children's data");
+    }
+
     /// <summary>The tenant from the Abp.TenantId header, else the bearer token, else the first 4 characters of the user name.</summary>
     public static Tenant Tenant(HttpContext ctx, School school, string userName = null)
     {

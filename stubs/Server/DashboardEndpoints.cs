@@ -59,13 +59,8 @@ public static class DashboardEndpoints
         return now <= School.EndOf(e) ? InProgress : Completed;
     }
 
-    /// <summary>One entry as the student (or their parent) sees it in a diary list.</summary>
-    internal static DiaryItem StudentDiaryItem(School school, DiaryEntry e, Student student) => Item(school, e);
-
-    /// <summary>One entry as its teacher sees it in a diary list.</summary>
-    internal static DiaryItem TeacherDiaryItem(School school, DiaryEntry e) => Item(school, e);
-
-    static DiaryItem Item(School school, DiaryEntry e)
+    /// <summary>One entry as a diary list shows it, to its teacher and to its students alike.</summary>
+    internal static DiaryItem Item(School school, DiaryEntry e)
     {
         var lesson = school.Lessons.FirstOrDefault(l => l.Id == e.LessonId);
         var course = school.Courses.FirstOrDefault(c => c.Id == e.CourseId);
@@ -79,26 +74,25 @@ public static class DashboardEndpoints
         {
             var user = Auth.RequireUser(ctx, school);
             var input = Api.Query<StudentDashboardInput>(ctx);
-            var student = ReadableStudent(school, user, input.StudentId);
-            var courseIds = school.Enrollments.Where(x => x.StudentId == student.Id).Select(x => x.CourseId).ToHashSet();
+            var courseIds = school.CourseIdsOf(Auth.ReadableStudent(ctx, school, input.StudentId));
             var entries = Upcoming(school, user, input.AcademicPeriodId).Where(e => courseIds.Contains(e.CourseId));
-            return Api.Ok(Days(entries, e => StudentDiaryItem(school, e, student)));
+            return Api.Ok(Days(entries, e => Item(school, e)));
         });
 
         app.MapGet(Mobile + "GetTeacherDashboardDiary", (HttpContext ctx) =>
         {
             var user = Auth.RequireUser(ctx, school);
             var input = Api.Query<TeacherDashboardInput>(ctx);
-            var teacher = OwnTeacher(school, user, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var entries = Upcoming(school, user, input.AcademicPeriodId).Where(e => e.TeacherId == teacher.Id);
-            return Api.Ok(Days(entries, e => TeacherDiaryItem(school, e)));
+            return Api.Ok(Days(entries, e => Item(school, e)));
         });
 
         app.MapGet(Mobile + "GetTeacherCurrentMonthHours", (HttpContext ctx) =>
         {
             var user = Auth.RequireUser(ctx, school);
             var input = Api.Query<TeacherDashboardInput>(ctx);
-            var teacher = OwnTeacher(school, user, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             return Api.Ok(school.TeacherHoursThisMonth(teacher.Id, PeriodId(school, user, input.AcademicPeriodId)));
         });
 
@@ -225,20 +219,4 @@ public static class DashboardEndpoints
             .Select(g => new { lessonDate = g.Key, diaries = g.OrderBy(School.StartOf).ThenBy(e => e.Id).Select(item).ToList() })
             .ToList()
     };
-
-    static Teacher OwnTeacher(School school, User user, int teacherId)
-    {
-        var teacher = school.TeacherOf(user);
-        return teacher != null && teacher.Id == teacherId ? teacher : throw new ApiException(403, "You can only see your own diary");
-    }
-
-    /// <summary>The student, when the user is that student or one of their parents.</summary>
-    static Student ReadableStudent(School school, User user, int studentId)
-    {
-        var student = school.Students.FirstOrDefault(s => s.Id == studentId && s.TenantId == user.TenantId);
-        var parent = school.ParentOf(user);
-        var allowed = student != null && (student.UserId == user.Id
-            || parent != null && school.ParentStudents.Any(ps => ps.ParentId == parent.Id && ps.StudentId == student.Id));
-        return allowed ? student : throw new ApiException(403, "You can only see your own or your children's diary");
-    }
 }

@@ -78,6 +78,9 @@ public class School
     public AcademicPeriod CurrentPeriod(int tenantId) =>
         AcademicPeriods.FirstOrDefault(p => p.TenantId == tenantId && p.Start <= Today && Today <= p.End);
 
+    public HashSet<int> CourseIdsOf(Student student) =>
+        Enrollments.Where(e => e.StudentId == student.Id).Select(e => e.CourseId).ToHashSet();
+
     public IEnumerable<Course> CoursesOf(Student student, int academicPeriodId) =>
         Courses.Where(c => c.AcademicPeriodId == academicPeriodId && Enrollments.Any(e => e.CourseId == c.Id && e.StudentId == student.Id));
 

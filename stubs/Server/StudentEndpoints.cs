@@ -44,8 +44,8 @@ public static class StudentEndpoints
         app.MapGet(Mobile + "GetStudentDiary", (HttpContext ctx) =>
         {
             var input = Api.Query<StudentInput>(ctx);
-            var student = StudentFor(ctx, school, input.StudentId);
-            var courseIds = CourseIds(school, student);
+            var student = Auth.ReadableStudent(ctx, school, input.StudentId);
+            var courseIds = school.CourseIdsOf(student);
             var items = school.DiaryEntries
                 .Where(e => e.TenantId == student.TenantId && courseIds.Contains(e.CourseId) && e.Date == input.Date.Date)
                 .OrderBy(e => e.Start)
@@ -68,7 +68,7 @@ public static class StudentEndpoints
         app.MapGet(Mobile + "GetStudentGradeFilters", (HttpContext ctx) =>
         {
             var input = Api.Query<StudentInput>(ctx);
-            var student = StudentFor(ctx, school, input.StudentId);
+            var student = Auth.ReadableStudent(ctx, school, input.StudentId);
             var items = PeriodsOf(school, student).Select(p =>
             {
                 var lessons = LessonsOf(school, student, p.Id);
@@ -91,7 +91,7 @@ public static class StudentEndpoints
         app.MapGet(Mobile + "GetStudentGrade", (HttpContext ctx) =>
         {
             var input = Api.Query<GradeInput>(ctx);
-            var student = StudentFor(ctx, school, input.StudentId);
+            var student = Auth.ReadableStudent(ctx, school, input.StudentId);
             var items = school.Grades
                 .Where(g => g.StudentId == student.Id && g.TenantId == student.TenantId
                     && (input.AcademicPeriodId <= 0 || g.AcademicPeriodId == input.AcademicPeriodId)
@@ -127,7 +127,7 @@ public static class StudentEndpoints
         app.MapGet(Mobile + "GetStudentAbsenceFilters", (HttpContext ctx) =>
         {
             var input = Api.Query<StudentInput>(ctx);
-            var student = StudentFor(ctx, school, input.StudentId);
+            var student = Auth.ReadableStudent(ctx, school, input.StudentId);
             var types = school.AbsenceTypes.Where(t => t.TenantId == student.TenantId).OrderBy(t => t.Id).Select(t => new Pair(t.Name, t.Id)).ToList();
             var items = PeriodsOf(school, student).Select(p => new
             {
@@ -141,7 +141,7 @@ public static class StudentEndpoints
         app.MapGet(Mobile + "GetStudentAbsence", (HttpContext ctx) =>
         {
             var input = Api.Query<AbsenceInput>(ctx);
-            var student = StudentFor(ctx, school, input.StudentId);
+            var student = Auth.ReadableStudent(ctx, school, input.StudentId);
             var items = school.Absences
                 .Where(a => a.StudentId == student.Id && (input.AbsenceTypeId <= 0 || a.AbsenceTypeId == input.AbsenceTypeId))
                 .Select(a => (Absence: a, Entry: school.DiaryEntries.FirstOrDefault(e => e.Id == a.DiaryEntryId)))
@@ -171,12 +171,12 @@ public static class StudentEndpoints
             IEnumerable<DiaryEntry> entries;
             if (input.EntityType == 1)
             {
-                var courseIds = CourseIds(school, StudentFor(ctx, school, input.EntityId));
+                var courseIds = school.CourseIdsOf(Auth.ReadableStudent(ctx, school, input.EntityId));
                 entries = school.DiaryEntries.Where(e => courseIds.Contains(e.CourseId));
             }
             else if (input.EntityType == 2)
             {
-                if (school.TeacherOf(user)?.Id != input.EntityId) throw new ApiException(403, "You can only see your own diary");
+                Auth.OwnTeacher(ctx, school, input.EntityId);
                 entries = school.DiaryEntries.Where(e => e.TeacherId == input.EntityId);
             }
             else throw new ApiException(400, "EntityType must be 1 (student) or 2 (teacher)");
@@ -192,24 +192,10 @@ public static class StudentEndpoints
         });
     }
 
-    /// <summary>The student, when the caller is that student or one of their parents; else 403.</summary>
-    static Student StudentFor(HttpContext ctx, School school, int studentId)
-    {
-        var user = Auth.RequireUser(ctx, school);
-        var student = school.Students.FirstOrDefault(s => s.Id == studentId && s.TenantId == user.TenantId);
-        var parent = school.ParentOf(user);
-        var allowed = student != null && (student.UserId == user.Id
-            || parent != null && school.ParentStudents.Any(l => l.ParentId == parent.Id && l.StudentId == student.Id));
-        return allowed ? student : throw new ApiException(403, "You can only see your own or your children's data");
-    }
-
-    static HashSet<int> CourseIds(School school, Student student) =>
-        school.Enrollments.Where(e => e.StudentId == student.Id).Select(e => e.CourseId).ToHashSet();
-
     /// <summary>The periods the student is enrolled in, and the current one, newest first.</summary>
     static List<AcademicPeriod> PeriodsOf(School school, Student student)
     {
-        var courseIds = CourseIds(school, student);
+        var courseIds = school.CourseIdsOf(student);
         var current = school.CurrentPeriod(student.TenantId);
         return school.AcademicPeriods
             .Where(p => p.TenantId == student.TenantId

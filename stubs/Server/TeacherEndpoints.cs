@@ -81,7 +81,7 @@ public static class TeacherEndpoints
         app.MapGet(Mobile + "GetTeacherDiary", (HttpContext ctx) =>
         {
             var input = Api.Query<DiaryInput>(ctx);
-            var teacher = CallerTeacher(ctx, school, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var entries = school.DiaryEntries
                 .Where(e => e.TeacherId == teacher.Id && e.Date == input.Date.Date)
                 .OrderBy(e => e.Start, StringComparer.Ordinal)
@@ -132,7 +132,7 @@ public static class TeacherEndpoints
         app.MapPost(Mobile + "CreateOrEditTeacherDiaryNotes", async (HttpContext ctx) =>
         {
             var input = await Api.Body<NotesInput>(ctx);
-            var teacher = CallerTeacher(ctx, school, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var entry = school.DiaryEntries.FirstOrDefault(e => e.Id == input.DiaryId)
                 ?? throw Api.Fail("The notes were not saved", $"There is no lesson {input.DiaryId} in the diary");
             if (entry.TeacherId != teacher.Id) throw new ApiException(403, "You can only write notes for your own lessons");
@@ -144,7 +144,7 @@ public static class TeacherEndpoints
         app.MapGet(Mobile + "GetTeacherGrades", (HttpContext ctx) =>
         {
             var input = Api.Query<GradesInput>(ctx);
-            var teacher = CallerTeacher(ctx, school, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var groups = school.Grades
                 .Where(g => g.TeacherId == teacher.Id
                     && (input.AcademicPeriodId == 0 || g.AcademicPeriodId == input.AcademicPeriodId)
@@ -160,7 +160,7 @@ public static class TeacherEndpoints
         var gradeFilters = (HttpContext ctx) =>
         {
             var input = Api.Query<FiltersInput>(ctx);
-            var teacher = CallerTeacher(ctx, school, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var current = school.CurrentPeriod(teacher.TenantId);
             var taught = school.TeachingAssignments.Where(a => a.TeacherId == teacher.Id).Select(a => a.AcademicPeriodId).ToHashSet();
             var periods = school.AcademicPeriods
@@ -208,7 +208,7 @@ public static class TeacherEndpoints
             var inserted = new HashSet<(int, int, int, int, int)>();
             foreach (var row in rows)
             {
-                var teacher = CallerTeacher(ctx, school, row.TeacherId);
+                var teacher = Auth.OwnTeacher(ctx, school, row.TeacherId);
                 if (row.TenantId != 0 && row.TenantId != user.TenantId) throw new ApiException(403, "The grades are for another school");
                 var who = $"Student {row.StudentId}: ";
                 if (!school.TeachingAssignments.Any(a => a.TeacherId == teacher.Id && a.CourseId == row.CourseId
@@ -282,20 +282,12 @@ public static class TeacherEndpoints
         app.MapGet(Mobile + "GetTeacherCourseStudents", (HttpContext ctx) =>
         {
             var input = Api.Query<CoursesInput>(ctx);
-            var teacher = CallerTeacher(ctx, school, input.TeacherId);
+            var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
             var assignment = Assignments(school, teacher, input.AcademicPeriodId)
                 .FirstOrDefault(a => a.CourseId == input.CourseId && a.LessonId == input.LessonId)
                 ?? throw new ApiException(403, "You do not teach this lesson to this course");
             return Api.Ok(new { items = new[] { new { courseLessons = new[] { new[] { CourseLesson(school, assignment, true) } } } } });
         });
-    }
-
-    /// <summary>The caller's teacher, which TeacherId must name.</summary>
-    static Teacher CallerTeacher(HttpContext ctx, School school, int teacherId)
-    {
-        var teacher = school.TeacherOf(Auth.RequireUser(ctx, school));
-        if (teacher == null || teacher.Id != teacherId) throw new ApiException(403, "You can only see and change your own teacher data");
-        return teacher;
     }
 
     static Lesson LessonOf(School school, int id) => school.Lessons.FirstOrDefault(l => l.Id == id);
@@ -323,7 +315,7 @@ public static class TeacherEndpoints
 
     /// <summary>The dashboard's diary item of one entry as named fields, for the per-day diaries to add theirs to.</summary>
     internal static Dictionary<string, object> DiaryItem(School school, DiaryEntry e) =>
-        JsonSerializer.SerializeToElement(DashboardEndpoints.TeacherDiaryItem(school, e), Api.Json)
+        JsonSerializer.SerializeToElement(DashboardEndpoints.Item(school, e), Api.Json)
             .EnumerateObject().ToDictionary(p => p.Name, p => (object)p.Value);
 
     /// <summary>One TeacherDiaryDto: the item fields plus the entry's id, date, notes, files and one absence row per enrolled student.</summary>
@@ -424,7 +416,7 @@ public static class TeacherEndpoints
     static IResult TeacherCourses(HttpContext ctx, School school, bool withStudents)
     {
         var input = Api.Query<CoursesInput>(ctx);
-        var teacher = CallerTeacher(ctx, school, input.TeacherId);
+        var teacher = Auth.OwnTeacher(ctx, school, input.TeacherId);
         var courses = Assignments(school, teacher, input.AcademicPeriodId)
             .GroupBy(a => a.CourseId)
             .Select(course => course.Select(a => CourseLesson(school, a, withStudents)).ToList())

@@ -137,7 +137,7 @@ public class AbpApiClient : ISingletonAsSelf
         }
         catch (FlurlHttpException ex)
         {
-            throw new HttpExceptionHandler((HttpStatusCode)(ex.StatusCode ?? 0), await ex.GetResponseStringAsync());
+            throw new HttpExceptionHandler((HttpStatusCode)ex.StatusCode.Value, await ex.GetResponseStringAsync());
         }
 
         if (!wrapped)
