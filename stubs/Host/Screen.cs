@@ -216,6 +216,10 @@ public sealed class Screen(HostApp app)
             case Label l when !inTap:
                 if (LabelText(l) is { Length: > 0 } s) Line(depth, s);
                 return;
+            case Image { Source: FileImageSource { File: { } file } } when !inTap && Path.IsPathRooted(file):
+                // A photo from the phone's storage is shown by its path; the app's own icons are left out.
+                Line(depth, $"(photo {file})");
+                return;
             case ActivityIndicator { IsRunning: true } when !inTap:
                 Line(depth, "(busy)");
                 return;
