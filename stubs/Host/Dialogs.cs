@@ -85,6 +85,13 @@ public static class Dialogs
         return args.Result.Task;
     }
 
+    /// <summary>A picker's list of choices: <paramref name="chosen"/> gets the index of the one pressed; back cancels.</summary>
+    public static void Choose(string title, IReadOnlyList<string> choices, Action<int> chosen) => Show(new Dialog
+    {
+        Title = title, Buttons = choices,
+        complete = b => { if (b != null) chosen(choices.ToList().IndexOf(b)); },
+    });
+
     /// <summary>Window.AlertManager's subscription, proxied because MAUI keeps its interface internal.</summary>
     public class AlertSubscription : DispatchProxy
     {

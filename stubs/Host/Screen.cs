@@ -210,6 +210,10 @@ public sealed class Screen(HostApp app)
                 // A tap reaches both the button's Clicked and its own tap gestures, as on the phone.
                 Add(depth, Readable(ib), ib, () => { ib.SendClicked(); Tap(ib); }, null);
                 return;
+            case Picker p:
+                // A tap opens the list of choices, as on Android; the one chosen becomes the selection.
+                Add(depth, $"{Hint(p)}: {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}", p, () => Dialogs.Choose(Hint(p), p.Items.ToList(), i => p.SelectedIndex = i), null);
+                return;
             case Switch sw:
                 Add(depth, $"switch {(sw.IsToggled ? "on" : "off")}", sw, () => sw.IsToggled = !sw.IsToggled, null);
                 return;
@@ -257,6 +261,9 @@ public sealed class Screen(HostApp app)
     static IEnumerable<Element> Children(Element e) => e is IVisualTreeElement vt
         ? vt.GetVisualChildren().OfType<Element>()
         : e.LogicalChildren;
+
+    static string Hint(Picker picker) =>
+        picker.Parent?.GetType().GetProperty("Hint")?.GetValue(picker.Parent) as string is { Length: > 0 } hint ? hint : picker.Title ?? "picker";
 
     static string Hint(InputView input)
     {
