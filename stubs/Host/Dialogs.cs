@@ -77,6 +77,13 @@ public static class Dialogs
         Show(d);
     }
 
+    /// <summary>A picker's list of choices: the index of the one pressed is handed on; cancel changes nothing.</summary>
+    public static void Choose(string title, IReadOnlyList<string> choices, Action<int> chosen) => Show(new Dialog
+    {
+        Title = title, Buttons = choices,
+        complete = b => { if (b != null) chosen(choices.ToList().IndexOf(b)); },
+    });
+
     /// <summary>A prompt of the host's own (e.g. the photo picker): the text typed, or null when cancelled.</summary>
     public static Task<string> Prompt(string title, string message, string accept, string cancel, string placeholder)
     {

@@ -213,6 +213,11 @@ public sealed class Screen(HostApp app)
             case Switch sw:
                 Add(depth, $"switch {(sw.IsToggled ? "on" : "off")}", sw, () => sw.IsToggled = !sw.IsToggled, null);
                 return;
+            case Picker p:
+                // A tap opens the choices as a list, as the phone does; the one pressed becomes the selection.
+                Add(depth, $"{Hint(p)}: {p.Items.ElementAtOrDefault(p.SelectedIndex)}", p,
+                    () => Dialogs.Choose(Hint(p), p.Items.ToList(), i => p.SelectedIndex = i), null);
+                return;
             case Label l when !inTap:
                 if (LabelText(l) is { Length: > 0 } s) Line(depth, s);
                 return;
@@ -258,11 +263,12 @@ public sealed class Screen(HostApp app)
         ? vt.GetVisualChildren().OfType<Element>()
         : e.LogicalChildren;
 
-    static string Hint(InputView input)
+    static string Hint(View input)
     {
         foreach (var p in new[] { input.Parent, input.Parent?.Parent }.Where(p => p is not null and not Page))
             if (p.GetType().GetProperty("Hint")?.GetValue(p) is string { Length: > 0 } hint) return hint;
-        return input.Placeholder is { Length: > 0 } ph ? ph : input is Editor ? "editor" : "entry";
+        if (input is Picker picker) return picker.Title is { Length: > 0 } title ? title : "picker";
+        return input is InputView { Placeholder: { Length: > 0 } ph } ? ph : input is Editor ? "editor" : "entry";
     }
 
     static string LabelText(Label l) => l.FormattedText is { } f ? string.Concat(f.Spans.Select(s => s.Text)) : l.Text;
