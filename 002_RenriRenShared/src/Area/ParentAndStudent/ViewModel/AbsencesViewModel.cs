@@ -218,9 +218,11 @@ public class AbsencesViewModel : BasePageViewModel
             return;
         }
 
-        // This overwrites any period chosen in the filter, so the request always uses the user's
-        // current academic period.
-        selectedAcademicPeriodId = ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId;
+        // Until a period is chosen in the filter, the request uses the user's current academic period.
+        if (selectedAcademicPeriodId == 0)
+        {
+            selectedAcademicPeriodId = ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId;
+        }
         var input = new StudentAbsenceInput
         {
             StudentId = SelectedChildren.StudentId,
@@ -230,7 +232,7 @@ public class AbsencesViewModel : BasePageViewModel
         };
 
         await CallWithCallBackAsync(async () => await MobileAppService.GetStudentAbsence(input)
-          , result =>
+          , result => MainThreadHelper.ExecuteOnMainThread(() =>
           {
               // With a divisor of 1 the remainder is just the fractional part, so totals with a
               // fraction keep one decimal and whole totals show no decimals, e.g. 3.25 shows as
@@ -306,6 +308,6 @@ public class AbsencesViewModel : BasePageViewModel
               }
 
               return Task.CompletedTask;
-          }).ConfigureAwait(false);
+          })).ConfigureAwait(false);
     }
 }
