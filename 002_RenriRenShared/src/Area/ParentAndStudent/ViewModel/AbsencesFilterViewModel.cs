@@ -73,6 +73,12 @@ public class AbsencesFilterViewModel : BasePageViewModel
             return;
         Shared.Models.StudentFilterParameter studentFilterParameter =
             (Shared.Models.StudentFilterParameter)parameters;
+        if (studentFilterParameter.StudentId != ParameterStudentId)
+        {
+            // Another child (a parent switched): the next load preselects the period again and so
+            // rebuilds the lessons and absence types for this child.
+            SelectedAcademicPeriod = null;
+        }
         ParameterStudentId = studentFilterParameter.StudentId;
     }
 
