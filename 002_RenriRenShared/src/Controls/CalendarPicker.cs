@@ -138,6 +138,11 @@ public class CalendarPicker : Popup, ITransientAsSelf
         System.Console.WriteLine($"currentYear: {currentYear}");
 
         this.CurrentMonth = currentMonth;
+
+        // The month now shown gets its own days with events; a new month view draws its cells again with them.
+        EventsOnDayHelper.MonthEvents = await MonthChange(currentMonth, currentYear);
+        var monthView = sfCalendar.MonthView;
+        sfCalendar.MonthView = new CalendarMonthView() { TodayBackground = monthView.TodayBackground, SelectionTextStyle = monthView.SelectionTextStyle, CellTemplate = monthView.CellTemplate };
     }
 
     public async Task SetSelectedDate(DateTime date, Func<int, int, Task<List<DateTime>>> monthChange = null)

@@ -1,0 +1,76 @@
+using System.Text.Json.Nodes;
+using RenriRen.Shared.Area.ParentAndStudent.View;
+using RenriRen.Shared.Area.ParentAndStudent.ViewModel;
+using Syncfusion.Maui.Calendar;
+
+namespace RenriRen.Tests;
+
+public class DiaryTests
+{
+    const string Student = "100120001", Parent = "100130001";
+
+    static void AssertInOrder(string screen, params string[] texts)
+    {
+        var at = texts.Select(t => screen.IndexOf(t, StringComparison.Ordinal)).ToArray();
+        Assert.True(at.All(i => i >= 0) && at.SequenceEqual(at.Order()), $"not in the order {string.Join(", ", texts)}:\n{screen}");
+    }
+
+    /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
+    static List<DateTime> MarkedDays(Phone phone)
+    {
+        phone.Show();
+        var calendar = CommunityToolkit.Maui.Views.Popup.CurrentPopups.Last().GetVisualTreeDescendants().OfType<SfCalendar>().Single();
+        return ((Grid)calendar.Content).Children.OfType<Border>().Select(b => ((CalendarCellDetails)b.BindingContext).Date).Order().ToList();
+    }
+
+    /// <summary>Taps the day cell of <paramref name="date"/> in the open date picker (the month's own, not a neighbour's).</summary>
+    static string TapDay(Phone phone, DateTime date)
+    {
+        phone.Show();
+        var item = phone.Screen.Items.First(i => i.Element?.BindingContext is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
+        return phone.Screen.Command($"tap {item.Number}");
+    }
+
+    /// <summary>A lesson of Β1 (course 3) on <paramref name="day"/> days from today.</summary>
+    static JsonObject Lesson(int id, int day, string start, string end) => new()
+    {
+        ["id"] = id, ["tenantId"] = 1, ["academicPeriodId"] = 2, ["courseId"] = 3, ["lessonId"] = 2, ["teacherId"] = 1,
+        ["day"] = day, ["start"] = start, ["end"] = end, ["classRoom"] = "Αίθουσα 9", ["isCancelled"] = false,
+        ["absencesSubmitted"] = false,
+    };
+
+    [Fact]
+    public async Task J19_TheDayShowsItsLessonsInOrderAndThePickerMarksTheShownMonthsDays()
+    {
+        var today = DateTime.Today;
+        var nextMonth = new DateTime(today.Year, today.Month, 1).AddMonths(1);
+        var (early, late) = (nextMonth.AddDays(4), nextMonth.AddDays(9));
+        await using var server = await TestServer.StartAsync(data =>
+        {
+            var entries = data["diaryEntries"]!.AsArray();
+            entries.Add(Lesson(901, (early - today).Days, "13:00", "13:45"));
+            entries.Add(Lesson(902, (early - today).Days, "08:00", "08:45"));
+            entries.Add(Lesson(903, (late - today).Days, "10:00", "10:45"));
+        });
+        var phone = Phone.Start();
+        phone.LogIn(Student, "Student#1");
+        var screen = phone.Tap("DiaryViewClicked");
+        Assert.IsType<DiaryParentAndStudentView>(phone.Page);
+        AssertInOrder(screen, "08:15 | 09:00", "09:10 | 09:55", "12:00 | 12:45");
+
+        phone.Tap("new_diary_icon");
+        var marked = MarkedDays(phone);
+        Assert.Contains(today.AddDays(-3), marked);
+        Assert.Contains(today.AddDays(3), marked);
+        Assert.All(marked, d => Assert.Equal(today.Month, d.Month));
+
+        phone.Tap("›");
+        Assert.Equal([early, late], MarkedDays(phone));
+
+        screen = TapDay(phone, early);
+        Assert.Empty(CommunityToolkit.Maui.Views.Popup.CurrentPopups);
+        Assert.Equal(early, ((DiaryParentAndStudentViewModel)phone.Page.BindingContext).Date.Date);
+        AssertInOrder(screen, early.Day.ToString(), "08:00 | 08:45", "13:00 | 13:45");
+        Assert.DoesNotContain("08:15 | 09:00", screen);
+    }
+}
