@@ -1,5 +1,11 @@
 using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using RenriRen.Host;
+using RenriRen.Server;
+using RenriRen.Shared.Area.Courses.View;
+using RenriRen.Shared.Area.Courses.ViewModel;
 using RenriRen.Shared.Area.ParentAndStudent.View;
+using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.ParentAndStudent.ViewModel;
 using Syncfusion.Maui.Calendar;
 
@@ -30,6 +36,17 @@ public class DiaryTests
         var item = phone.Screen.Items.First(i => i.Element?.BindingContext is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
         return phone.Screen.Command($"tap {item.Number}");
     }
+
+    /// <summary>Taps the thing whose whole text is <paramref name="text"/> (a lesson's button, not the lesson).</summary>
+    static string TapExactly(Phone phone, string text)
+    {
+        phone.Show();
+        var item = phone.Screen.Items.FirstOrDefault(i => i.Text == text);
+        Assert.True(item != null, $"no \"{text}\" on the screen:\n{phone.Show()}");
+        return phone.Screen.Command($"tap {item.Number}");
+    }
+
+    static Mopups.Pages.PopupPage TopPopup() => Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault();
 
     /// <summary>A lesson of Β1 (course 3) on <paramref name="day"/> days from today.</summary>
     static JsonObject Lesson(int id, int day, string start, string end) => new()
@@ -72,5 +89,48 @@ public class DiaryTests
         Assert.Equal(early, ((DiaryParentAndStudentViewModel)phone.Page.BindingContext).Date.Date);
         AssertInOrder(screen, early.Day.ToString(), "08:00 | 08:45", "13:00 | 13:45");
         Assert.DoesNotContain("08:15 | 09:00", screen);
+    }
+
+    [Fact]
+    public async Task J20_ALessonOpensItsInstructionsPdfVideoAndWhileLiveItsLink()
+    {
+        var now = DateTime.Now;
+        var (from, to) = (new[] { now.AddMinutes(-10), now.Date }.Max(), new[] { now.AddMinutes(35), now.Date.AddMinutes(1439) }.Min());
+        await using var server = await TestServer.StartAsync(data =>
+        {
+            var zoom = data["diaryEntries"]!.AsArray().Single(e => (int)e!["id"]! == 39)!; // Φυσική of Β1 over Zoom
+            (zoom["day"], zoom["start"], zoom["end"]) = (0, from.ToString("HH:mm"), to.ToString("HH:mm"));
+        });
+        var pdf = server.Services.GetRequiredService<School>().Binary(Guid.Parse("10010000-0000-4000-8000-000000000010"), 1).Bytes;
+        var phone = Phone.Start();
+        phone.LogIn(Student, "Student#1");
+        phone.Tap("DiaryViewClicked");
+        DeviceServices.OpenedUrls.Clear();
+        TapExactly(phone, "Live");
+        Assert.Contains(DeviceServices.OpenedUrls, u => u.StartsWith("https://zoom.us/j/123456789?pwd=pass1&uname="));
+
+        var yesterday = DateTime.Today.AddDays(-1);
+        phone.Tap("new_diary_icon");
+        if (yesterday.Month != DateTime.Today.Month) phone.Tap("‹");
+        TapDay(phone, yesterday);
+        var screen = TapExactly(phone, "Instructions");
+        Assert.IsType<NotesView>(TopPopup());
+        Assert.Contains("Λύστε τις ασκήσεις 1-5 από το φυλλάδιο.", screen);
+        phone.Tap("Ok");
+        Assert.Null(TopPopup());
+
+        TapExactly(phone, "Pdf");
+        var content = (PopupContentViewModel)Assert.IsType<PopupContentView>(TopPopup()).BindingContext;
+        for (var i = 0; i < 50 && content.PdfDocument == null; i++)
+            Thread.Sleep(100);
+        Assert.True(content.ShowPdfViewer);
+        Assert.Equal(pdf, ((MemoryStream)content.PdfDocument).ToArray());
+        phone.Screen.Command("back");
+
+        TapExactly(phone, "Video");
+        content = (PopupContentViewModel)Assert.IsType<PopupContentView>(TopPopup()).BindingContext;
+        Assert.True(content.ShowWebView);
+        Assert.False(content.ShowPdfViewer);
+        Assert.Equal("https://video.example.gr/mathimatika/paragogoi.mp4", content.WebViewSource);
     }
 }

@@ -454,15 +454,20 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
             {
                 return;
             }
-            // Lessons are shown in order of start time, whatever order the server returns them in.
-            foreach (var item in result.Items.OrderBy(o => o.LessonStart))
+            // The answer comes back off the UI thread, so the shown list is filled on the main thread.
+            await MainThreadHelper.ExecuteOnMainThread(() =>
             {
-                var model = TinyMapper.Map<DiaryModel>(item);
-                model.IsStudent = ApplicationContext.GetUserType() == UserType.Student;
-                model.IsParent = ApplicationContext.GetUserType() == UserType.Parent;
-                model.CanShowLiveButton = true;
-                ClassInfo.Add(model);
-            }
+                // Lessons are shown in order of start time, whatever order the server returns them in.
+                foreach (var item in result.Items.OrderBy(o => o.LessonStart))
+                {
+                    var model = TinyMapper.Map<DiaryModel>(item);
+                    model.IsStudent = ApplicationContext.GetUserType() == UserType.Student;
+                    model.IsParent = ApplicationContext.GetUserType() == UserType.Parent;
+                    model.CanShowLiveButton = true;
+                    ClassInfo.Add(model);
+                }
+                return Task.CompletedTask;
+            }).ConfigureAwait(false);
 
         }).ConfigureAwait(false);
     }
