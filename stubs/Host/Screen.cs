@@ -216,6 +216,14 @@ public sealed class Screen(HostApp app)
             case Label l when !inTap:
                 if (LabelText(l) is { Length: > 0 } s) Line(depth, s);
                 return;
+            case WebView web when !inTap:
+                // A web page can't be shown as text: its address stands for it.
+                Line(depth, $"(web page: {(web.Source as UrlWebViewSource)?.Url})");
+                return;
+            case View when !inTap && e.GetType().GetProperty("DocumentSource")?.GetValue(e) is Stream document:
+                // A document viewer (the PDF view): its pages can't be shown as text, its size stands for them.
+                Line(depth, $"(document: {document.Length} bytes)");
+                return;
             case ActivityIndicator { IsRunning: true } when !inTap:
                 Line(depth, "(busy)");
                 return;
