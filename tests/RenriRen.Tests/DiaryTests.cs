@@ -13,7 +13,7 @@ namespace RenriRen.Tests;
 
 public class DiaryTests
 {
-    const string Student = "100120001", Parent = "100130001";
+    const string Student = "100120001";
 
     static void AssertInOrder(string screen, params string[] texts)
     {
@@ -76,10 +76,8 @@ public class DiaryTests
         AssertInOrder(screen, "08:15 | 09:00", "09:10 | 09:55", "12:00 | 12:45");
 
         phone.Tap("new_diary_icon");
-        var marked = MarkedDays(phone);
-        Assert.Contains(today.AddDays(-3), marked);
-        Assert.Contains(today.AddDays(3), marked);
-        Assert.All(marked, d => Assert.Equal(today.Month, d.Month));
+        // Β1 has lessons on each day from 3 days ago to 3 days ahead.
+        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), MarkedDays(phone));
 
         phone.Tap("›");
         Assert.Equal([early, late], MarkedDays(phone));
