@@ -297,6 +297,7 @@ public sealed class Screen(HostApp app)
         };
         if (!string.IsNullOrWhiteSpace(own)) return own;
         var texts = new List<string>();
+        if (Dot(e)) texts.Add("●");
         Collect(e, texts);
         if (texts.Count > 0) return string.Join(" | ", texts);
         if (e is VisualElement { AutomationId: { Length: > 0 } id }) return id;
@@ -305,11 +306,16 @@ public sealed class Screen(HostApp app)
         return ImageFile(e) ?? $"({e.GetType().Name})";
     }
 
+    /// <summary>A filled circle (a calendar day's mark) is shown as a dot before what it holds.</summary>
+    static bool Dot(Element e) => e is Border { Background: SolidColorBrush, StrokeShape: Microsoft.Maui.Controls.Shapes.RoundRectangle r } b
+        && b.WidthRequest > 0 && r.CornerRadius.TopLeft * 2 >= b.WidthRequest;
+
     static void Collect(Element e, List<string> texts)
     {
         foreach (var c in Children(e))
         {
             if (c is VisualElement { IsVisible: false }) continue;
+            if (Dot(c)) texts.Add("●");
             var s = c switch { Label l => LabelText(l), Button b => b.Text, InputView i => i.Text, _ => null };
             if (!string.IsNullOrWhiteSpace(s)) texts.Add(s.Trim());
             else Collect(c, texts);
