@@ -274,14 +274,12 @@ public sealed class Screen(HostApp app)
         ? vt.GetVisualChildren().OfType<Element>()
         : e.LogicalChildren;
 
-    static string Hint(Picker picker) =>
-        picker.Parent?.GetType().GetProperty("Hint")?.GetValue(picker.Parent) as string is { Length: > 0 } hint ? hint : picker.Title ?? "picker";
-
-    static string Hint(InputView input)
+    static string Hint(View input)
     {
         foreach (var p in new[] { input.Parent, input.Parent?.Parent }.Where(p => p is not null and not Page))
             if (p.GetType().GetProperty("Hint")?.GetValue(p) is string { Length: > 0 } hint) return hint;
-        return input.Placeholder is { Length: > 0 } ph ? ph : input is Editor ? "editor" : "entry";
+        if (input is Picker picker) return picker.Title ?? "picker";
+        return input is InputView { Placeholder: { Length: > 0 } ph } ? ph : input is Editor ? "editor" : "entry";
     }
 
     static string LabelText(Label l) => l.FormattedText is { } f ? string.Concat(f.Spans.Select(s => s.Text)) : l.Text;

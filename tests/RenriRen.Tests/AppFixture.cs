@@ -89,6 +89,13 @@ public sealed class Phone
         return number;
     }
 
+    /// <summary>Asserts that each of <paramref name="texts"/> is on <paramref name="screen"/>, in this order.</summary>
+    public static void AssertInOrder(string screen, params string[] texts)
+    {
+        var at = texts.Select(t => screen.IndexOf(t, StringComparison.Ordinal)).ToArray();
+        Assert.True(at.All(i => i >= 0) && at.SequenceEqual(at.Order()), $"not in the order {string.Join(", ", texts)}:\n{screen}");
+    }
+
     /// <summary>Logs in from the login page; the dashboard's alerts are answered.</summary>
     public string LogIn(string userName, string password)
     {

@@ -15,12 +15,6 @@ public class DiaryTests
 {
     const string Student = "100120001";
 
-    static void AssertInOrder(string screen, params string[] texts)
-    {
-        var at = texts.Select(t => screen.IndexOf(t, StringComparison.Ordinal)).ToArray();
-        Assert.True(at.All(i => i >= 0) && at.SequenceEqual(at.Order()), $"not in the order {string.Join(", ", texts)}:\n{screen}");
-    }
-
     /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
     static List<DateTime> MarkedDays(Phone phone)
     {
@@ -73,7 +67,7 @@ public class DiaryTests
         phone.LogIn(Student, "Student#1");
         var screen = phone.Tap("DiaryViewClicked");
         Assert.IsType<DiaryParentAndStudentView>(phone.Page);
-        AssertInOrder(screen, "08:15 | 09:00", "09:10 | 09:55", "12:00 | 12:45");
+        Phone.AssertInOrder(screen, "08:15 | 09:00", "09:10 | 09:55", "12:00 | 12:45");
 
         phone.Tap("new_diary_icon");
         // Β1 has lessons on each day from 3 days ago to 3 days ahead.
@@ -85,7 +79,7 @@ public class DiaryTests
         screen = TapDay(phone, early);
         Assert.Empty(CommunityToolkit.Maui.Views.Popup.CurrentPopups);
         Assert.Equal(early, ((DiaryParentAndStudentViewModel)phone.Page.BindingContext).Date.Date);
-        AssertInOrder(screen, early.Day.ToString(), "08:00 | 08:45", "13:00 | 13:45");
+        Phone.AssertInOrder(screen, early.Day.ToString(), "08:00 | 08:45", "13:00 | 13:45");
         Assert.DoesNotContain("08:15 | 09:00", screen);
     }
 

@@ -22,12 +22,6 @@ public class MenuTests
         return phone.Tap(entry);
     }
 
-    static void AssertInOrder(string screen, params string[] texts)
-    {
-        var at = texts.Select(t => screen.IndexOf(t, StringComparison.Ordinal)).ToArray();
-        Assert.True(at.All(i => i >= 0) && at.SequenceEqual(at.Order()), $"not in the order {string.Join(", ", texts)}:\n{screen}");
-    }
-
     /// <summary>Taps the numbered thing after the first one holding <paramref name="text"/> whose text starts with <paramref name="start"/>.</summary>
     static string TapOf(Phone phone, string text, string start)
     {
@@ -47,7 +41,7 @@ public class MenuTests
 
         var screen = Menu(phone, "NewsAndAnnouncements");
         Assert.IsType<NewsAndAnnouncementsView>(phone.Page);
-        AssertInOrder(screen, "Ενημέρωση γονέων", "Εκδρομή", "Έναρξη εγγραφών");
+        Phone.AssertInOrder(screen, "Ενημέρωση γονέων", "Εκδρομή", "Έναρξη εγγραφών");
 
         screen = phone.Tap("Εκδρομή");
         Assert.IsType<AnnouncementDetailView>(phone.Page);
@@ -105,7 +99,7 @@ public class MenuTests
 
         var screen = phone.Tap("NotificationViewClicked");
         Assert.IsType<NotificationsView>(phone.Page);
-        AssertInOrder(screen, "Οδηγίες μαθήματος", "Νέα απουσία", "Νέος βαθμός");
+        Phone.AssertInOrder(screen, "Οδηγίες μαθήματος", "Νέα απουσία", "Νέος βαθμός");
 
         TapOf(phone, "Νέα απουσία", "");
         Assert.IsType<NotificationDetailedView>(phone.Page);
@@ -118,7 +112,7 @@ public class MenuTests
         TapOf(phone, "Νέος βαθμός", "swipe:");
         phone.Tap("DashboardButtonClicked");
         screen = phone.Tap("NotificationViewClicked");
-        AssertInOrder(screen, "Οδηγίες μαθήματος", "Νέα απουσία");
+        Phone.AssertInOrder(screen, "Οδηγίες μαθήματος", "Νέα απουσία");
         Assert.DoesNotContain("Νέος βαθμός", screen);
     }
 }
