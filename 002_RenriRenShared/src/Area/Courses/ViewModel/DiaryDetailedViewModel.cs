@@ -95,13 +95,14 @@ public class DiaryDetailedViewModel : BasePageViewModel
         get { return _IsSwitchOn; }
         set
         {
-            // Any change, including the one made by CheckLessonStatus while loading, starts
+            // Switching on, by the user or by CheckLessonStatus while loading, starts
             // SaveLessonStatus. Turning the switch off only disables absences; the local started
             // record is never removed here.
             SetProperty(ref _IsSwitchOn, value, onChanged: (oldValue, newValue) =>
             {
                 CanTakeAbsences = newValue;
-                AsyncRunner.Run(SaveLessonStatus());
+                if (newValue)
+                    AsyncRunner.Run(SaveLessonStatus());
             });
         }
     }
@@ -211,6 +212,9 @@ public class DiaryDetailedViewModel : BasePageViewModel
         SelectedLesson = detailedParameter.DiaryModel;
         Date = detailedParameter.Date;
         FetchData = detailedParameter.FetchData;
+        // The view model outlives the page, so the tick of the lesson opened before is cleared
+        // (clearing it saves nothing).
+        AreAllPresent = false;
     }
 
     public override void OnNavigatedTo()
@@ -532,17 +536,15 @@ public class DiaryDetailedViewModel : BasePageViewModel
 
     private async Task AllPresentedAsync()
     {
-        // Unlike Absences, this looks up and stores the full Date with its time part rather than
-        // Date.Value.Date. A value that carries a time may not match records saved elsewhere under
-        // the date alone.
-        var absencesTaken = await AbsencesTakenDatabaseService.GetTakenAbsencesAsync(Date.Value, SelectedLesson, Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId));
+        // Like Absences, the record is keyed by the date alone, which the diary looks it up by.
+        var absencesTaken = await AbsencesTakenDatabaseService.GetTakenAbsencesAsync(Date.Value.Date, SelectedLesson, Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId));
 
         if (absencesTaken is null)
         {
             var takenAbsencesDB = new TakenAbsencesDbModel
             {
                 LessonName = SelectedLesson.LessonName,
-                Date = Date.Value,
+                Date = Date.Value.Date,
                 LessonStart = SelectedLesson.LessonStart,
                 TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
                 ClassRoom = SelectedLesson.ClassRoom,
