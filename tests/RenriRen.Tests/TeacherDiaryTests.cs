@@ -1,0 +1,125 @@
+using System.Text.Json.Nodes;
+using RenriRen.Shared.Area.Courses.View;
+using RenriRen.Shared.Area.Teacher.View;
+using RenriRen.Shared.Area.Teacher.ViewModel;
+using RenriRen.Shared.Dtos;
+using Syncfusion.Maui.Calendar;
+
+namespace RenriRen.Tests;
+
+public class TeacherDiaryTests
+{
+    const string Teacher = "100110001", Student = "100120001";
+
+    /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
+    static List<DateTime> MarkedDays(Phone phone)
+    {
+        phone.Show();
+        var calendar = CommunityToolkit.Maui.Views.Popup.CurrentPopups.Last().GetVisualTreeDescendants().OfType<SfCalendar>().Single();
+        return ((Grid)calendar.Content).Children.OfType<Border>().Select(b => ((CalendarCellDetails)b.BindingContext).Date).Order().ToList();
+    }
+
+    /// <summary>Taps the first thing on the screen whose binding context matches <paramref name="match"/>.</summary>
+    static string TapWhere(Phone phone, Func<object, bool> match)
+    {
+        phone.Show();
+        var item = phone.Screen.Items.First(i => i.Tap != null && i.Element?.BindingContext is { } c && match(c));
+        return phone.Screen.Command($"tap {item.Number}");
+    }
+
+    /// <summary>Today's Μαθηματικά of Β1 (entry 28) runs from 10 minutes ago for 45 minutes (within today); gives its "start | end".</summary>
+    static string InProgress(JsonObject data)
+    {
+        var now = DateTime.Now;
+        var (from, to) = (new[] { now.AddMinutes(-10), now.Date }.Max(), new[] { now.AddMinutes(35), now.Date.AddMinutes(1439) }.Min());
+        var entry = data["diaryEntries"]!.AsArray().Single(e => (int)e!["id"]! == 28)!;
+        (entry["start"], entry["end"]) = (from.ToString("HH:mm"), to.ToString("HH:mm"));
+        return $"{from:HH:mm} | {to:HH:mm}";
+    }
+
+    [Fact]
+    public async Task J26_TheDiaryShowsTheDaysLessonsAndThePickerMarksTheTeachersDaysAndReloadsThePickedDay()
+    {
+        var today = DateTime.Today;
+        var day = new DateTime(today.Year, today.Month, 1).AddMonths(1).AddDays(6);
+        await using var server = await TestServer.StartAsync(data => data["diaryEntries"]!.AsArray().Add(JsonNode.Parse($$"""
+            {"id": 901, "tenantId": 1, "academicPeriodId": 2, "courseId": 4, "lessonId": 1, "teacherId": 1, "day": {{(day - today).Days}},
+             "start": "13:00", "end": "13:45", "classRoom": "Αίθουσα 9", "isCancelled": false, "absencesSubmitted": false}
+            """)));
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        var screen = phone.Tap("DiaryViewClicked");
+        Assert.IsType<DiaryView>(phone.Page);
+        Phone.AssertInOrder(screen, "08:15 | 09:00 | Μαθηματικά", "10:15 | 11:00 | Μαθηματικά", "12:00 | 12:45 | Φυσική");
+
+        phone.Tap($"{today:dd} | ");
+        // The teacher has lessons on each day from 3 days ago to 3 days ahead.
+        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), MarkedDays(phone));
+        phone.Tap("›");
+        Assert.Equal([day], MarkedDays(phone));
+
+        screen = TapWhere(phone, c => c is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == day);
+        Assert.Empty(CommunityToolkit.Maui.Views.Popup.CurrentPopups);
+        Assert.Equal(day, ((DiaryViewModel)phone.Page.BindingContext).Date.Date);
+        Assert.Contains("13:00 | 13:45", screen);
+        Assert.DoesNotContain("08:15 | 09:00", screen);
+    }
+
+    [Fact]
+    public async Task J27_AbsencesTakenInALessonInProgressShowInTheStudentsAbsences()
+    {
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("DiaryViewClicked");
+        phone.Tap(lesson);
+        Assert.IsType<DiaryDetailedView>(phone.Page);
+        phone.Tap("switch off");
+        phone.Tap("LessonAbsences");
+        TapWhere(phone, c => c is StudentAbsenceItem { StudentId: 1 });
+        phone.Tap("Save");
+        var screen = phone.Tap("OnBackIconClicked");
+        Assert.Contains($"{lesson} | Μαθηματικά | Θεωρία | Αίθουσα 12 · Β1 | InProgress | AbsencesTaken", screen);
+
+        phone = Phone.Start();
+        phone.LogIn(Student, "Student#1");
+        screen = phone.Tap("GroupsViewClicked"); // the student's Absences tab
+        Assert.Contains($"{lesson.Replace(" | ", " - ")} | Μαθηματικά | Α", screen);
+    }
+
+    [Fact]
+    public async Task AllPresentFromTheDiaryTabMarksTheLessonsAbsencesTaken()
+    {
+        // The diary opened from its tab holds today with the time of day.
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("DiaryViewClicked");
+        phone.Tap(lesson);
+        phone.Tap("switch off");
+        phone.Tap("[ ]");
+        Assert.Contains($"{lesson} | Μαθηματικά | Θεωρία | Αίθουσα 12 · Β1 | InProgress | AbsencesTaken", phone.Tap("OnBackIconClicked"));
+    }
+
+    [Fact]
+    public async Task ALessonOpenedAfterAStartedOneIsNeitherStartedNorAllPresent()
+    {
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("DiaryViewClicked");
+        phone.Tap(lesson);
+        phone.Tap("switch off");
+        phone.Tap("[ ]");
+        phone.Tap("OnBackIconClicked");
+
+        var screen = phone.Tap("· Β2");
+        Assert.Contains("switch off", screen);
+        Assert.Contains("[ ]", screen);
+        phone.Tap("OnBackIconClicked");
+        Assert.Contains("switch off", phone.Tap("· Β2"));
+    }
+}
