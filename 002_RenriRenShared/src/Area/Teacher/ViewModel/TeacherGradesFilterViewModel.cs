@@ -134,9 +134,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         #region logic functions
         private async Task ClearFilters()
         {
-            // Reset selects the first listed period rather than the user's current one. That
-            // triggers a rebuild, and the other three are set to their Id 0 "all" entries.
-            SelectedAcademicPeriod = AcademicPeriod.FirstOrDefault();
+            // Reset selects the user's current period, as the page does at first (the first listed
+            // one if it is not there). That triggers a rebuild, and the other three are set to
+            // their Id 0 "all" entries.
+            SelectedAcademicPeriod = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
             SelectedGradePeriod = GradesPeriods.FirstOrDefault(f => f.Id == 0);
             SelectedLesson = Lessons.FirstOrDefault(f => f.Id == 0);
             SelectedEvaluation = Evaluations.FirstOrDefault(f => f.Id == 0);

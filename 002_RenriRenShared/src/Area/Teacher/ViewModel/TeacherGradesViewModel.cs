@@ -114,8 +114,9 @@ public class TeacherGradesViewModel : BasePageViewModel
                 return res;
             }, (result) =>
             {
-                // On a null or empty result the method returns before Clear, so the list keeps
-                // whatever it showed from the previous load.
+                // The list is emptied first, so a filter with no grades shows none rather than
+                // what the previous load found.
+                Grades.Clear();
                 if (result == null)
                 {
                     return Task.CompletedTask;
@@ -133,7 +134,6 @@ public class TeacherGradesViewModel : BasePageViewModel
                 // Newest first. For example, grades dated 3 May and 1 May show in that order.
                 var _grades = grades.OrderByDescending(x => x.EvaluationDate).ToList();
 
-                Grades.Clear();
                 foreach (var grade in _grades)
                 {
                     // The grade is added before its GradeList is built. That list is assigned
