@@ -111,13 +111,6 @@ public class CalendarPicker : Popup, ITransientAsSelf
 
     private async void SfCalendar_ViewChanged(object sender, CalendarViewChangedEventArgs e)
     {
-        // Without MonthChange, CurrentMonth stays at the month passed to SetSelectedDate even
-        // after the user pages away.
-        if (MonthChange is null)
-        {
-            return;
-        }
-
         var currentMonth = 0;
         var currentYear = 0;
         var currentMonthDateCount = 0;
@@ -138,6 +131,12 @@ public class CalendarPicker : Popup, ITransientAsSelf
         System.Console.WriteLine($"currentYear: {currentYear}");
 
         this.CurrentMonth = currentMonth;
+
+        // Without MonthChange (the evaluation date) only the month is followed, so its days can be picked.
+        if (MonthChange is null)
+        {
+            return;
+        }
 
         // The month now shown gets its own days with events; a new month view draws its cells again with them.
         EventsOnDayHelper.MonthEvents = await MonthChange(currentMonth, currentYear);

@@ -118,7 +118,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // entries; for example, existing grades with IsRepeat true still go on to entry.
             if (alreadySubmitted && !evaluation.IsRepeat)
             {
-                await ShowAlertAsync("AppName", LocalizeText.GetLocalize("YouHaveAlreadyPassedGradesForThisEvaluation"), LocalizeText.GetLocalize("Ok"));
+                await ShowAlertAsync(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("YouHaveAlreadyPassedGradesForThisEvaluation"), LocalizeText.GetLocalize("Ok"));
                 return;
             }
 
