@@ -37,6 +37,16 @@ public class TeacherDiaryTests
         return $"{from:HH:mm} | {to:HH:mm}";
     }
 
+    /// <summary>As the teacher, opens <paramref name="lesson"/> from the diary tab, starts it and ticks all present.</summary>
+    static void StartAndTickAllPresent(Phone phone, string lesson)
+    {
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("DiaryViewClicked");
+        phone.Tap(lesson);
+        phone.Tap("switch off");
+        phone.Tap("[ ]");
+    }
+
     [Fact]
     public async Task J26_TheDiaryShowsTheDaysLessonsAndThePickerMarksTheTeachersDaysAndReloadsThePickedDay()
     {
@@ -95,11 +105,7 @@ public class TeacherDiaryTests
         var lesson = "";
         await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
         var phone = Phone.Start();
-        phone.LogIn(Teacher, "Teacher#1");
-        phone.Tap("DiaryViewClicked");
-        phone.Tap(lesson);
-        phone.Tap("switch off");
-        phone.Tap("[ ]");
+        StartAndTickAllPresent(phone, lesson);
         Assert.Contains($"{lesson} | Μαθηματικά | Θεωρία | Αίθουσα 12 · Β1 | InProgress | AbsencesTaken", phone.Tap("OnBackIconClicked"));
     }
 
@@ -109,11 +115,7 @@ public class TeacherDiaryTests
         var lesson = "";
         await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
         var phone = Phone.Start();
-        phone.LogIn(Teacher, "Teacher#1");
-        phone.Tap("DiaryViewClicked");
-        phone.Tap(lesson);
-        phone.Tap("switch off");
-        phone.Tap("[ ]");
+        StartAndTickAllPresent(phone, lesson);
         phone.Tap("OnBackIconClicked");
 
         var screen = phone.Tap("· Β2");
