@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using RenriRen.Host;
 using RenriRen.Server;
 using RenriRen.Shared;
+using Syncfusion.Maui.Calendar;
 
 // MAUI keeps the app and the device services in statics: one app at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -80,6 +81,29 @@ public sealed class Phone
 
     /// <summary>Types into the first field whose hint holds <paramref name="hint"/>.</summary>
     public string Type(string hint, string value) => Screen.Command($"type {Find(hint)} {value}");
+
+    /// <summary>Taps the thing <paramref name="after"/> places below the first one holding <paramref name="text"/>
+    /// (a list row's own tap is the line after the row).</summary>
+    public string TapAfter(string text, int after) => Screen.Command($"tap {Find(text) + after}");
+
+    /// <summary>Taps the first thing on the screen whose binding context matches <paramref name="match"/>.</summary>
+    public string TapWhere(Func<object, bool> match)
+    {
+        Show();
+        var item = Screen.Items.First(i => i.Tap != null && i.Element?.BindingContext is { } c && match(c));
+        return Screen.Command($"tap {item.Number}");
+    }
+
+    /// <summary>Taps the day cell of <paramref name="date"/> in the open date picker (the month's own, not a neighbour's).</summary>
+    public string TapDay(DateTime date) => TapWhere(c => c is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
+
+    /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
+    public List<DateTime> MarkedDays()
+    {
+        Show();
+        var calendar = CommunityToolkit.Maui.Views.Popup.CurrentPopups.Last().GetVisualTreeDescendants().OfType<SfCalendar>().Single();
+        return ((Grid)calendar.Content).Children.OfType<Border>().Select(b => ((CalendarCellDetails)b.BindingContext).Date).Order().ToList();
+    }
 
     private int Find(string text)
     {

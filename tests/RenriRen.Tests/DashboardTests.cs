@@ -19,15 +19,6 @@ public class DashboardTests
 
     static DashboardViewModel Dashboard(Phone phone) => (DashboardViewModel)Assert.IsType<DashboardView>(phone.Page).BindingContext;
 
-    /// <summary>Taps the item <paramref name="after"/> places below the first one holding <paramref name="text"/>.</summary>
-    static string TapAfter(Phone phone, string text, int after)
-    {
-        phone.Show();
-        var number = phone.Screen.Number(text);
-        Assert.True(number > 0, $"nothing with \"{text}\" on the screen:\n{phone.Show()}");
-        return phone.Screen.Command($"tap {number + after}");
-    }
-
     [Fact]
     public async Task J9_TheHeaderShowsSchoolAndUserAndTheStripOpensAndDismissesUnreadNotifications()
     {
@@ -45,7 +36,7 @@ public class DashboardTests
         screen = phone.Screen.Command("back");
         Assert.DoesNotContain("Οδηγίες μαθήματος", screen);
 
-        screen = TapAfter(phone, "Νέα απουσία", 1); // its X
+        screen = phone.TapAfter("Νέα απουσία", 1); // its X
         Assert.DoesNotContain("Νέα απουσία", screen);
         Assert.False(dashboard.HasNotifications);
 
@@ -96,7 +87,7 @@ public class DashboardTests
 
         for (var button = 1; button <= 3; button++)
         {
-            TapAfter(phone, "Νίκος Αντωνίου", button);
+            phone.TapAfter("Νίκος Αντωνίου", button);
             Assert.IsType(new[] { typeof(DiaryParentAndStudentView), typeof(GradesParentAndStudentView), typeof(AbsencesView) }[button - 1], phone.Page);
             Assert.Contains("Νίκος Αντωνίου", phone.Show());
             Assert.DoesNotContain("Μαρία Αντωνίου", phone.Show());

@@ -7,29 +7,12 @@ using RenriRen.Shared.Area.Courses.ViewModel;
 using RenriRen.Shared.Area.ParentAndStudent.View;
 using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.ParentAndStudent.ViewModel;
-using Syncfusion.Maui.Calendar;
 
 namespace RenriRen.Tests;
 
 public class DiaryTests
 {
     const string Student = "100120001";
-
-    /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
-    static List<DateTime> MarkedDays(Phone phone)
-    {
-        phone.Show();
-        var calendar = CommunityToolkit.Maui.Views.Popup.CurrentPopups.Last().GetVisualTreeDescendants().OfType<SfCalendar>().Single();
-        return ((Grid)calendar.Content).Children.OfType<Border>().Select(b => ((CalendarCellDetails)b.BindingContext).Date).Order().ToList();
-    }
-
-    /// <summary>Taps the day cell of <paramref name="date"/> in the open date picker (the month's own, not a neighbour's).</summary>
-    static string TapDay(Phone phone, DateTime date)
-    {
-        phone.Show();
-        var item = phone.Screen.Items.First(i => i.Element?.BindingContext is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
-        return phone.Screen.Command($"tap {item.Number}");
-    }
 
     /// <summary>Taps the thing whose whole text is <paramref name="text"/> (a lesson's button, not the lesson).</summary>
     static string TapExactly(Phone phone, string text)
@@ -71,12 +54,12 @@ public class DiaryTests
 
         phone.Tap("new_diary_icon");
         // Β1 has lessons on each day from 3 days ago to 3 days ahead.
-        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), MarkedDays(phone));
+        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), phone.MarkedDays());
 
         phone.Tap("›");
-        Assert.Equal([early, late], MarkedDays(phone));
+        Assert.Equal([early, late], phone.MarkedDays());
 
-        screen = TapDay(phone, early);
+        screen = phone.TapDay(early);
         Assert.Empty(CommunityToolkit.Maui.Views.Popup.CurrentPopups);
         Assert.Equal(early, ((DiaryParentAndStudentViewModel)phone.Page.BindingContext).Date.Date);
         Phone.AssertInOrder(screen, early.Day.ToString(), "08:00 | 08:45", "13:00 | 13:45");
@@ -104,7 +87,7 @@ public class DiaryTests
         var yesterday = DateTime.Today.AddDays(-1);
         phone.Tap("new_diary_icon");
         if (yesterday.Month != DateTime.Today.Month) phone.Tap("‹");
-        TapDay(phone, yesterday);
+        phone.TapDay(yesterday);
         var screen = TapExactly(phone, "Instructions");
         Assert.IsType<NotesView>(TopPopup());
         Assert.Contains("Λύστε τις ασκήσεις 1-5 από το φυλλάδιο.", screen);

@@ -11,22 +11,13 @@ public class GroupsTests
     static GroupSelectedStudentGradesViewModel Progress(Phone phone) =>
         (GroupSelectedStudentGradesViewModel)Assert.IsType<GroupSelectedStudentGradesView>(phone.Page).BindingContext;
 
-    /// <summary>Taps the row's own tap (the line after the list's item) of the first row holding <paramref name="text"/>.</summary>
-    static string TapRow(Phone phone, string text)
-    {
-        phone.Show();
-        var number = phone.Screen.Number(text);
-        Assert.True(number > 0, $"nothing with \"{text}\" on the screen:\n{phone.Show()}");
-        return phone.Screen.Command($"tap {number + 1}");
-    }
-
     /// <summary>Logs the teacher in and opens <paramref name="student"/> of the group <paramref name="group"/> ("Course | Lesson").</summary>
     static string OpenStudent(Phone phone, string group, string student)
     {
         phone.LogIn(Teacher, "Teacher#1");
         phone.Tap("GroupsViewClicked");
-        TapRow(phone, group);
-        return TapRow(phone, student);
+        phone.TapAfter(group, 1);
+        return phone.TapAfter(student, 1);
     }
 
     [Fact]
@@ -38,7 +29,7 @@ public class GroupsTests
         var screen = phone.Tap("GroupsViewClicked");
         Phone.AssertInOrder(screen, "Β1 | Μαθηματικά", "Β1 | Φυσική", "Β2 | Μαθηματικά");
 
-        screen = TapRow(phone, "Β1 | Μαθηματικά");
+        screen = phone.TapAfter("Β1 | Μαθηματικά", 1);
         var students = ((GroupStudentsViewModel)Assert.IsType<GroupStudentsView>(phone.Page).BindingContext).Students;
         Assert.Equal(3, students.Count);
         Assert.NotNull(students.Single(s => s.StudentFirstName == "Μαρία").Photo);
@@ -46,7 +37,7 @@ public class GroupsTests
 
         // Μαρία in Β1's Μαθηματικά this year: 17/20, Α and a remark (not her 16 in Νεοελληνική Γλώσσα nor last year's
         // 18); one unjustified absence (the other is in Νεοελληνική Γλώσσα).
-        screen = TapRow(phone, "Μαρία Αντωνίου");
+        screen = phone.TapAfter("Μαρία Αντωνίου", 1);
         var progress = Progress(phone);
         Assert.Equal(3, progress.SelectedStudentGrades.Count);
         Phone.AssertInOrder(screen, "Παρατηρήσεις", "Προφορική Αξιολόγηση | Α' Τετράμηνο | Α", "Διαγώνισμα | Α' Τετράμηνο | 17/20");

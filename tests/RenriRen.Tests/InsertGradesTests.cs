@@ -1,30 +1,20 @@
 using RenriRen.Host;
 using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.Teacher.ViewModel;
-using Syncfusion.Maui.Calendar;
 
 namespace RenriRen.Tests;
 
 public class InsertGradesTests
 {
-    /// <summary>Taps a list row's own tap (the line after the list's item that holds <paramref name="text"/>).</summary>
-    static string TapRow(Phone phone, string text)
-    {
-        phone.Show();
-        var number = phone.Screen.Number(text);
-        Assert.True(number > 0, $"no \"{text}\" on the screen:\n{phone.Show()}");
-        return phone.Screen.Command($"tap {number + 1}");
-    }
-
     /// <summary>From the teacher's Grades tab: the current year, <paramref name="gradePeriod"/>, <paramref name="group"/> and <paramref name="evaluation"/>.</summary>
     static string Choose(Phone phone, string gradePeriod, string group, string evaluation)
     {
         phone.Tap("GradesViewClicked");
         phone.Tap("NewGradeEntry");
-        TapRow(phone, ((TeacherGradesChooseAcademicPeriodViewModel)phone.Page.BindingContext).AcademicPeriod.Single().Name);
-        TapRow(phone, gradePeriod);
-        TapRow(phone, group);
-        return TapRow(phone, evaluation);
+        phone.TapAfter(((TeacherGradesChooseAcademicPeriodViewModel)phone.Page.BindingContext).AcademicPeriod.Single().Name, 1);
+        phone.TapAfter(gradePeriod, 1);
+        phone.TapAfter(group, 1);
+        return phone.TapAfter(evaluation, 1);
     }
 
     /// <summary>Answers the alert on the screen and gives its message.</summary>
@@ -36,14 +26,6 @@ public class InsertGradesTests
         return dialog.Message;
     }
 
-    /// <summary>Taps the day cell of <paramref name="date"/> in the open date picker (the month's own, not a neighbour's).</summary>
-    static string TapDay(Phone phone, DateTime date)
-    {
-        phone.Show();
-        var item = phone.Screen.Items.First(i => i.Element?.BindingContext is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
-        return phone.Screen.Command($"tap {item.Number}");
-    }
-
     [Fact]
     public async Task J30_NewGradesAreSavedAndShowInTheListTheStudentsGradesAndTheGroup()
     {
@@ -53,7 +35,7 @@ public class InsertGradesTests
         // Β1 has its Διαγώνισμα of this grade period; the Επαναληπτικό may be given again and again.
         Choose(phone, "Α' Τετράμηνο", "Β1 | Μαθηματικά", "Διαγώνισμα");
         Assert.Equal("YouHaveAlreadyPassedGradesForThisEvaluation", Answer());
-        TapRow(phone, "Επαναληπτικό Διαγώνισμα");
+        phone.TapAfter("Επαναληπτικό Διαγώνισμα", 1);
         var page = Assert.IsType<TeacherGradesInsertNewGradeView>(phone.Page);
 
         phone.Type("entry", "25"); // Μαρία's
@@ -63,7 +45,7 @@ public class InsertGradesTests
         var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1).AddDays(9); // the 10th of last month
         phone.Tap(DateTime.Today.ToString("dd/MM/yyyy"));
         phone.Tap("‹");
-        TapDay(phone, day);
+        phone.TapDay(day);
         Assert.Equal(day, ((TeacherGradesInsertNewGradeViewModel)page.BindingContext).EvaluationDate.Date);
         phone.Tap("Save");
         Assert.Equal("GradesHaveBeenSavedSuccessfully", Answer());
@@ -71,8 +53,8 @@ public class InsertGradesTests
         Assert.Contains($"{day:dd.MM.yyyy} | Α' Τετράμηνο | Β1 | Μαθηματικά | Επαναληπτικό Διαγώνισμα | 1/3", phone.Show());
 
         phone.Tap("GroupsViewClicked");
-        TapRow(phone, "Β1 | Μαθηματικά");
-        TapRow(phone, "Μαρία Αντωνίου");
+        phone.TapAfter("Β1 | Μαθηματικά", 1);
+        phone.TapAfter("Μαρία Αντωνίου", 1);
         Assert.Contains($"{day:dd.MM.yyyy} | Επαναληπτικό Διαγώνισμα | Α' Τετράμηνο | 18/20", phone.Show());
 
         phone = Phone.Start();
@@ -90,15 +72,15 @@ public class InsertGradesTests
         Choose(phone, "Α' Τετράμηνο", "Β2 | Μαθηματικά", "Επαναληπτικό Διαγώνισμα");
         Assert.IsType<TeacherGradesInsertNewGradeView>(phone.Page);
         phone.Screen.Command("back");
-        TapRow(phone, "Προφορική Αξιολόγηση");
+        phone.TapAfter("Προφορική Αξιολόγηση", 1);
         Assert.IsType<TeacherGradesInsertNewGradeView>(phone.Page);
         // Β1's Διαγώνισμα is of the Α' Τετράμηνο, not of the Β'.
         phone.Screen.Command("back");
         phone.Screen.Command("back");
         phone.Screen.Command("back");
-        TapRow(phone, "Β' Τετράμηνο");
-        TapRow(phone, "Β1 | Μαθηματικά");
-        TapRow(phone, "Διαγώνισμα");
+        phone.TapAfter("Β' Τετράμηνο", 1);
+        phone.TapAfter("Β1 | Μαθηματικά", 1);
+        phone.TapAfter("Διαγώνισμα", 1);
         Assert.Null(Dialogs.Top);
         Assert.IsType<TeacherGradesInsertNewGradeView>(phone.Page);
     }

@@ -3,29 +3,12 @@ using RenriRen.Shared.Area.Courses.View;
 using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.Teacher.ViewModel;
 using RenriRen.Shared.Dtos;
-using Syncfusion.Maui.Calendar;
 
 namespace RenriRen.Tests;
 
 public class TeacherDiaryTests
 {
     const string Teacher = "100110001", Student = "100120001";
-
-    /// <summary>The days the open date picker marks (their cell is drawn in a circle).</summary>
-    static List<DateTime> MarkedDays(Phone phone)
-    {
-        phone.Show();
-        var calendar = CommunityToolkit.Maui.Views.Popup.CurrentPopups.Last().GetVisualTreeDescendants().OfType<SfCalendar>().Single();
-        return ((Grid)calendar.Content).Children.OfType<Border>().Select(b => ((CalendarCellDetails)b.BindingContext).Date).Order().ToList();
-    }
-
-    /// <summary>Taps the first thing on the screen whose binding context matches <paramref name="match"/>.</summary>
-    static string TapWhere(Phone phone, Func<object, bool> match)
-    {
-        phone.Show();
-        var item = phone.Screen.Items.First(i => i.Tap != null && i.Element?.BindingContext is { } c && match(c));
-        return phone.Screen.Command($"tap {item.Number}");
-    }
 
     /// <summary>Today's Μαθηματικά of Β1 (entry 28) runs from 10 minutes ago for 45 minutes (within today); gives its "start | end".</summary>
     static string InProgress(JsonObject data)
@@ -64,11 +47,11 @@ public class TeacherDiaryTests
 
         phone.Tap($"{today:dd} | ");
         // The teacher has lessons on each day from 3 days ago to 3 days ahead.
-        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), MarkedDays(phone));
+        Assert.Equal(Enumerable.Range(-3, 7).Select(d => today.AddDays(d)).Where(d => d.Month == today.Month), phone.MarkedDays());
         phone.Tap("›");
-        Assert.Equal([day], MarkedDays(phone));
+        Assert.Equal([day], phone.MarkedDays());
 
-        screen = TapWhere(phone, c => c is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == day);
+        screen = phone.TapDay(day);
         Assert.Empty(CommunityToolkit.Maui.Views.Popup.CurrentPopups);
         Assert.Equal(day, ((DiaryViewModel)phone.Page.BindingContext).Date.Date);
         Assert.Contains("13:00 | 13:45", screen);
@@ -87,7 +70,7 @@ public class TeacherDiaryTests
         Assert.IsType<DiaryDetailedView>(phone.Page);
         phone.Tap("switch off");
         phone.Tap("LessonAbsences");
-        TapWhere(phone, c => c is StudentAbsenceItem { StudentId: 1 });
+        phone.TapWhere(c => c is StudentAbsenceItem { StudentId: 1 });
         phone.Tap("Save");
         var screen = phone.Tap("OnBackIconClicked");
         Assert.Contains($"{lesson} | Μαθηματικά | Θεωρία | Αίθουσα 12 · Β1 | InProgress | AbsencesTaken", screen);

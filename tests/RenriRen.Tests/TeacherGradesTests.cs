@@ -14,14 +14,6 @@ public class TeacherGradesTests
             .Select(g => $"{g.EvaluationDate:dd.MM} {g.CourseAndLesson} {g.Evaluation}").ToList();
     }
 
-    /// <summary>Taps the thing <paramref name="offset"/> lines after the first one holding <paramref name="text"/>
-    /// (a row's own tap, a student's grade entry or remark icon).</summary>
-    static string TapAfter(Phone phone, string text, int offset)
-    {
-        phone.Show();
-        return phone.Screen.Command($"tap {phone.Screen.Number(text) + offset}");
-    }
-
     static string TypeAfter(Phone phone, string text, int offset, string value)
     {
         phone.Show();
@@ -45,10 +37,10 @@ public class TeacherGradesTests
         Assert.Equal(5, dates.Count); // the current year's evaluations of Β1 and Β2
         Assert.Equal(dates.OrderByDescending(d => d), dates);
 
-        TapAfter(phone, "Β1 | Μαθηματικά | Διαγώνισμα", 1);
+        phone.TapAfter("Β1 | Μαθηματικά | Διαγώνισμα", 1);
         Assert.IsType<TeacherGradesDetailsView>(phone.Page);
         TypeAfter(phone, "Μαρία Αντωνίου", 1, "18.5");
-        TapAfter(phone, "Μαρία Αντωνίου", 2); // the remark icon opens the notes popup
+        phone.TapAfter("Μαρία Αντωνίου", 2); // the remark icon opens the notes popup
         phone.Type("TypeSomething", "Καλή πρόοδος");
         phone.Tap("Save");
         phone.Tap("Save");
@@ -56,7 +48,7 @@ public class TeacherGradesTests
         phone.Tap("Ok");
 
         // Opened again from the reloaded list, the evaluation holds the saved grade and remark.
-        TapAfter(phone, "Β1 | Μαθηματικά | Διαγώνισμα", 1);
+        phone.TapAfter("Β1 | Μαθηματικά | Διαγώνισμα", 1);
         var row = ((TeacherGradesDetailsViewModel)phone.Page.BindingContext).StudentGrades.Single(s => s.StudentFirstName == "Μαρία");
         Assert.Equal(("18.5", "Καλή πρόοδος"), (row.CurrentGradeValue, row.CurrentNotes));
 
@@ -70,7 +62,7 @@ public class TeacherGradesTests
     {
         await using var server = await TestServer.StartAsync();
         var phone = TeacherOnGrades();
-        TapAfter(phone, "Β1 | Μαθηματικά | Διαγώνισμα", 1);
+        phone.TapAfter("Β1 | Μαθηματικά | Διαγώνισμα", 1);
         TypeAfter(phone, "Μαρία Αντωνίου", 1, "16");
         TypeAfter(phone, "Γιάννης Κωνσταντίνου", 1, "21");
         phone.Tap("Save");
@@ -79,7 +71,7 @@ public class TeacherGradesTests
         Assert.IsType<TeacherGradesDetailsView>(phone.Page);
 
         phone.Screen.Back();
-        TapAfter(phone, "Β1 | Μαθηματικά | Διαγώνισμα", 1);
+        phone.TapAfter("Β1 | Μαθηματικά | Διαγώνισμα", 1);
         var grades = ((TeacherGradesDetailsViewModel)phone.Page.BindingContext).StudentGrades.Select(s => s.CurrentGradeValue);
         Assert.Equal(new[] { "17", "14.5", "19" }, grades); // Μαρία's 16 was not sent either
     }
