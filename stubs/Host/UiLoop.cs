@@ -74,8 +74,8 @@ public sealed class UiLoop
     public Task InvokeAsync(Func<Task> work) => InvokeAsync(async () => { await work(); return true; });
 
     /// <summary>
-    /// Waits until the queue has been empty for <paramref name="quiet"/> (default 250 ms) with no HTTP request
-    /// in flight, or until <paramref name="timeout"/> (default 10 s). Returns false on timeout.
+    /// Waits until the queue has been empty and the last HTTP answer came <paramref name="quiet"/> (default 250 ms)
+    /// ago with no request in flight, or until <paramref name="timeout"/> (default 10 s). Returns false on timeout.
     /// </summary>
     public bool WaitIdle(TimeSpan? quiet = null, TimeSpan? timeout = null)
     {
@@ -83,7 +83,7 @@ public sealed class UiLoop
         var end = Stopwatch.GetTimestamp() + (long)((timeout ?? TimeSpan.FromSeconds(10)).TotalSeconds * Stopwatch.Frequency);
         while (Stopwatch.GetTimestamp() < end)
         {
-            var idleFor = Stopwatch.GetElapsedTime(Interlocked.Read(ref lastWork));
+            var idleFor = Stopwatch.GetElapsedTime(Math.Max(Interlocked.Read(ref lastWork), HttpInFlight.LastAnswer));
             if (queue.Count == 0 && busy == 0 && HttpInFlight.Count == 0 && idleFor >= q) return true;
             Thread.Sleep(20);
         }
@@ -102,8 +102,11 @@ public sealed class UiLoop
 static class HttpInFlight
 {
     static int count;
+    static long lastAnswer;
     static IDisposable listening;
     public static int Count => Volatile.Read(ref count);
+    /// <summary>When the last answer came (a Stopwatch timestamp).</summary>
+    public static long LastAnswer => Interlocked.Read(ref lastAnswer);
 
     public static void Listen() => listening ??= DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
     {
@@ -111,7 +114,7 @@ static class HttpInFlight
             l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
             {
                 if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref count);
-                else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref count);
+                else if (e.Key == "System.Net.Http.Response") { Interlocked.Exchange(ref lastAnswer, Stopwatch.GetTimestamp()); Interlocked.Decrement(ref count); }
             }), name => name is "System.Net.Http.Request" or "System.Net.Http.Response");
     }));
 

@@ -78,6 +78,17 @@ public class AccountTests
     }
 
     [Fact]
+    public async Task RegisterTurnsNextOnWhenTheActivationCodeIsTypedLast()
+    {
+        await using var server = await TestServer.StartAsync();
+        var phone = Phone.Start();
+        phone.Tap("Register");
+        phone.Tap("[ ]");
+        Assert.Contains("NextStep (off)", phone.Type("UserName", "100120005"));
+        Assert.DoesNotContain("NextStep (off)", phone.Type("ActivationCode", "4321"));
+    }
+
+    [Fact]
     public async Task J4_TheForcedResetAtFirstLoginSetsThePasswordToLogInWith()
     {
         await using var server = await TestServer.StartAsync();

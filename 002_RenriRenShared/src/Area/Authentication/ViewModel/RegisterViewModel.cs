@@ -74,7 +74,11 @@ public class RegisterViewModel : BasePageViewModel
     public string ActivationCode
     {
         get { return _ActivationCode; }
-        set { SetProperty(ref _ActivationCode, value); }
+        set
+        {
+            SetProperty(ref _ActivationCode, value);
+            SetNextButtonEnabled();
+        }
     }
 
     public bool IsChecked

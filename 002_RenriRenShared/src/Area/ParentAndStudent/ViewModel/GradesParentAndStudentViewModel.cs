@@ -248,7 +248,7 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
         // Call API
         await this.CallWithCallBackAsync(
             func: async () => await MobileAppService.GetStudentGrade(input),
-            successCallback: (result) =>
+            successCallback: (result) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 GradesList.Clear();
 
@@ -279,12 +279,12 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
                 }
 
                 return Task.CompletedTask;
-            },
-            failCallback: (exception) =>
+            }),
+            failCallback: (exception) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 GradesList.Clear();
                 return Task.CompletedTask;
-            }
+            })
         );
     }
 
