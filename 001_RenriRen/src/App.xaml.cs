@@ -67,11 +67,11 @@ namespace RenriRen
             AppShared.RestartApp = () => 
             { 
                 // On Android it starts the launcher activity by package name; on other platforms
-                // it runs killall.
+                // it starts the app's own program again.
                 var processInfo = new ProcessStartInfo
                 {
-                    FileName = DeviceInfo.Platform == DevicePlatform.Android ? "am" : "killall",
-                    Arguments = DeviceInfo.Platform == DevicePlatform.Android ? "start -n com.pellavan.pelsania" : "dotnet MauiApp.dll",
+                    FileName = DeviceInfo.Platform == DevicePlatform.Android ? "am" : Environment.ProcessPath,
+                    Arguments = DeviceInfo.Platform == DevicePlatform.Android ? "start -n com.pellavan.pelsania" : string.Empty,
                     RedirectStandardInput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
@@ -104,7 +104,7 @@ namespace RenriRen
             string value = ex.Message + Environment.NewLine + Environment.NewLine + ex.StackTrace;
 
 
-            Current.MainPage.DisplayPromptAsync("Error", value);
+            Microsoft.Maui.Controls.Device.InvokeOnMainThreadAsync(() => Current.MainPage.DisplayAlert("Error", value, "OK"));
         }
 
         private void SetDarkTheme()

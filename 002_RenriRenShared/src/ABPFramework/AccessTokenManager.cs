@@ -88,6 +88,10 @@ public class AccessTokenManager : IAccessTokenManager, ISingletonAsImplementedIn
             var response = await client.PostAsync(Uri.EscapeUriString(CanRegisterUrlSegment), content).ConfigureAwait(false);
             var responseAsString = await response.Content.ReadAsStringAsync();
             var ajaxResponse = JsonConvert.DeserializeObject<AjaxResponse<int>>(responseAsString, settings);
+            if (!ajaxResponse.Success)
+            {
+                throw new UserFriendlyException(ajaxResponse.Error?.Message);
+            }
             return ajaxResponse.Result;
         }
     }

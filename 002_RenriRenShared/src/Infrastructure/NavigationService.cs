@@ -200,7 +200,8 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
 
     public async Task<object> NavigateToPopupAsync<TView>(IParameters parameter = null)
     {
-        // Parameters are applied before the push and OnNavigatedTo is called after it completes.
+        // Parameters are applied before the push and OnNavigatedTo is called after it completes,
+        // here unless the page is a BasePopupPage, which calls it itself when it appears.
         // The popup's result is never awaited, so this always returns null.
         var page = ServiceHelper.GetService(typeof(TView)) as PopupPage;
 
@@ -209,7 +210,8 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
         viewModel?.OnApplyParameters(parameter);
         await PopupNavigation.PushAsync(page).ConfigureAwait(false);
 
-        viewModel?.OnNavigatedTo();
+        if (page is not BasePopupPage)
+            viewModel?.OnNavigatedTo();
 
         return null;
     }    

@@ -60,6 +60,9 @@ public static class UserConfigurationManager
         }
         
         WarnIfUserHasNoPermission();
+
+        if (successCallback != null)
+            await successCallback();
     }
     
     private static void WarnIfUserHasNoPermission()

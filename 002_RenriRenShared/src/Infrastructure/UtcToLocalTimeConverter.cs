@@ -14,8 +14,13 @@ public class UtcToLocalTimeConverter : JsonConverter<DateTime>
         if (reader.Value is null)
             return existingValue;
 
-        // The text is parsed with the current culture. A value without an offset is taken as Local
-        // kind by DateTime.TryParse, so ToLocalTime leaves it unchanged.
+        // A value the reader has already read as a date keeps its milliseconds and kind: a UTC or
+        // unspecified one is shifted to local time, a local one is left as it is.
+        if (reader.Value is DateTime date)
+            return date.ToLocalTime();
+
+        // Other text is parsed with the current culture; a value without an offset has unspecified
+        // kind, which ToLocalTime takes as UTC.
         if (DateTime.TryParse(reader.Value.ToString(), out DateTime utcDate))
         {
             var timeZone = utcDate.ToLocalTime();

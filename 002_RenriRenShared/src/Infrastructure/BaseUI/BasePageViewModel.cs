@@ -86,12 +86,15 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
         public bool IsBusy
         {
             get => _isBusy;
-            set => SetProperty(ref _isBusy, value);
+            set
+            {
+                if (SetProperty(ref _isBusy, value))
+                    OnPropertyChanged(nameof(IsNotBusy));
+            }
         }
 
         /// <summary>
-        /// Not notified on its own: only IsBusy raises a change, so bindings to IsNotBusy are not
-        /// refreshed by the IsBusy setter.
+        /// Notified by the IsBusy setter whenever IsBusy changes.
         /// </summary>
         public bool IsNotBusy => !IsBusy;
         public ICommand BackButtonCommand { get; private set; }
@@ -148,9 +151,9 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
 
         private async Task HideLoading()
         {
-            // Pops whatever popup is on top, not just the loading indicator, so an open
-            // confirmation popup can be closed by this.
-            if (PopupNavigation.PopupStack.Count() > 0)
+            // Pops only the loading indicator, so a second call (the error handling's, then the busy
+            // wrapper's) leaves an open popup below it in place.
+            if (PopupNavigation.PopupStack.LastOrDefault() is LoadingIndicator)
             {
                 _ = await PopupNavigation.PopAsync(true).ConfigureAwait(false);
             }
@@ -257,10 +260,17 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                 var Message = string.Empty;
                 if (ex.RequestError != null)
                 {
-                    // RequestError is read as a JSON server error body; a missing error field
-                    // leaves the message empty, and the alert still shows.
-                    var error = JsonConvert.DeserializeObject<AbpFramework.AbpInternalServerError>(ex.RequestError);
-                    if (error.error != null)
+                    // RequestError is read as a JSON server error body; an empty or non-JSON body or
+                    // a missing error field leaves the message empty, and the alert still shows.
+                    AbpFramework.AbpInternalServerError? error = null;
+                    try
+                    {
+                        error = JsonConvert.DeserializeObject<AbpFramework.AbpInternalServerError>(ex.RequestError);
+                    }
+                    catch (JsonException)
+                    {
+                    }
+                    if (error?.error != null)
                     {
                         Message = error.error.message;
                     }
@@ -281,8 +291,8 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
 
         /// <summary>
         /// Marks this device's push registration as logged out on the server, then clears the local
-        /// account and children and returns to login. The cleanup is passed as finallyCallback, so
-        /// it runs even when the server call fails.
+        /// account and children and returns to login. The cleanup follows the guarded server call, so
+        /// it runs even when that call fails.
         /// </summary>
         public async Task LogOut()
         {
@@ -299,8 +309,8 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                 Token = token,
                 UserId = ApplicationContext!.LoginInfo!.User.Id
             };
-            // The cleanup lambda is an async Action, so CallWithCallBackAsync does not await it
-            // and LogOut can return before navigation completes.
+            // The cleanup runs after the server call whether it failed or not, and LogOut returns
+            // once the login page is shown.
             await CallWithCallBackAsync(async () =>
             {
                 try
@@ -312,13 +322,10 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                     // The session has ended already: there is nothing to sign out of on the server,
                     // and handing this on would start another LogOut.
                 }
-            }, null, null, async () =>
-            {
-                await GenericDataDatabaseService.RemoveAccount().ConfigureAwait(false);
-                AppShared.Childrens = null;
-                await NavigationService.NavigateToAsync<Area.Authentication.View.LoginView>().ConfigureAwait(false);
-                return;
             }).ConfigureAwait(false);
+            await GenericDataDatabaseService.RemoveAccount().ConfigureAwait(false);
+            AppShared.Childrens = null;
+            await NavigationService.NavigateToAsync<Area.Authentication.View.LoginView>().ConfigureAwait(false);
         }
 
         public Task ShowAlertAsync(string title, string message, string cancel = "OK")

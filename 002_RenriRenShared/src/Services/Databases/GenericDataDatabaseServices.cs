@@ -182,7 +182,8 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task RemoveTenantInfo()
     {
         GenericDbModel accountDbModel = await GetTenantInfoDbModelAsync().ConfigureAwait(false);
-        await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        if (accountDbModel != null)
+            await DeleteAsync(accountDbModel).ConfigureAwait(false);
     }
 
 
@@ -233,7 +234,8 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task RemoveLoginInformationAsync()
     {
         GenericDbModel accountDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
-        await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        if (accountDbModel != null)
+            await DeleteAsync(accountDbModel).ConfigureAwait(false);
     }
 
     private async Task<GenericDbModel> GetLanguageInfoDbModelAsync()
@@ -252,7 +254,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     }
 
 
-    public async Task SaveLanguageInfoAsync(AbpFramework.Models.GetCurrentLoginInformationsOutput tenantInfo)
+    public async Task SaveLanguageInfoAsync(AbpFramework.Models.LanguageInfo tenantInfo)
     {
         var genericDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
 
@@ -283,7 +285,8 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task RemoveLanguageInfoAsync()
     {
         GenericDbModel accountDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
-        await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        if (accountDbModel != null)
+            await DeleteAsync(accountDbModel).ConfigureAwait(false);
     }
     public async Task StoreLanguageInfoAsync(AbpFramework.Models.LanguageInfo languageInfo)
     {

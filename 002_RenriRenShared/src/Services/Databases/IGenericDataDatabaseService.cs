@@ -41,7 +41,7 @@ public interface IGenericDataDatabaseService
 
     Task RemoveLoginInformationAsync();
 
-    Task SaveLanguageInfoAsync(GetCurrentLoginInformationsOutput tenantInfo);
+    Task SaveLanguageInfoAsync(LanguageInfo tenantInfo);
 
     Task<LanguageInfo> RetrieveLanguageInfo();
 

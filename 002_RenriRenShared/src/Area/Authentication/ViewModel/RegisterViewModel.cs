@@ -143,9 +143,10 @@ public class RegisterViewModel : BasePageViewModel
              {
                  await IsTenantAvailableExecuted(result, tenancyName).ConfigureAwait(false);
 
-                 // A tenant is set only when the school is Available. A TenantId of zero or less
-                 // counts as no tenant, so nothing below runs.
-                 if (ApplicationContext.CurrentTenant != null && ApplicationContext.CurrentTenant.TenantId > 0)
+                 // Only an Available school goes on, with the tenant it has just set (one from an
+                 // earlier attempt stays current otherwise). A TenantId of zero or less counts as
+                 // no tenant, so nothing below runs.
+                 if (result.State == TenantAvailabilityState.Available && ApplicationContext.CurrentTenant != null && ApplicationContext.CurrentTenant.TenantId > 0)
                  {
                      var abpRegisterModel = new AbpRegisterModel
                      {
