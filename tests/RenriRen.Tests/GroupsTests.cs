@@ -1,4 +1,7 @@
 using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using RenriRen.Host;
+using RenriRen.Server;
 using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.Teacher.ViewModel;
 
@@ -94,5 +97,35 @@ public class GroupsTests
         var phone = Phone.Start();
         OpenStudent(phone, "Β1 | Μαθηματικά", "Μαρία Αντωνίου");
         Assert.Equal(["Παρατηρήσεις", "Προφορική Αξιολόγηση", "Διαγώνισμα"], Progress(phone).SelectedStudentGrades.Select(g => g.Evaluation));
+    }
+
+    static GroupStudentsViewModel Students(Phone phone) =>
+        (GroupStudentsViewModel)Assert.IsType<GroupStudentsView>(phone.Page).BindingContext;
+
+    [Fact]
+    public async Task AStudentWhosePhotoFailsToLoadIsListedWithInitialsAndSoAreTheOthers()
+    {
+        await using var server = await TestServer.StartAsync();
+        // Μαρία's photo is there but the server fails to send it.
+        server.Services.GetRequiredService<School>().BinaryObjects.Single(b => b.Id == Guid.Parse("10010000-0000-4000-8000-000000000003")).Bytes = null;
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("GroupsViewClicked");
+        phone.TapAfter("Β1 | Μαθηματικά", 1);
+        Assert.Equal(["ΜΑ", "ΚΔ", "ΓΚ"], Students(phone).Students.Select(s => s.NameFirstLetters));
+    }
+
+    [Fact]
+    public async Task AGroupOpenedAgainWhileItsStudentsLoadListsEachStudentOnce()
+    {
+        await using var server = await TestServer.StartAsync();
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        phone.Tap("GroupsViewClicked");
+        phone.TapAfter("Β1 | Μαθηματικά", 1);
+        var students = Students(phone);
+        UiLoop.Main.Invoke(() => { students.OnNavigatedTo(); students.OnNavigatedTo(); });
+        phone.Show();
+        Assert.Equal(["Μαρία", "Κατερίνα", "Γιάννης"], students.Students.Select(s => s.StudentFirstName));
     }
 }

@@ -1,5 +1,10 @@
 using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using MvvmHelpers.Interfaces;
+using RenriRen.Host;
+using RenriRen.Server;
 using RenriRen.Shared.Area.Courses.View;
+using RenriRen.Shared.Area.Courses.ViewModel;
 using RenriRen.Shared.Area.Teacher.View;
 using RenriRen.Shared.Area.Teacher.ViewModel;
 using RenriRen.Shared.Dtos;
@@ -20,13 +25,19 @@ public class TeacherDiaryTests
         return $"{from:HH:mm} | {to:HH:mm}";
     }
 
-    /// <summary>As the teacher, opens <paramref name="lesson"/> from the diary tab, starts it and ticks all present.</summary>
-    static void StartAndTickAllPresent(Phone phone, string lesson)
+    /// <summary>As the teacher, opens <paramref name="lesson"/> from the diary tab and starts it.</summary>
+    static void Start(Phone phone, string lesson)
     {
         phone.LogIn(Teacher, "Teacher#1");
         phone.Tap("DiaryViewClicked");
         phone.Tap(lesson);
         phone.Tap("switch off");
+    }
+
+    /// <summary>As the teacher, opens <paramref name="lesson"/> from the diary tab, starts it and ticks all present.</summary>
+    static void StartAndTickAllPresent(Phone phone, string lesson)
+    {
+        Start(phone, lesson);
         phone.Tap("[ ]");
     }
 
@@ -106,5 +117,70 @@ public class TeacherDiaryTests
         Assert.Contains("[ ]", screen);
         phone.Tap("OnBackIconClicked");
         Assert.Contains("switch off", phone.Tap("· Β2"));
+    }
+
+    static T Popup<T>() => (T)Mopups.Services.MopupService.Instance.PopupStack.Last().BindingContext;
+
+    /// <summary>Runs <paramref name="command"/> on the UI thread as a tap does, and gives its task.</summary>
+    static Task Run(System.Windows.Input.ICommand command) => UiLoop.Main.InvokeAsync(() => ((IAsyncCommand)command).ExecuteAsync());
+
+    [Fact]
+    public async Task TheAbsencesOpenForALessonCancelledSinceItsPageWasOpened()
+    {
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        Start(phone, lesson);
+        server.Services.GetRequiredService<School>().DiaryEntries.Single(e => e.Id == 28).IsCancelled = true;
+        phone.Tap("LessonAbsences");
+        Assert.IsType<StudentAbsenceView>(Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault());
+    }
+
+    [Fact]
+    public async Task ALessonOpenedFromTheDashboardShowsItsStateNowOnTheServer()
+    {
+        await using var server = await TestServer.StartAsync();
+        var phone = Phone.Start();
+        phone.LogIn(Teacher, "Teacher#1");
+        server.Services.GetRequiredService<School>().DiaryEntries.Single(e => e.Id == 28).IsCancelled = true;
+        phone.Tap("08:15 | 09:00 | Μαθηματικά");
+        Assert.Equal(DiaryState.Cancelled, ((DiaryDetailedViewModel)phone.Page.BindingContext).SelectedLesson.LessonState);
+    }
+
+    [Fact]
+    public async Task TheAbsencesCommandEndsWhenTheAbsencesAreSaved()
+    {
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        Start(phone, lesson);
+        var absences = Run(((DiaryDetailedViewModel)phone.Page.BindingContext).AbsencesCommand);
+        phone.Show();
+        var popup = Popup<StudentAbsenceViewModel>();
+        popup.StudentAbsences.Single(a => a.StudentId == 1).HasAbsence = true;
+        await Run(popup.SaveStudentAbsencesCommand);
+        await absences;
+        Assert.Contains(server.Services.GetRequiredService<School>().Absences, a => a.DiaryEntryId == 28 && a.StudentId == 1);
+    }
+
+    [Fact]
+    public async Task ASecondSaveOrCancelOfAnOpenPopupIsIgnored()
+    {
+        var lesson = "";
+        await using var server = await TestServer.StartAsync(data => lesson = InProgress(data));
+        var phone = Phone.Start();
+        Start(phone, lesson);
+
+        phone.Tap("LessonAbsences");
+        var absences = Popup<StudentAbsenceViewModel>();
+        await Run(absences.SaveStudentAbsencesCommand);
+        await Run(absences.SaveStudentAbsencesCommand);
+
+        phone.Tap("PersonalNotes");
+        var notes = Popup<NotesViewModel>();
+        notes.Notes = "Φέρτε διαβήτη.";
+        await Run(notes.SaveNotesCommand);
+        await Run(notes.CancelCommand);
+        Assert.Contains($"{lesson} | Μαθηματικά | Θεωρία | Αίθουσα 12 · Β1 | InProgress | AbsencesTaken | PersonalNotes", phone.Tap("OnBackIconClicked"));
     }
 }

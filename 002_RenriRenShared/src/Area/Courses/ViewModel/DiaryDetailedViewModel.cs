@@ -266,11 +266,11 @@ public class DiaryDetailedViewModel : BasePageViewModel
             diaries.Add(entry);
         }
 
-        // A lesson is matched on these fields rather than by id, so a lesson whose state, times,
-        // room or course changed on the server since the model was passed in yields null.
+        // A lesson is matched on these fields rather than by id (the dashboard's model has none),
+        // so a lesson whose times, room or course changed on the server since the model was passed
+        // in yields null; its state is not matched, as it changes with the clock.
         return diaries.FirstOrDefault(x => x.LessonName == SelectedLesson.LessonName &&
                             x.LessonType == SelectedLesson.LessonType &&
-                            x.LessonState == SelectedLesson.LessonState &&
                             x.LessonStart == SelectedLesson.LessonStart &&
                             x.LessonEnd == SelectedLesson.LessonEnd &&
                             x.ClassRoom == SelectedLesson.ClassRoom &&
@@ -345,7 +345,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
         await NavigationService.NavigateToPopupAsync<StudentAbsenceView>(studentAbsenceParameter).ConfigureAwait(false);
 
         // Runs once the absences popup sets its result; a canceled source skips saving, but the
-        // popup is still closed first and AbsencesCanExecute is restored afterwards.
+        // popup is still closed first and AbsencesCanExecute is restored once saving has ended.
         await resultTask.Task.ContinueWith(async (result) =>
         {
             await NavigationService.ClosePopUpAsync();
@@ -405,7 +405,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
                 AllPresentAction = true;
             }
 
-        }).ConfigureAwait(false);
+        }).Unwrap().ConfigureAwait(false);
 
         AbsencesCanExecute = true;
     }
@@ -489,7 +489,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
                     await NotesDatabaseServices.DeleteNoteAsync(dayNote);
                 }
             }
-        });
+        }).Unwrap();
     }
 
     private async Task OpenNotesForStudents()
@@ -531,7 +531,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
                     });
                 });
             }
-        });
+        }).Unwrap();
     }
 
     private async Task AllPresentedAsync()

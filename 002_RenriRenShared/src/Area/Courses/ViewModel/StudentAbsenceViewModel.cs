@@ -47,9 +47,9 @@ public class StudentAbsenceViewModel : BasePageViewModel
 
     Task SaveStudentAbsences()
     {
-        // The opener awaits this task to receive the edited list. SetResult throws if the task is
-        // already completed, so saving twice on one opening fails.
-        resultTask.SetResult(StudentAbsences);
+        // The opener awaits this task to receive the edited list; a second save on one opening
+        // is ignored.
+        resultTask.TrySetResult(StudentAbsences);
         return Task.CompletedTask;
     }
 

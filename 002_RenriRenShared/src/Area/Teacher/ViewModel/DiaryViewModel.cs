@@ -209,7 +209,7 @@ public class DiaryViewModel : BasePageViewModel
 
         await MainThreadHelper.ExecuteOnMainThread(async () =>
         {
-            var result = await Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopupAsync(popup).ConfigureAwait(false);
+            var result = await Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopupAsync(popup);
 
             // A null result means the popup closed without a choice, so the current date and list
             // stay as they are.

@@ -124,7 +124,7 @@ public class GroupSelectedStudentGradesViewModel : BasePageViewModel
         decimal? unjustifiedAbsencesHours = SelectedStudent?.Absences?.Where(x => x.AbsenceType == "ΑΔΙΚΑΙΟΛΟΓΗΤΗ").Sum(x => x.AbsenceHours);
         UnjustifiedAbsences = unjustifiedAbsencesHours.HasValue ? Math.Round(unjustifiedAbsencesHours.Value, (unjustifiedAbsencesHours.Value % 1) > 0 ? 1 : 0) : 0;
         // Types 1 and 2 are kept only with a grade value and type 3 only with a remark; every
-        // other type is dropped. A null student or grade list passes null to ReplaceRange.
+        // other type is dropped. A null student or grade list leaves the list empty.
         SelectedStudentGrades.ReplaceRange(SelectedStudent?
                                               .Grades?
                                               .Where(grade => ((grade.EvalTypeId == 1 || grade.EvalTypeId == 2) && (!string.IsNullOrEmpty(grade.GradeValue)))
@@ -139,7 +139,7 @@ public class GroupSelectedStudentGradesViewModel : BasePageViewModel
                                                   Evaluation = grade.Evaluation,
                                                   EvalTypeId = grade.EvalTypeId,
                                                   Notes = grade.Notes
-                                              }));
+                                              }) ?? []);
         return Task.CompletedTask;
     }
 

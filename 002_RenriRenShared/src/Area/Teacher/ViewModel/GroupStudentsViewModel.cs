@@ -78,8 +78,8 @@ public class GroupStudentsViewModel : BasePageViewModel
     private async Task FetchStudents(TeacherCourseStudentsInput teacherCourseStudentsInput)
     {
         // A fresh collection replaces the bound one, so the list empties at once and stale
-        // students never mix with the new load.
-        Students = new ObservableRangeCollection<StudentSimpleModel>();
+        // students never mix with the new load; a former load still running fills its own.
+        var studentList = Students = new ObservableRangeCollection<StudentSimpleModel>();
         await SetBusyAsync(async () =>
         {
             try
@@ -123,7 +123,7 @@ public class GroupStudentsViewModel : BasePageViewModel
                                 // each student appears only after its picture or initials are
                                 // ready.
                                 await SetStudentImageSourceAsync(studentSimpleModel);
-                                Students.Add(studentSimpleModel);
+                                studentList.Add(studentSimpleModel);
                             }
                         }
                     }
@@ -150,9 +150,8 @@ public class GroupStudentsViewModel : BasePageViewModel
         }
 
 
-        // Starts non-null, so if the callback never runs the null check below is skipped and
-        // ProfilePicture is decoded as is.
-        GetProfilePictureOutput photo = new(null);
+        // Stays null when the request fails, so the student then gets initials.
+        GetProfilePictureOutput photo = null;
         await CallWithCallBackAsync(
         async () => { return await ProfileAppService.GetProfilePictureById(studentSimpleModel.StudentPictureId.Value); },
         async (result) =>

@@ -65,15 +65,13 @@ public class GroupsViewModel : BasePageViewModel
                     return;
                 }
 
-                // An empty result returns before Clear, so the previously shown lessons stay on
-                // screen.
+                // Cleared once a result arrives, so repeat visits do not duplicate lessons and an
+                // empty result leaves the list empty.
+                GroupLessonList.Clear();
                 if (result.Items.Count == 0)
                 {
                     return;
                 }
-                // Cleared only after a non-empty result arrives, so repeat visits do not duplicate
-                // lessons.
-                GroupLessonList.Clear();
                 foreach (var item in result.Items)
                 {
                     foreach (var courseLesson in item.CourseLessons)

@@ -68,9 +68,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         {
             if (ChangeNotes != null)
             {
-                // SetResult throws if the task was already completed, so each popup instance must
-                // resolve it at most once; a second Save or Cancel would fail here.
-                ChangeNotes.SetResult(new NotesResultModel() { Notes = Notes, OkResult = true });
+                // Each popup instance resolves it at most once; a second Save or Cancel is ignored.
+                ChangeNotes.TrySetResult(new NotesResultModel() { Notes = Notes, OkResult = true });
             }
 
             // The result is set before closing so the awaiting caller gets a value even if closing
@@ -84,7 +83,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             {
                 // Cancel reports OkResult false with an empty note, so callers must check OkResult
                 // rather than the note text.
-                ChangeNotes.SetResult(new NotesResultModel() { Notes = "", OkResult = false });
+                ChangeNotes.TrySetResult(new NotesResultModel() { Notes = "", OkResult = false });
             }
 
             await ClosePopupAsync().ConfigureAwait(false);
