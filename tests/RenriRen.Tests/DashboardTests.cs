@@ -139,4 +139,22 @@ public class DashboardTests
         Assert.DoesNotContain("ΑΑ", phone.Show());
         Assert.NotNull(Dashboard(phone).Photo);
     }
+
+    [Fact]
+    public async Task APhotoThatCouldNotBeUploadedIsNotShown()
+    {
+        var server = await TestServer.StartAsync();
+        var file = Path.Combine(Directory.CreateTempSubdirectory("renriren-photo").FullName, "me.png");
+        using (var bitmap = new SKBitmap(60, 30))
+            File.WriteAllBytes(file, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+        var phone = Phone.Start();
+        phone.LogIn(Parent, "Parent#1");
+        phone.Tap("EDIT");
+        phone.Tap("PickFromGallery");
+        phone.Type("file path", file);
+        await server.DisposeAsync(); // the connection is lost
+
+        phone.Tap("OK");
+        Assert.Null(Dashboard(phone).Photo);
+    }
 }

@@ -397,7 +397,7 @@ public partial class DashboardView : BaseContentPage
 
     private async void ChildCard_SelectionChanged(object sender, Syncfusion.Maui.ListView.SelectionChangedEventArgs e)
     {
-        childCard.SelectedItems = null;
+        childCard.SelectedItems.Clear();
     }
 
 

@@ -912,8 +912,8 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// <summary>
         /// Sends the resized bytes as a multipart form with three parts: "file", "FileToken" and
         /// "FileName". The same token is then used to update the picture, and it is also saved
-        /// locally as the new ProfilePictureId. Every exception inside is swallowed, so a failure
-        /// leaves the caller's callback path to run as usual.
+        /// locally as the new ProfilePictureId. Any exception is passed on, so a failure skips the
+        /// caller's success callback.
         /// </summary>
         private async Task UpdateProfilePhoto(byte[] photoAsBytes, string fileName)
         {
@@ -955,23 +955,16 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
 
          
                     // Upload picture
-                    await this.ProfileAppService.UploadProfilePicture(form).ContinueWith(uploadResult =>
+                    await this.ProfileAppService.UploadProfilePicture(form);
+
+                    // Update picture Id
+                    await this.ProfileAppService.UpdateProfilePicture(new UpdateProfilePictureInput
                     {
-                        // Update picture Id
-                        if (uploadResult == null)
-                        {                          
-                            return;
-                        }
-
-                        var updatePictureResult = this.ProfileAppService.UpdateProfilePicture(new UpdateProfilePictureInput
-                        {
-                            FileToken = fileToken
-                        });
-
+                        FileToken = fileToken
                     });
 
-                    // This writes the token locally right after the upload step, without waiting
-                    // for the picture-id update call started inside the continuation.
+                    // The token is written locally only once the upload and the picture-id update
+                    // have both succeeded.
                     ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken.ToString();
                     await GenericDataDatabaseService.SaveLoginInformationAsync(ApplicationContext.LoginInfo);
                     HideNameFirstLetters = false;
@@ -982,6 +975,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             }
             catch (Exception)
             {
+                throw;
             }
 
         }
