@@ -23,7 +23,7 @@ public class DayNotesTests
     static string PickAnotherDay(Phone phone)
     {
         phone.Tap("new_diary_icon");
-        return phone.Tap(DateTime.UtcNow.Day == 20 ? "21" : "20");
+        return phone.Tap(DateTime.Today.Day == 20 ? "21" : "20");
     }
 
     [Fact]

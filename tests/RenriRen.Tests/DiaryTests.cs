@@ -67,6 +67,22 @@ public class DiaryTests
     }
 
     [Fact]
+    public async Task TwoDaysPickedQuicklyShowOnlyTheLastDaysLessons()
+    {
+        await using var server = await TestServer.StartAsync();
+        var phone = Phone.Start();
+        phone.LogIn(Student, "Student#1");
+        phone.Tap("DiaryViewClicked");
+        var diary = (DiaryParentAndStudentViewModel)phone.Page.BindingContext;
+        var today = diary.ClassInfo.Select(c => c.LessonStart).ToList();
+
+        // Yesterday and then today again, the second pick before the first day's lessons have come.
+        UiLoop.Main.Invoke(() => { diary.Date = DateTime.Today.AddDays(-1); diary.Date = DateTime.Today; });
+        phone.Show();
+        Assert.Equal(today, diary.ClassInfo.Select(c => c.LessonStart));
+    }
+
+    [Fact]
     public async Task J20_ALessonOpensItsInstructionsPdfVideoAndWhileLiveItsLink()
     {
         var now = DateTime.Now;

@@ -45,10 +45,10 @@ public partial class StudentsCustomComboBox : Grid
 	{
 		await MainThreadHelper.ExecuteOnMainThread(async () => 
 		{
-			selectedNameFirstLetters.Text = newValue.NameFirstLetters;
-			selectedStudentFirstName.Text = newValue.StudentFirstName;
-			selectedStudentLastName.Text = newValue.StudentLastName;
-			avatarView.ImageSource = newValue.Photo;
+			selectedNameFirstLetters.Text = newValue?.NameFirstLetters;
+			selectedStudentFirstName.Text = newValue?.StudentFirstName;
+			selectedStudentLastName.Text = newValue?.StudentLastName;
+			avatarView.ImageSource = newValue?.Photo;
 		}).ConfigureAwait(false);
 	}
 	public StudentsCustomComboBox()

@@ -234,6 +234,10 @@ public class AbsencesViewModel : BasePageViewModel
         await CallWithCallBackAsync(async () => await MobileAppService.GetStudentAbsence(input)
           , result => MainThreadHelper.ExecuteOnMainThread(() =>
           {
+              // A late answer for a child no longer selected leaves the list alone.
+              if (input.StudentId != SelectedChildren?.StudentId)
+                  return Task.CompletedTask;
+
               // With a divisor of 1 the remainder is just the fractional part, so totals with a
               // fraction keep one decimal and whole totals show no decimals, e.g. 3.25 shows as
               // 3.3 and 4.0 as 4.

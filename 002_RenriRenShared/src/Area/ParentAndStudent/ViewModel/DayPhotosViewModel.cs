@@ -91,9 +91,9 @@ public class DayPhotosViewModel : BasePageViewModel
 
     async Task TakePhotoAsync()
     {
-        // After this continuation resumes off the captured context, the reload below still clears
-        // and fills the bound collection.
-        var photo = await ImageService.CapturePhotoAsync(null).ConfigureAwait(false);
+        // The continuation stays on the UI thread, where the reload below clears and fills the
+        // bound collection.
+        var photo = await ImageService.CapturePhotoAsync(null);
         if (photo == null) return;
 
         await DayPhotoDatabaseServices.SaveDayPhotoAsync(new Shared.Models.Database.DayPhotoDbModel

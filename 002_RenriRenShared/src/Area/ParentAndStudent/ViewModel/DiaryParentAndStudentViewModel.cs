@@ -223,7 +223,7 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
                     await this.NotesDatabaseServices.SaveNoteAsync(notesDb).ConfigureAwait(false);
                 }
             }
-        });
+        }).Unwrap();
     }
 
     public override void OnApplyParameters(IParameters parameters)
@@ -285,7 +285,7 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
         // earlier visit is kept.
         if (Date == default(DateTime))
         {
-            Date = DateTime.UtcNow;
+            Date = DateTime.Now;
         }
         if (IsStudent)
         {
@@ -457,6 +457,13 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
             // The answer comes back off the UI thread, so the shown list is filled on the main thread.
             await MainThreadHelper.ExecuteOnMainThread(() =>
             {
+                // Only the answer for the day and child still chosen is shown, in place of any
+                // earlier answer, so two overlapping fetches neither mix nor repeat entries.
+                if (input.Date != date.Date || studentId != SelectedChildren?.StudentId)
+                {
+                    return Task.CompletedTask;
+                }
+                ClassInfo.Clear();
                 // Lessons are shown in order of start time, whatever order the server returns them in.
                 foreach (var item in result.Items.OrderBy(o => o.LessonStart))
                 {

@@ -250,6 +250,10 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
             func: async () => await MobileAppService.GetStudentGrade(input),
             successCallback: (result) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
+                // A late answer for a child no longer selected leaves the list alone.
+                if (studentId != SelectedChildren?.StudentId)
+                    return Task.CompletedTask;
+
                 GradesList.Clear();
 
                 if (result == null || result.Items.Count == 0)
