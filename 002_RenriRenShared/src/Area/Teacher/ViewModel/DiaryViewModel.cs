@@ -228,12 +228,12 @@ public class DiaryViewModel : BasePageViewModel
     {
         base.OnNavigatedTo();
 
-        // A first visit with no date passed in starts on today (UTC), and the setter loads it; a
+        // A first visit with no date passed in starts on today (local), and the setter loads it; a
         // date already set, either earlier or through OnApplyParameters, is not reassigned, so it
         // is loaded here.
         if (Date == default(DateTime))
         {
-            Date = DateTime.UtcNow;
+            Date = DateTime.Now;
         }
         else
         {
