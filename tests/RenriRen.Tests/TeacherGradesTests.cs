@@ -94,4 +94,17 @@ public class TeacherGradesTests
         phone.Tap("Apply");
         Assert.Equal(all, Rows(phone));
     }
+
+    [Fact]
+    public async Task BetweenSchoolYearsTheFilterStartsOnTheFirstListedYearAndApplies()
+    {
+        // The current school year ended yesterday, so the teacher has no current year.
+        await using var server = await TestServer.StartAsync(data => data["academicPeriods"]![1]!["endDay"] = -1);
+        var phone = TeacherOnGrades();
+        phone.Tap("Grades");
+        phone.Tap("Apply");
+        var rows = Rows(phone); // last year's: Α1's
+        Assert.NotEmpty(rows);
+        Assert.All(rows, r => Assert.Contains("Α1", r));
+    }
 }

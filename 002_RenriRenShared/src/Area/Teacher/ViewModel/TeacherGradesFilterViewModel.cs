@@ -226,11 +226,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         }
 
                         // A default is chosen only when nothing is selected yet: the user's
-                        // current academic period. If that id is not in the list, the selection
-                        // stays null and the dependent lists are not built.
+                        // current academic period, or the first listed one if that id is not in
+                        // the list (between school years the current id is 0).
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId);
+                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
                             SelectedAcademicPeriod = currentAcademicPeriodSelection;
                         }
 
@@ -285,7 +285,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId);
+                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
                             SelectedAcademicPeriod = currentAcademicPeriodSelection;
                         }
 
@@ -300,6 +300,13 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         /// </summary>
         public async Task ApplyFilters()
         {
+            // With no academic period listed (an empty answer) there is nothing to send.
+            if (SelectedAcademicPeriod == null)
+            {
+                await NavigationService.NavigateBackAsync().ConfigureAwait(false);
+                return;
+            }
+
             // The parent/student grades page gets a different message type. It also carries the
             // period titles and asks for the data to be refreshed.
             if (ReturnToStudentGrades)

@@ -112,7 +112,7 @@ public class TeacherGradesViewModel : BasePageViewModel
             {
                 var res = await MobileAppService.GetTeacherGrades(teacherGradeInput);
                 return res;
-            }, (result) =>
+            }, (result) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 // The list is emptied first, so a filter with no grades shows none rather than
                 // what the previous load found.
@@ -155,7 +155,7 @@ public class TeacherGradesViewModel : BasePageViewModel
                     }
                 }
                 return Task.CompletedTask;
-            });
+            }));
         });
         // The flag is cleared before the alert is shown, so the save confirmation appears at most
         // once per save, after the list has reloaded.
