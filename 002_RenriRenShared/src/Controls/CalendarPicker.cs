@@ -154,7 +154,7 @@ public class CalendarPicker : Popup, ITransientAsSelf
         {
             // Event dates are loaded before the date is set, so the cell template already has them
             // when the month renders.
-            EventsOnDayHelper.MonthEvents = await MonthChange.Invoke(date.Month, date.Year).ConfigureAwait(false);
+            EventsOnDayHelper.MonthEvents = await MonthChange.Invoke(date.Month, date.Year);
         }
 
         sfCalendar.SelectedDate = date;

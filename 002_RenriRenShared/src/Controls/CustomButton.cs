@@ -86,7 +86,7 @@ namespace RenriRen.Shared.Controls
 
         public static readonly Microsoft.Maui.Controls.BindableProperty TappedCommandProperty =
            Microsoft.Maui.Controls.BindableProperty.Create(
-             propertyName: "Label",
+             propertyName: "TappedCommand",
              returnType: typeof(ICommand),
              declaringType: typeof(CustomButton),
              defaultValue: default(ICommand),

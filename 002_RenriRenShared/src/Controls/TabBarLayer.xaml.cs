@@ -36,13 +36,12 @@ namespace RenriRen.Shared.Controls
         }
 
         /// <summary>
-        /// newValue.ToString() throws NullReferenceException when the property is set to null, so
-        /// callers clear a label with string.Empty. The same applies to every Set...Label and
-        /// Set...Icon method.
+        /// A null value (a binding to a null source) clears the label. The same applies to every
+        /// Set...Label and Set...Icon method.
         /// </summary>
         private void SetDashboardLabel(object newValue)
         {
-            DashboardLabelItem.Text = newValue.ToString();
+            DashboardLabelItem.Text = newValue?.ToString();
         }
 
         /// <summary>
@@ -65,7 +64,7 @@ namespace RenriRen.Shared.Controls
         /// </summary>
         private void SetDashboardIcon(object newValue)
         {
-            DashboardIconItem.Source = newValue.ToString();
+            DashboardIconItem.Source = newValue?.ToString();
         }
 
         public string DashboardIcon
@@ -388,12 +387,12 @@ namespace RenriRen.Shared.Controls
 
         private void SetDiaryLabel(object newValue)
         {
-            DiaryLabelItem.Text = newValue.ToString();
+            DiaryLabelItem.Text = newValue?.ToString();
         }
 
         private void SetDiaryIcon(object newValue)
         {
-            DiaryIconItem.Source = newValue.ToString();
+            DiaryIconItem.Source = newValue?.ToString();
         }
 
         /// <summary>
@@ -408,12 +407,12 @@ namespace RenriRen.Shared.Controls
 
         private void SetDiaryParentAndStudentLabel(object newValue)
         {
-            DiaryParentAndStudentLabelItem.Text = newValue.ToString();
+            DiaryParentAndStudentLabelItem.Text = newValue?.ToString();
         }
 
         private void SetDiaryParentAndStudentIcon(object newValue)
         {
-            DiaryParentAndStudentIconItem.Source = newValue.ToString();
+            DiaryParentAndStudentIconItem.Source = newValue?.ToString();
         }
 
         /// <summary>
@@ -430,12 +429,12 @@ namespace RenriRen.Shared.Controls
         /// </summary>
         private void SetGradesLabel(object newValue)
         {
-            GradesLabelItem.Text = newValue.ToString();
+            GradesLabelItem.Text = newValue?.ToString();
         }
 
         private void SetGradesIcon(object newValue)
         {
-            GradesIconItem.Source = newValue.ToString();
+            GradesIconItem.Source = newValue?.ToString();
         }
 
         /// <summary>
@@ -448,12 +447,12 @@ namespace RenriRen.Shared.Controls
 
         private void SetGradesParentAndStudentLabel(object newValue)
         {
-            GradesParentAndStudentLabelItem.Text = newValue.ToString();
+            GradesParentAndStudentLabelItem.Text = newValue?.ToString();
         }
 
         private void SetGradesParentAndStudentIcon(object newValue)
         {
-            GradesParentAndStudentIconItem.Source = newValue.ToString();
+            GradesParentAndStudentIconItem.Source = newValue?.ToString();
         }
 
         private void SetGradesParentAndStudentVisible(object newValue)
@@ -465,12 +464,12 @@ namespace RenriRen.Shared.Controls
 
         private void SetGroupsLabel(object newValue)
         {
-            GroupsLabelItem.Text = newValue.ToString();
+            GroupsLabelItem.Text = newValue?.ToString();
         }
 
         private void SetGroupsIcon(object newValue)
         {
-            GroupsIconItem.Source = newValue.ToString();
+            GroupsIconItem.Source = newValue?.ToString();
         }
 
         /// <summary>
@@ -484,12 +483,12 @@ namespace RenriRen.Shared.Controls
 
         private void SetAbsencesLabel(object newValue)
         {
-            AbsencesLabelItem.Text = newValue.ToString();
+            AbsencesLabelItem.Text = newValue?.ToString();
         }
 
         private void SetAbsencesIcon(object newValue)
         {
-            AbsencesIconItem.Source = newValue.ToString();
+            AbsencesIconItem.Source = newValue?.ToString();
         }
 
         private void SetAbsencesVisible(object newValue)
@@ -501,12 +500,12 @@ namespace RenriRen.Shared.Controls
         {
             // The notifications item's grid has a right margin of -2.5, so its label can reach
             // slightly past the bar's right edge.
-            NotificationsLabelItem.Text = newValue.ToString();
+            NotificationsLabelItem.Text = newValue?.ToString();
         }
 
         private void SetNotificationsIcon(object newValue)
         {
-            NotificationsIconItem.Source = newValue.ToString();
+            NotificationsIconItem.Source = newValue?.ToString();
         }
     }
 }

@@ -31,7 +31,7 @@ public partial class TabBarView : ContentView
             view.SetDashboardIcon(newValue);
         });
 
-    public static readonly BindableProperty DiaryProperty =
+    public static readonly BindableProperty DiaryLabelProperty =
         BindableProperty.Create(nameof(DiaryLabel), typeof(string), typeof(TabBarView), string.Empty, BindingMode.TwoWay, null, (bindable, value, newValue) =>
         {
             var view = (TabBarView)bindable;
@@ -242,13 +242,13 @@ public partial class TabBarView : ContentView
     }
 
     /// <summary>
-    /// newValue must not be null, since ToString is called on it. Both layers get the same text so
-    /// the clipped top layer matches the one below.
+    /// A null value clears the text. Both layers get the same text so the clipped top layer matches
+    /// the one below.
     /// </summary>
     private void SetDashboardLabel(object newValue)
     {
-        bottomLayer.DashboardLabel = newValue.ToString();
-        topLayer.DashboardLabel = newValue.ToString();
+        bottomLayer.DashboardLabel = newValue?.ToString();
+        topLayer.DashboardLabel = newValue?.ToString();
     }
 
     public string DashboardIcon
@@ -259,14 +259,14 @@ public partial class TabBarView : ContentView
 
     private void SetDashboardIcon(object newValue)
     {
-        bottomLayer.DashboardIcon = newValue.ToString();
-        topLayer.DashboardIcon = newValue.ToString();
+        bottomLayer.DashboardIcon = newValue?.ToString();
+        topLayer.DashboardIcon = newValue?.ToString();
     }
 
     public string DiaryLabel
     {
-        get => (string)GetValue(DiaryProperty);
-        set => SetValue(DiaryProperty, value);
+        get => (string)GetValue(DiaryLabelProperty);
+        set => SetValue(DiaryLabelProperty, value);
     }
 
     public string DiaryIcon
@@ -277,14 +277,14 @@ public partial class TabBarView : ContentView
 
     private void SetDiaryLabel(object newValue)
     {
-        bottomLayer.DiaryLabel = newValue.ToString();
-        topLayer.DiaryLabel = newValue.ToString();
+        bottomLayer.DiaryLabel = newValue?.ToString();
+        topLayer.DiaryLabel = newValue?.ToString();
     }
 
     private void SetDiaryIcon(object newValue)
     {
-        bottomLayer.DiaryIcon = newValue.ToString();
-        topLayer.DiaryIcon = newValue.ToString();
+        bottomLayer.DiaryIcon = newValue?.ToString();
+        topLayer.DiaryIcon = newValue?.ToString();
     }
 
     public bool DiaryVisible
@@ -317,14 +317,14 @@ public partial class TabBarView : ContentView
 
     private void SetDiaryParentAndStudentLabel(object newValue)
     {
-        bottomLayer.DiaryParentAndStudentLabel = newValue.ToString();
-        topLayer.DiaryParentAndStudentLabel = newValue.ToString();
+        bottomLayer.DiaryParentAndStudentLabel = newValue?.ToString();
+        topLayer.DiaryParentAndStudentLabel = newValue?.ToString();
     }
 
     private void SetDiaryParentAndStudentIcon(object newValue)
     {
-        bottomLayer.DiaryParentAndStudentIcon = newValue.ToString();
-        topLayer.DiaryParentAndStudentIcon = newValue.ToString();
+        bottomLayer.DiaryParentAndStudentIcon = newValue?.ToString();
+        topLayer.DiaryParentAndStudentIcon = newValue?.ToString();
     }
 
     public bool DiaryParentAndStudentVisible
@@ -354,14 +354,14 @@ public partial class TabBarView : ContentView
 
     private void SetGradesLabel(object newValue)
     {
-        bottomLayer.GradesLabel = newValue.ToString();
-        topLayer.GradesLabel = newValue.ToString();
+        bottomLayer.GradesLabel = newValue?.ToString();
+        topLayer.GradesLabel = newValue?.ToString();
     }
 
     private void SetGradesIcon(object newValue)
     {
-        bottomLayer.GradesIcon = newValue.ToString();
-        topLayer.GradesIcon = newValue.ToString();
+        bottomLayer.GradesIcon = newValue?.ToString();
+        topLayer.GradesIcon = newValue?.ToString();
     }
 
     public bool GradesVisible
@@ -390,14 +390,14 @@ public partial class TabBarView : ContentView
 
     private void SetGradesParentAndStudentLabel(object newValue)
     {
-        bottomLayer.GradesParentAndStudentLabel = newValue.ToString();
-        topLayer.GradesParentAndStudentLabel = newValue.ToString();
+        bottomLayer.GradesParentAndStudentLabel = newValue?.ToString();
+        topLayer.GradesParentAndStudentLabel = newValue?.ToString();
     }
 
     private void SetGradesParentAndStudentIcon(object newValue)
     {
-        bottomLayer.GradesParentAndStudentIcon = newValue.ToString();
-        topLayer.GradesParentAndStudentIcon = newValue.ToString();
+        bottomLayer.GradesParentAndStudentIcon = newValue?.ToString();
+        topLayer.GradesParentAndStudentIcon = newValue?.ToString();
     }
 
     public bool GradesParentAndStudentVisible
@@ -427,14 +427,14 @@ public partial class TabBarView : ContentView
 
     private void SetGroupsLabel(object newValue)
     {
-        bottomLayer.GroupsLabel = newValue.ToString();
-        topLayer.GroupsLabel = newValue.ToString();
+        bottomLayer.GroupsLabel = newValue?.ToString();
+        topLayer.GroupsLabel = newValue?.ToString();
     }
 
     private void SetGroupsIcon(object newValue)
     {
-        bottomLayer.GroupsIcon = newValue.ToString();
-        topLayer.GroupsIcon = newValue.ToString();
+        bottomLayer.GroupsIcon = newValue?.ToString();
+        topLayer.GroupsIcon = newValue?.ToString();
     }
 
     public bool GroupsVisible
@@ -463,14 +463,14 @@ public partial class TabBarView : ContentView
 
     private void SetAbsencesLabel(object newValue)
     {
-        bottomLayer.AbsencesLabel = newValue.ToString();
-        topLayer.AbsencesLabel = newValue.ToString();
+        bottomLayer.AbsencesLabel = newValue?.ToString();
+        topLayer.AbsencesLabel = newValue?.ToString();
     }
 
     private void SetAbsencesIcon(object newValue)
     {
-        bottomLayer.AbsencesIcon = newValue.ToString();
-        topLayer.AbsencesIcon = newValue.ToString();
+        bottomLayer.AbsencesIcon = newValue?.ToString();
+        topLayer.AbsencesIcon = newValue?.ToString();
     }
 
     public bool AbsencesVisible
@@ -499,14 +499,14 @@ public partial class TabBarView : ContentView
 
     private void SetNotificationsLabel(object newValue)
     {
-        bottomLayer.NotificationsLabel = newValue.ToString();
-        topLayer.NotificationsLabel = newValue.ToString();
+        bottomLayer.NotificationsLabel = newValue?.ToString();
+        topLayer.NotificationsLabel = newValue?.ToString();
     }
 
     private void SetNotificationsIcon(object newValue)
     {
-        bottomLayer.NotificationsIcon = newValue.ToString();
-        topLayer.NotificationsIcon = newValue.ToString();
+        bottomLayer.NotificationsIcon = newValue?.ToString();
+        topLayer.NotificationsIcon = newValue?.ToString();
     }
 
     #endregion
@@ -552,9 +552,9 @@ public partial class TabBarView : ContentView
     {
         this.AbortAnimation(AnimationKey);
 
-        currentPosition = position;
         new Animation(v =>
         {
+            currentPosition = v;
             UpdateAfterPositionChange();
         }, currentPosition, position, Easing.SpringOut).Commit(this, AnimationKey, 16, AnimationLength);
 

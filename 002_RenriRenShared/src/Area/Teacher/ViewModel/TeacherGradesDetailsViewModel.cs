@@ -237,8 +237,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
             var value = currentStudent.CurrentNotes;
 
-            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(value, taskPersonalNotes))
-                .ConfigureAwait(false);
+            // Awaited on the UI thread, so the rows below are updated there.
+            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(value, taskPersonalNotes));
 
             NotesResultModel? notesResult = null;
 

@@ -218,7 +218,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
             catch (Exception ex)
             {
-
+                ShowAlert(LocalizeText.GetLocalize("AppName"), LocalizeText.GetLocalize("AnErrorOccurred"), LocalizeText.GetLocalize("Ok"));
             }
         }
 
@@ -239,7 +239,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             var initialNotes = currentStudent.CurrentNotes;
             var parameter = new NotesParameter(initialNotes, taskPersonalNotes);
 
-            await NavigationService.NavigateToPopupAsync<NotesView>(parameter).ConfigureAwait(false);
+            // Awaited on the UI thread, so the rows below are updated there.
+            await NavigationService.NavigateToPopupAsync<NotesView>(parameter);
 
             NotesResultModel? notesResult = null;
             // Waits until the notes popup completes the TaskCompletionSource; until then the rest
@@ -257,7 +258,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // made to the other rows while the popup was open.
             for (int i = 0; i < StudentGrades.Count; i++)
             {
-                if (currentStudent.StudentId == StudentGrades[i].StudentId && notesResult.OkResult)
+                if (currentStudent.StudentId == StudentGrades[i].StudentId && notesResult != null && notesResult.OkResult)
                 {
                     StudentGrades[i].CurrentNotes = notesResult.Notes;
                 }
