@@ -201,14 +201,15 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
     public async Task<object> NavigateToPopupAsync<TView>(IParameters parameter = null)
     {
         // Parameters are applied before the push and OnNavigatedTo is called after it completes,
-        // here unless the page is a BasePopupPage, which calls it itself when it appears.
+        // on the caller's thread, here unless the page is a BasePopupPage, which calls it itself
+        // when it appears.
         // The popup's result is never awaited, so this always returns null.
         var page = ServiceHelper.GetService(typeof(TView)) as PopupPage;
 
         var viewModel = page.BindingContext as IBasePageViewModel;
 
         viewModel?.OnApplyParameters(parameter);
-        await PopupNavigation.PushAsync(page).ConfigureAwait(false);
+        await PopupNavigation.PushAsync(page);
 
         if (page is not BasePopupPage)
             viewModel?.OnNavigatedTo();
