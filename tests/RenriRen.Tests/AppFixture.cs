@@ -94,6 +94,9 @@ public sealed class Phone
         return Screen.Command($"tap {item.Number}");
     }
 
+    /// <summary>The popup on top, or null.</summary>
+    public static Mopups.Pages.PopupPage TopPopup() => Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault();
+
     /// <summary>Taps the day cell of <paramref name="date"/> in the open date picker (the month's own, not a neighbour's).</summary>
     public string TapDay(DateTime date) => TapWhere(c => c is CalendarCellDetails { IsTrailingOrLeadingDate: false } d && d.Date == date);
 

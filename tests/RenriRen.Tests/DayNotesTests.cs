@@ -71,7 +71,7 @@ public class DayNotesTests
 
         var screen = phone.Tap($"({file})");
         Assert.Contains($"(photo {file})", screen);
-        Assert.IsType<PopupContentView>(Mopups.Services.MopupService.Instance.PopupStack.Last());
+        Assert.IsType<PopupContentView>(Phone.TopPopup());
         phone.Screen.Command("back");
 
         // Another day has no photos.

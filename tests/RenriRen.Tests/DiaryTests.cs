@@ -23,8 +23,6 @@ public class DiaryTests
         return phone.Screen.Command($"tap {item.Number}");
     }
 
-    static Mopups.Pages.PopupPage TopPopup() => Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault();
-
     /// <summary>A lesson of Β1 (course 3) on <paramref name="day"/> days from today.</summary>
     static JsonObject Lesson(int id, int day, string start, string end) => new()
     {
@@ -105,13 +103,13 @@ public class DiaryTests
         if (yesterday.Month != DateTime.Today.Month) phone.Tap("‹");
         phone.TapDay(yesterday);
         var screen = TapExactly(phone, "Instructions");
-        Assert.IsType<NotesView>(TopPopup());
+        Assert.IsType<NotesView>(Phone.TopPopup());
         Assert.Contains("Λύστε τις ασκήσεις 1-5 από το φυλλάδιο.", screen);
         phone.Tap("Ok");
-        Assert.Null(TopPopup());
+        Assert.Null(Phone.TopPopup());
 
         TapExactly(phone, "Pdf");
-        var content = (PopupContentViewModel)Assert.IsType<PopupContentView>(TopPopup()).BindingContext;
+        var content = (PopupContentViewModel)Assert.IsType<PopupContentView>(Phone.TopPopup()).BindingContext;
         for (var i = 0; i < 50 && content.PdfDocument == null; i++)
             Thread.Sleep(100);
         Assert.True(content.ShowPdfViewer);
@@ -119,7 +117,7 @@ public class DiaryTests
         phone.Screen.Command("back");
 
         TapExactly(phone, "Video");
-        content = (PopupContentViewModel)Assert.IsType<PopupContentView>(TopPopup()).BindingContext;
+        content = (PopupContentViewModel)Assert.IsType<PopupContentView>(Phone.TopPopup()).BindingContext;
         Assert.True(content.ShowWebView);
         Assert.False(content.ShowPdfViewer);
         Assert.Equal("https://video.example.gr/mathimatika/paragogoi.mp4", content.WebViewSource);

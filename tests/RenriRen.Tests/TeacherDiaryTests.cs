@@ -119,7 +119,7 @@ public class TeacherDiaryTests
         Assert.Contains("switch off", phone.Tap("· Β2"));
     }
 
-    static T Popup<T>() => (T)Mopups.Services.MopupService.Instance.PopupStack.Last().BindingContext;
+    static T Popup<T>() => (T)Phone.TopPopup().BindingContext;
 
     /// <summary>Runs <paramref name="command"/> on the UI thread as a tap does, and gives its task.</summary>
     static Task Run(System.Windows.Input.ICommand command) => UiLoop.Main.InvokeAsync(() => ((IAsyncCommand)command).ExecuteAsync());
@@ -133,7 +133,7 @@ public class TeacherDiaryTests
         Start(phone, lesson);
         server.Services.GetRequiredService<School>().DiaryEntries.Single(e => e.Id == 28).IsCancelled = true;
         phone.Tap("LessonAbsences");
-        Assert.IsType<StudentAbsenceView>(Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault());
+        Assert.IsType<StudentAbsenceView>(Phone.TopPopup());
     }
 
     [Fact]

@@ -132,12 +132,16 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
 
         #region logic functions
+        /// <summary>The user's current academic period, or the first listed one if it is not listed.</summary>
+        private AcademicPeriodFilterModel CurrentOrFirstAcademicPeriod =>
+            AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
+
         private async Task ClearFilters()
         {
             // Reset selects the user's current period, as the page does at first (the first listed
             // one if it is not there). That triggers a rebuild, and the other three are set to
             // their Id 0 "all" entries.
-            SelectedAcademicPeriod = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
+            SelectedAcademicPeriod = CurrentOrFirstAcademicPeriod;
             SelectedGradePeriod = GradesPeriods.FirstOrDefault(f => f.Id == 0);
             SelectedLesson = Lessons.FirstOrDefault(f => f.Id == 0);
             SelectedEvaluation = Evaluations.FirstOrDefault(f => f.Id == 0);
@@ -230,7 +234,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         // the list (between school years the current id is 0).
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
+                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
                             SelectedAcademicPeriod = currentAcademicPeriodSelection;
                         }
 
@@ -285,7 +289,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId) ?? AcademicPeriod.FirstOrDefault();
+                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
                             SelectedAcademicPeriod = currentAcademicPeriodSelection;
                         }
 
