@@ -34,8 +34,8 @@ namespace RenriRen
             MainPage = loadingView;
 
             MauiExceptions.UnhandledException += MauiExceptions_UnhandledException;
-            // Both sources share one handler, which casts ExceptionObject to Exception and shows a
-            // prompt on the current page.
+            // Both sources share one handler, which casts ExceptionObject to Exception and shows an
+            // alert on the current page.
             AppDomain.CurrentDomain.UnhandledException += MauiExceptions_UnhandledException;
 
 
