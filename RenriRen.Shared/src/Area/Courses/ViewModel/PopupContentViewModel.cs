@@ -40,7 +40,7 @@ public class PopupContentViewModel : BasePageViewModel
 
 
     PopupViewParameter popupViewParameter;
-    #region Proprety
+    #region Properties
 
      bool _ShowWebView;
     public bool ShowWebView

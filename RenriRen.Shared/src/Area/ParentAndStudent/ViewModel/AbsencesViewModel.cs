@@ -6,7 +6,7 @@ namespace RenriRen.Shared.Area.ParentAndStudent.ViewModel;
 /// </summary>
 public class AbsencesViewModel : BasePageViewModel
 {
-    #region Filteres Parameters
+    #region Filter Parameters
     private int selectedAcademicPeriodId = 0;
     private int selectedLessonId = 0;
     private int selectedAbsenceTypeId = 0;
@@ -112,7 +112,7 @@ public class AbsencesViewModel : BasePageViewModel
         ShowFilterViewCommand = new AsyncCommand(ShowFilterView);
 
         AcademicPeriod = ApplicationContext.LoginInfo.User.CurrentAcademicPeriodName;
-        // registers to Filer page Apply command
+        // registers to Filter page Apply command
         WeakReferenceMessenger.Default.Register<ApplyAbsencesFilter>(this, (r, applyAbsencesFilter) =>
         {
             selectedAcademicPeriodId = applyAbsencesFilter.selectedAcademicPeriodId;
