@@ -48,9 +48,9 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
         {
             // Every change of the selected child triggers a grade fetch with the current filter
             // values, so assigning SelectedChildren in OnNavigatedTo already loads data.
-            SetProperty(ref _SelectedChildren, value, onChanged: ontchanged);
+            SetProperty(ref _SelectedChildren, value, onChanged: onSelectedChildChanged);
 
-            void ontchanged(ParentStudentModel o, ParentStudentModel n)
+            void onSelectedChildChanged(ParentStudentModel o, ParentStudentModel n)
             {
                 AsyncRunner.Run(FetchStudentGradesAsync());
             }
@@ -119,9 +119,9 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
     {
         if (arg == null)
             return;
-        var seletedItem = (StudentGradeModel)arg;
+        var selectedItem = (StudentGradeModel)arg;
         await NavigationService.NavigateToAsync<GradesDetailsParentAndStudentView>(
-                        parameter: new GradesDetailsParameter(seletedItem)
+                        parameter: new GradesDetailsParameter(selectedItem)
                     ).ConfigureAwait(false);
     }
     private async Task ShowFilterView()
