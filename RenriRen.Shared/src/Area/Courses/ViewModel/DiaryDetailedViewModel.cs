@@ -144,7 +144,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
 
                 if (AllPresentAction)
                 {
-                    AsyncRunner.Run(AllPresentedAsync());
+                    AsyncRunner.Run(MarkAllPresentAsync());
                 }
             });
         }
@@ -398,7 +398,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
                 });
 
                 // AllPresentAction is cleared around this set so that reflecting the popup result
-                // in the switch does not also run AllPresentedAsync and overwrite the absences
+                // in the switch does not also run MarkAllPresentAsync and overwrite the absences
                 // just sent with everyone present.
                 AllPresentAction = false;
                 AreAllPresent = absencesResult.All(x => x.HasAbsence == false);
@@ -494,13 +494,13 @@ public class DiaryDetailedViewModel : BasePageViewModel
 
     private async Task OpenNotesForStudents()
     {
-        var taskPersonalNotes = new TaskCompletionSource<NotesResultModel>();
+        var taskNotesForStudents = new TaskCompletionSource<NotesResultModel>();
 
-        await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(NotesForStudent, taskPersonalNotes)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(NotesForStudent, taskNotesForStudents)).ConfigureAwait(false);
 
         NotesResultModel? notesResult = null;
 
-        await taskPersonalNotes.Task.ContinueWith(async (result) =>
+        await taskNotesForStudents.Task.ContinueWith(async (result) =>
         {
             if (result.IsCompleted && !result.IsCanceled)
             {
@@ -534,7 +534,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
         }).Unwrap();
     }
 
-    private async Task AllPresentedAsync()
+    private async Task MarkAllPresentAsync()
     {
         // Like Absences, the record is keyed by the date alone, which the diary looks it up by.
         var absencesTaken = await AbsencesTakenDatabaseService.GetTakenAbsencesAsync(Date.Value.Date, SelectedLesson, Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId));

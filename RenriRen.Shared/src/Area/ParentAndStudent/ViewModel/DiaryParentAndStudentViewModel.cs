@@ -271,9 +271,9 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
                 lock (Children)
                 {
                     Children.Clear();
-                    foreach (var pr in AppShared.Childrens)
+                    foreach (var child in AppShared.Childrens)
                     {
-                        Children.Add(pr);
+                        Children.Add(child);
                     }
 
                 }
