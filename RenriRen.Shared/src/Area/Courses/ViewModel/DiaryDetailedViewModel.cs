@@ -335,8 +335,7 @@ public class DiaryDetailedViewModel : BasePageViewModel
         // absences popup; OnNavigatedTo and the end of this method turn it back on.
         AbsencesCanExecute = false;
 
-        var refreshedLesson = await RefreshDiaryDataAsync().ConfigureAwait(false);
-        SelectedLesson = refreshedLesson;
+        SelectedLesson = await RefreshDiaryDataAsync().ConfigureAwait(false);
 
         var resultTask = new TaskCompletionSource<IList<StudentAbsenceItem>>();
 

@@ -122,7 +122,7 @@ public class PopupContentViewModel : BasePageViewModel
     {
         base.OnNavigatedTo();
 
-        ShowWebView = new List<PopupContentType> { PopupContentType.WebView }.Contains(popupViewParameter.popupContentType);
+        ShowWebView = popupViewParameter.popupContentType == PopupContentType.WebView;
 
         ShowPdfViewer = popupViewParameter.popupContentType == PopupContentType.PDF;
 

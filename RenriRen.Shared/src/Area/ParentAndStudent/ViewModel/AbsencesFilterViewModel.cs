@@ -133,8 +133,7 @@ public class AbsencesFilterViewModel : BasePageViewModel
                     // stay empty.
                     if (SelectedAcademicPeriod is null)
                     {
-                        var currentAcademicPeriod = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId);
-                        SelectedAcademicPeriod = currentAcademicPeriod;
+                        SelectedAcademicPeriod = AcademicPeriod.FirstOrDefault(x => x.Id == ApplicationContext.LoginInfo.User.CurrentAcademicPeriodId);
                     }
                     return Task.CompletedTask;
                 }).ConfigureAwait(false);

@@ -327,9 +327,8 @@ public class DiaryParentAndStudentViewModel : BasePageViewModel
             var result = await Application.Current.MainPage.ShowPopupAsync(popup).ConfigureAwait(false) as DateTime?;
             if (result != null)
             {
-                DateTime date = (DateTime)result;
                 // Picking a date assigns Date, which reloads the diary for that day.
-                Date = date;
+                Date = (DateTime)result;
             }
             isCalendarOpen = false;
         }).ConfigureAwait(false);
