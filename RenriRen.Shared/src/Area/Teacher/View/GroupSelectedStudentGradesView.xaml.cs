@@ -16,7 +16,7 @@ namespace RenriRen.Shared.Area.Teacher.View
             InitializeComponent();
             // The remark overlay shows only after a comment icon is tapped.
             grid.IsVisible = false;
-            listView.ItemTemplate = new DataTemplate(() => new kf { root = this, _scope0 = NameScope.GetNameScope(this) as NameScope }.LoadDataTemplate());
+            listView.ItemTemplate = new DataTemplate(() => new GradeRowTemplate { root = this, pageScope = NameScope.GetNameScope(this) as NameScope }.LoadDataTemplate());
         }
 
         // A row's comment icon: shows the remark overlay (the bound OpenTextCommand sets Notes).
@@ -31,12 +31,12 @@ namespace RenriRen.Shared.Area.Teacher.View
             grid.IsVisible = false;
         }
 
-        private sealed partial class kf
+        private sealed partial class GradeRowTemplate
         {
             // Set by the page when it builds each row: the page (for its handler and resources)
-            // and its name scope, where "listView" is found. The other scopes stay null.
+            // and its name scope, where "listView" is found.
             internal GroupSelectedStudentGradesView root;
-            internal NameScope _scope0, _scope3, _scope4, _scope128, _scope132, _scope140, _scope149;
+            internal INameScope pageScope;
 
             internal object LoadDataTemplate()
             {
@@ -174,8 +174,9 @@ namespace RenriRen.Shared.Area.Teacher.View
 
                 var tapGesture = new TapGestureRecognizer();
                 // Rows get the list item as their BindingContext, so the command comes from the list
-                // view's own BindingContext, and the tapped item is passed as the parameter. If no
-                // scope holds "listView", FindReference returns null and the command stays unbound.
+                // view's own BindingContext, and the tapped item is passed as the parameter. If the
+                // page scope does not hold "listView", FindReference returns null and the command
+                // stays unbound.
                 tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenTextCommand", source: FindReference("listView")));
                 tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
                 // A tap runs both the bound command and this handler.
@@ -207,15 +208,8 @@ namespace RenriRen.Shared.Area.Teacher.View
 
             private object FindReference(string name)
             {
-                // Scopes are tried in this order and the first match wins; null scopes are skipped by
-                // the null-conditional call.
-                foreach (INameScope scope in new NameScope[] { _scope149, _scope140, _scope132, _scope128, _scope4, _scope3, _scope0 })
-                {
-                    var element = scope?.FindByName(name);
-                    if (element != null)
-                        return element;
-                }
-                return null;
+                // A null page scope is skipped by the null-conditional call.
+                return pageScope?.FindByName(name);
             }
         }
     }
