@@ -46,7 +46,7 @@ public class GroupsTests
         Phone.AssertInOrder(screen, "Παρατηρήσεις", "Προφορική Αξιολόγηση | Α' Τετράμηνο | Α", "Διαγώνισμα | Α' Τετράμηνο | 17/20");
         Assert.Equal((0m, 1m), (progress.JustifiedAbsences, progress.UnjustifiedAbsences));
 
-        screen = phone.Tap("TapGestureRecognizer_Tapped");
+        screen = phone.Tap("OnCommentIconTapped");
         Assert.Contains("Πολύ καλή συμμετοχή στο μάθημα.", screen);
         screen = phone.Tap("OK");
         Assert.DoesNotContain("Πολύ καλή συμμετοχή", screen);

@@ -20,13 +20,13 @@ namespace RenriRen.Shared.Area.Teacher.View
         }
 
         // A row's comment icon: shows the remark overlay (the bound OpenTextCommand sets Notes).
-        private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+        private void OnCommentIconTapped(object sender, TappedEventArgs e)
         {
             grid.IsVisible = true;
         }
 
         // The overlay's OK: hides it again.
-        private void TapGestureRecognizer_Tapped_1(object sender, TappedEventArgs e)
+        private void OnRemarkOkTapped(object sender, TappedEventArgs e)
         {
             grid.IsVisible = false;
         }
@@ -180,7 +180,7 @@ namespace RenriRen.Shared.Area.Teacher.View
                 tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenTextCommand", source: FindReference("listView")));
                 tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
                 // A tap runs both the bound command and this handler.
-                tapGesture.Tapped += root.TapGestureRecognizer_Tapped;
+                tapGesture.Tapped += root.OnCommentIconTapped;
                 commentFrame.GestureRecognizers.Add(tapGesture);
 
                 var commentImage = new Image
