@@ -15,20 +15,20 @@ namespace RenriRen.Shared.Area.Teacher.View
             BindingContext = groupSelectedStudentGradesViewModel;
             InitializeComponent();
             // The remark overlay shows only after a comment icon is tapped.
-            grid.IsVisible = false;
+            remarkOverlay.IsVisible = false;
             listView.ItemTemplate = new DataTemplate(() => new GradeRowTemplate { root = this, pageScope = NameScope.GetNameScope(this) as NameScope }.LoadDataTemplate());
         }
 
         // A row's comment icon: shows the remark overlay (the bound OpenTextCommand sets Notes).
         private void OnCommentIconTapped(object sender, TappedEventArgs e)
         {
-            grid.IsVisible = true;
+            remarkOverlay.IsVisible = true;
         }
 
         // The overlay's OK: hides it again.
         private void OnRemarkOkTapped(object sender, TappedEventArgs e)
         {
-            grid.IsVisible = false;
+            remarkOverlay.IsVisible = false;
         }
 
         private sealed partial class GradeRowTemplate
