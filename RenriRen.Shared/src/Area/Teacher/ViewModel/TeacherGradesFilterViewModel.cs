@@ -327,7 +327,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 // The grade period title is sent only for a specific period. For "all" (Id 0) it
                 // is left unset.
                 if (SelectedGradePeriod.Id > 0) messageTransfer.selectedGradePeriodTitle = SelectedGradePeriod.Name;
-                // Mesejleri göndərirəm
+                // Sending the message
                 WeakReferenceMessenger.Default.Send(messageTransfer);
             }
             else
@@ -341,18 +341,18 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                     selectedGradePeriodId = SelectedGradePeriod.Id,
                     selectedLessonId = SelectedLesson.Id,
                 };
-                // Mesejleri göndərirəm
+                // Sending the message
                 WeakReferenceMessenger.Default.Send(messageTransfer);
             }
 
-            // Çıxırıq bu səhifədən
+            // Leaving this page
             await NavigationService.NavigateBackAsync().ConfigureAwait(false);
 
         }
 
         /// <summary>
-        /// <para>Bu funksiya isə Academic period combobox dəyişdikdə işləyir.</para>
-        /// <para>Seçilənə görə dəyərləri gətirir.</para>
+        /// <para>This function runs when the Academic period combobox changes.</para>
+        /// <para>It brings the values for the selected one.</para>
         /// </summary>
         public void GetOtherFilters()
         {
