@@ -215,8 +215,7 @@ public class DiaryViewModel : BasePageViewModel
             // stay as they are.
             if (result is not null)
             {
-                var length = (DateTime)result;
-                Date = length;
+                Date = (DateTime)result;
             }
 
             // Cleared only after the popup closes, so the calendar can be opened again.

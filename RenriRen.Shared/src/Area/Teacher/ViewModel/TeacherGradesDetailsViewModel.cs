@@ -235,10 +235,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             var dictionaryOfNotes = StudentGrades.Select(s => new KeyValuePair<int, GradeAndComment>(s.StudentId, new GradeAndComment() { Notes = s.CurrentNotes, Grade = s.CurrentGradeValue })).ToDictionary(pair => pair.Key, pair => pair.Value);
             var taskPersonalNotes = new TaskCompletionSource<NotesResultModel>();
 
-            var value = currentStudent.CurrentNotes;
-
             // Awaited on the UI thread, so the rows below are updated there.
-            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(value, taskPersonalNotes));
+            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(currentStudent.CurrentNotes, taskPersonalNotes));
 
             NotesResultModel? notesResult = null;
 

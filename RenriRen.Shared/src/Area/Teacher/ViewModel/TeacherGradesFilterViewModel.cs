@@ -234,8 +234,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         // the list (between school years the current id is 0).
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
-                            SelectedAcademicPeriod = currentAcademicPeriodSelection;
+                            SelectedAcademicPeriod = CurrentOrFirstAcademicPeriod;
                         }
 
                         return Task.CompletedTask;
@@ -289,8 +288,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
-                            SelectedAcademicPeriod = currentAcademicPeriodSelection;
+                            SelectedAcademicPeriod = CurrentOrFirstAcademicPeriod;
                         }
 
                         return Task.CompletedTask;

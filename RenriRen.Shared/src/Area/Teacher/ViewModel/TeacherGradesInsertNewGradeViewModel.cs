@@ -83,8 +83,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 var result = await Application.Current.MainPage.ShowPopupAsync(popup).ConfigureAwait(false);
                 if (result != null)
                 {
-                    var val = (DateTime)result;
-                    EvaluationDate = val;
+                    EvaluationDate = (DateTime)result;
                 }
             }).ConfigureAwait(false);
         }

@@ -110,8 +110,7 @@ public class TeacherGradesViewModel : BasePageViewModel
             };
             await this.CallWithCallBackAsync(async () =>
             {
-                var res = await MobileAppService.GetTeacherGrades(teacherGradeInput);
-                return res;
+                return await MobileAppService.GetTeacherGrades(teacherGradeInput);
             }, (result) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 // The list is emptied first, so a filter with no grades shows none rather than
