@@ -91,13 +91,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         public override void OnApplyParameters(IParameters parameters)
         {
             base.OnApplyParameters(parameters);
-            // The cast to object makes this a plain reference check, so no == operator defined on
-            // the parameter type is used.
-            if ((object)parameters == null)
+            if (parameters == null)
             {
                 return;
             }
-            TeacherGradesInsertNewGradeParameter teacherGradesInsertNewGradeParameter = (TeacherGradesInsertNewGradeParameter)(object)parameters;
+            TeacherGradesInsertNewGradeParameter teacherGradesInsertNewGradeParameter = (TeacherGradesInsertNewGradeParameter)parameters;
             teacherGradeFiltersModels = teacherGradesInsertNewGradeParameter.TeacherGradeFiltersDto;
             SelectedGradePeriodId = teacherGradesInsertNewGradeParameter.SelectedGradePeriod;
             SelectedCourseId = teacherGradesInsertNewGradeParameter.SelectedCourseId;
