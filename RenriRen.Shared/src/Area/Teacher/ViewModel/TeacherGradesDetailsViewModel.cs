@@ -60,8 +60,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             base.OnApplyParameters(parameters);
 
             // The cast throws if the page is opened with any other parameter type.
-            TeacherGradeParamater paramater = (TeacherGradeParamater)parameters;
-            SelectedGrade = paramater.teacherGradeModel;
+            TeacherGradeParamater parameter = (TeacherGradeParamater)parameters;
+            SelectedGrade = parameter.teacherGradeModel;
         }
 
         public override void OnNavigatedTo()
@@ -147,10 +147,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (gradeValue > maxGradeValue && maxGradeValue != null)
                         {
-                            var alertTile = LocalizeText.GetLocalize("AppName");
+                            var alertTitle = LocalizeText.GetLocalize("AppName");
                             var alertMessage = LocalizeText.GetLocalize("EnterAValidGradeMaxGradeValue");
 
-                            ShowAlert(alertTile, alertMessage + currentMaxEvaluation.ToString(), LocalizeText.GetLocalize("Ok"));
+                            ShowAlert(alertTitle, alertMessage + currentMaxEvaluation.ToString(), LocalizeText.GetLocalize("Ok"));
 
                             // Returning here stops the whole save at the first mark over the
                             // maximum. Nothing is sent for any pupil, including those already
@@ -189,9 +189,9 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // server is not called.
             if (studentGradesCreateInput.Count == 0)
             {
-                var alertTilePleaseAdd = LocalizeText.GetLocalize("AppName");
+                var alertTitlePleaseAdd = LocalizeText.GetLocalize("AppName");
                 var alertMessagePleaseAdd = LocalizeText.GetLocalize("YouHaveToAddAtLeastOneGrade");
-                ShowAlert(alertTilePleaseAdd, alertMessagePleaseAdd, LocalizeText.GetLocalize("Ok"));
+                ShowAlert(alertTitlePleaseAdd, alertMessagePleaseAdd, LocalizeText.GetLocalize("Ok"));
                 return;
             }
 
@@ -216,10 +216,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
             if (successPost)
             {
-                var alertTile = LocalizeText.GetLocalize("AppName");
+                var alertTitle = LocalizeText.GetLocalize("AppName");
                 var alertMessage = LocalizeText.GetLocalize("GradesHaveBeenSavedSuccessfully");
 
-                ShowAlert(alertTile, alertMessage, LocalizeText.GetLocalize("Ok"));
+                ShowAlert(alertTitle, alertMessage, LocalizeText.GetLocalize("Ok"));
 
                 await NavigationService.NavigateBackAsync();
             }

@@ -28,7 +28,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         int SelectedCourseId = 0;
         int SelectedLessonId = 0;
         int SelectedGradePeriodId = 0;
-        int EvaluatuionId = 0;
+        int SelectedEvaluationId = 0;
         TeacherGradeFiltersDto teacherGradeFiltersModels;
         TeacherGradeFiltersDto.GradeCourseLesson? SelectedCourseLesson;
 
@@ -100,13 +100,13 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             SelectedGradePeriodId = teacherGradesInsertNewGradeParameter.SelectedGradePeriod;
             SelectedCourseId = teacherGradesInsertNewGradeParameter.SelectedCourseId;
             SelectedLessonId = teacherGradesInsertNewGradeParameter.SelectedLessonId;
-            EvaluatuionId = teacherGradesInsertNewGradeParameter.EvaluatuionType;
+            SelectedEvaluationId = teacherGradesInsertNewGradeParameter.EvaluatuionType;
             // Each key of Evaluations is a JSON object describing one evaluation, and its value is
             // the evaluation id. The matching entry sets the maximum, the list choices, the type
             // and the title. If several match, the last one wins.
             foreach (var item in teacherGradeFiltersModels.Evaluations)
             {
-                if (EvaluatuionId == item.Value)
+                if (SelectedEvaluationId == item.Value)
                 {
                     TeacherGradesEvaluations? teacherGradesEvaluations = JsonConvert.DeserializeObject<TeacherGradesEvaluations>(item.Key);
 
@@ -306,7 +306,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         AcademicPeriodId = teacherGradeFiltersModels.AcademicPeriod.Value,
                         GradePeriodId = SelectedGradePeriodId,
                         CourseId = SelectedCourseLesson.CourseId,
-                        EvaluationId = EvaluatuionId,
+                        EvaluationId = SelectedEvaluationId,
                         LessonId = SelectedCourseLesson.LessonId,
                         TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
                         TenantId = ApplicationContext.CurrentTenant.TenantId,
@@ -353,12 +353,12 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                 // Stays false unless the success callback runs, so a failed call keeps the user on
                 // this page with the entries intact.
-                bool succesPost = false;
+                bool successPost = false;
                 await CallWithCallBackAsync(() => MobileAppService.CreateOrEditStudentGradesInCourse(studentGradesCreateInput),
-                 () => { succesPost = true; AppShared.ShowSuccessMessageOnSaved = true; return Task.CompletedTask; },
-                 (ex) => { succesPost = false; return Task.CompletedTask; }).ConfigureAwait(false);
+                 () => { successPost = true; AppShared.ShowSuccessMessageOnSaved = true; return Task.CompletedTask; },
+                 (ex) => { successPost = false; return Task.CompletedTask; }).ConfigureAwait(false);
 
-                if (succesPost)
+                if (successPost)
                 {
                     // Navigation has to run on the main thread because the awaits before it use
                     // ConfigureAwait(false) and may resume elsewhere.

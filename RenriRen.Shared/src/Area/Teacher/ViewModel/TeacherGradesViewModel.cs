@@ -125,9 +125,9 @@ public class TeacherGradesViewModel : BasePageViewModel
                     return Task.CompletedTask;
                 }
                 List<TeacherGradeModel> grades = new List<TeacherGradeModel>();
-                foreach (var evalutaion in result.Items)
+                foreach (var evaluation in result.Items)
                 {
-                    var grade = TinyMapper.Map<TeacherGradeModel>(evalutaion);
+                    var grade = TinyMapper.Map<TeacherGradeModel>(evaluation);
                     grades.Add(grade);
                 }
                 // Newest first. For example, grades dated 3 May and 1 May show in that order.
