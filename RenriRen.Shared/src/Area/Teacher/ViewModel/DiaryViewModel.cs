@@ -140,8 +140,8 @@ public class DiaryViewModel : BasePageViewModel
 
     async Task GotoDiaryDetailed(object args)
     {
-        var parameters = (DiaryModel)args;
-        await NavigationService.NavigateToAsync<DiaryDetailedView>(new DiaryDetailedParameter(parameters, Date, false)).ConfigureAwait(false);
+        var diaryModel = (DiaryModel)args;
+        await NavigationService.NavigateToAsync<DiaryDetailedView>(new DiaryDetailedParameter(diaryModel, Date, false)).ConfigureAwait(false);
     }
 
     async Task LiveAsync(object args)
@@ -175,12 +175,12 @@ public class DiaryViewModel : BasePageViewModel
 
     async Task OpenVideoAsync(object args)
     {
-        var parameters = (DiaryModel)args;
+        var diaryModel = (DiaryModel)args;
 
-        if (string.IsNullOrEmpty(parameters.LessonVideo))
+        if (string.IsNullOrEmpty(diaryModel.LessonVideo))
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, parameters.LessonVideo, string.Empty)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, diaryModel.LessonVideo, string.Empty)).ConfigureAwait(false);
     }
 
     async Task OpenPdfAsync(object args)

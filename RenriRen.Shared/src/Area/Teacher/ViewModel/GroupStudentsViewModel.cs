@@ -104,10 +104,10 @@ public class GroupStudentsViewModel : BasePageViewModel
                         var courseLessons = item.CourseLessons;
                         for (int i = 0; i < courseLessons.Length; i++)
                         {
-                            List<CourseLesson> courseLesson = courseLessons[i];
+                            List<CourseLesson> lessons = courseLessons[i];
                             // Only the first lesson in each inner list supplies the students; an
                             // empty inner list throws here and is caught below.
-                            var students = courseLesson[0].Students;
+                            var students = lessons[0].Students;
 
                             foreach (var student in students)
                             {
@@ -167,8 +167,8 @@ public class GroupStudentsViewModel : BasePageViewModel
 
         // Bytes are decoded once and captured, so each stream the image source opens reads the
         // same data.
-        byte[] _profilePictureBytes = Convert.FromBase64String(photo.ProfilePicture);
-        studentSimpleModel.Photo = ImageSource.FromStream(() => new MemoryStream(_profilePictureBytes));
+        byte[] profilePictureBytes = Convert.FromBase64String(photo.ProfilePicture);
+        studentSimpleModel.Photo = ImageSource.FromStream(() => new MemoryStream(profilePictureBytes));
     }
 
     private async Task Tapped(Object navigationData)

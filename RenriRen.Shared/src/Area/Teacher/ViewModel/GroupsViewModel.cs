@@ -74,11 +74,11 @@ public class GroupsViewModel : BasePageViewModel
                 }
                 foreach (var item in result.Items)
                 {
-                    foreach (var courseLesson in item.CourseLessons)
+                    foreach (var lessons in item.CourseLessons)
                     {
                         // Every lesson of every inner list is flattened into one list, unlike the
                         // students page, which reads only the first.
-                        foreach (var lesson in courseLesson)
+                        foreach (var lesson in lessons)
                         {
                             GroupLessonList.Add(lesson);
                         }

@@ -103,17 +103,17 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             }).ConfigureAwait(false);
         }
 
-        private async Task GoToGroupAndLesson(object selectedGrade)
+        private async Task GoToGroupAndLesson(object selectedGradePeriod)
         {
-            if (selectedGrade == null)
+            if (selectedGradePeriod == null)
                 return;
 
-            var grade = (GradesPeriodFilterModel)selectedGrade;
+            var gradePeriod = (GradesPeriodFilterModel)selectedGradePeriod;
 
             // The whole filter set travels forward with the chosen grade period id so later
             // screens need no new server call.
             await NavigationService.NavigateToAsync<TeacherGradeChooseGroupAndLessonView>(
-                   new TeacherGradeChooseGroupAndLessonParameter(teacherGradeFiltersModels, grade.Id))
+                   new TeacherGradeChooseGroupAndLessonParameter(teacherGradeFiltersModels, gradePeriod.Id))
                     .ConfigureAwait(false);
         }
     }

@@ -271,11 +271,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
         }
 
-        private bool IsDecimal(string maxValue)
+        private bool IsDecimal(string value)
         {
             // Accepts plain unsigned decimals with '.', such as "7", "+7", "7.", ".5" and "7.25".
             // Rejects "-1", "7,5" and anything with spaces.
-            if (Regex.IsMatch(maxValue, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
+            if (Regex.IsMatch(value, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
             {
                 return true;
             }

@@ -380,11 +380,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         /// dot, such as "7", "7." or ".5". It rejects signs other than plus, commas and empty
         /// input.
         /// </summary>
-        private bool IsDecimal(string maxValue)
+        private bool IsDecimal(string value)
         {
             string pattern = @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$";
 
-            if (Regex.IsMatch(maxValue, pattern))
+            if (Regex.IsMatch(value, pattern))
             {
                 return true;
             }

@@ -131,9 +131,9 @@ public class TeacherGradesViewModel : BasePageViewModel
                     grades.Add(grade);
                 }
                 // Newest first. For example, grades dated 3 May and 1 May show in that order.
-                var _grades = grades.OrderByDescending(x => x.EvaluationDate).ToList();
+                var newestFirst = grades.OrderByDescending(x => x.EvaluationDate).ToList();
 
-                foreach (var grade in _grades)
+                foreach (var grade in newestFirst)
                 {
                     // The grade is added before its GradeList is built. That list is assigned
                     // afterwards on the same object and is not raised through this collection.
@@ -144,9 +144,9 @@ public class TeacherGradesViewModel : BasePageViewModel
                         // EvalParameters holds a JSON array of evaluation parameters. Their
                         // abbreviations are listed in DisplayOrder order. For example, display
                         // orders 2 and 1 yield the abbreviation of order 1 first.
-                        var ldd = JsonConvert.DeserializeObject<ObservableCollection<TeacherGradesEvaluationParameters>>(grade.EvalParameters);
-                        var ddf = ldd.OrderBy(x => x.DisplayOrder).ToList();
-                        foreach (var item in ddf)
+                        var evaluationParameters = JsonConvert.DeserializeObject<ObservableCollection<TeacherGradesEvaluationParameters>>(grade.EvalParameters);
+                        var orderedParameters = evaluationParameters.OrderBy(x => x.DisplayOrder).ToList();
+                        foreach (var item in orderedParameters)
                         {
                             grade.GradeList.Add(item.Abbreviation);
                         }
