@@ -36,7 +36,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         /// Supplied by the previous screen through the navigation parameter; LoadDataAsync assumes
         /// it is set.
         /// </summary>
-        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        TeacherGradeFiltersDto teacherGradeFilters;
         #endregion
 
 
@@ -73,7 +73,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             if (parameters == null)
                 return;
             var param = (TeacherGradeChooseGradePeriodParameter)parameters;
-            teacherGradeFiltersModels = param.TeacherGradeFiltersDto;
+            teacherGradeFilters = param.TeacherGradeFiltersDto;
         }
         public override void OnNavigatedTo()
         {
@@ -92,7 +92,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 // shown again.
                 GradesPeriods.Clear();
 
-                foreach (var gp in teacherGradeFiltersModels.GradePeriods)
+                foreach (var gp in teacherGradeFilters.GradePeriods)
                 {
                     // GradePeriods pairs hold the display name as the key and the id as the value,
                     // so they are swapped into Id and Name here.
@@ -113,7 +113,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // The whole filter set travels forward with the chosen grade period id so later
             // screens need no new server call.
             await NavigationService.NavigateToAsync<TeacherGradeChooseGroupAndLessonView>(
-                   new TeacherGradeChooseGroupAndLessonParameter(teacherGradeFiltersModels, gradePeriod.Id))
+                   new TeacherGradeChooseGroupAndLessonParameter(teacherGradeFilters, gradePeriod.Id))
                     .ConfigureAwait(false);
         }
     }

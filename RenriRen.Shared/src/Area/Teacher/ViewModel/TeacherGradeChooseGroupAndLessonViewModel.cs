@@ -33,7 +33,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         /// screen.
         /// </summary>
         int SelectedGradePeriodId;
-        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        TeacherGradeFiltersDto teacherGradeFilters;
         #endregion
 
 
@@ -64,7 +64,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             var courseLesson = (TeacherGradeFiltersDto.GradeCourseLesson)selectedCourseLesson;
 
             await NavigationService.NavigateToAsync<TeacherGradesChooseEvaluationTypeView>(
-                   new TeacherGradeChooseEvaluationParameter(teacherGradeFiltersModels, SelectedGradePeriodId, courseLesson.CourseId, courseLesson.LessonId))
+                   new TeacherGradeChooseEvaluationParameter(teacherGradeFilters, SelectedGradePeriodId, courseLesson.CourseId, courseLesson.LessonId))
                     .ConfigureAwait(false);
         }
 
@@ -74,7 +74,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             if (parameters == null)
                 return;
             var param = (TeacherGradeChooseGroupAndLessonParameter)parameters;
-            teacherGradeFiltersModels = param.TeacherGradeFiltersDto;
+            teacherGradeFilters = param.TeacherGradeFiltersDto;
             SelectedGradePeriodId = param.SelectedGradePeriod;
         }
         public override void OnNavigatedTo()
@@ -92,7 +92,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 // returned to.
                 CourseLesson.Clear();
 
-                foreach (var cl in teacherGradeFiltersModels.CourseLessons)
+                foreach (var cl in teacherGradeFilters.CourseLessons)
                 {
                     CourseLesson.Add(cl);
                 }

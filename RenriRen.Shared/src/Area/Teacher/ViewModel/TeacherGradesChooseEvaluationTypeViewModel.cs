@@ -35,7 +35,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         int SelectedCourseId;
         int SelectedLessonId;
         int SelectedGradePeriodId;
-        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        TeacherGradeFiltersDto teacherGradeFilters;
         #endregion
         readonly IMobileAppService MobileAppService;
 
@@ -65,7 +65,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             if (parameters == null)
                 return;
             var param = (TeacherGradeChooseEvaluationParameter)parameters;
-            teacherGradeFiltersModels = param.TeacherGradeFiltersDto;
+            teacherGradeFilters = param.TeacherGradeFiltersDto;
             SelectedGradePeriodId = param.SelectedGradePeriod;
             SelectedCourseId = param.SelectedCourseId;
             SelectedLessonId = param.SelectedLessonId;
@@ -83,7 +83,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             {
                 Evaluations.Clear();
 
-                foreach (var ev in teacherGradeFiltersModels.Evaluations)
+                foreach (var ev in teacherGradeFilters.Evaluations)
                 {
                     // Each evaluation key is a JSON string holding title, type, parameters and the
                     // repeat flag; a key that is not valid JSON throws here and stops the load.
@@ -122,7 +122,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             }
 
             await NavigationService.NavigateToAsync<TeacherGradesInsertNewGradeView>(
-                    new TeacherGradesInsertNewGradeParameter(teacherGradeFiltersModels, SelectedGradePeriodId, SelectedCourseId, SelectedLessonId, evaluation.Id))
+                    new TeacherGradesInsertNewGradeParameter(teacherGradeFilters, SelectedGradePeriodId, SelectedCourseId, SelectedLessonId, evaluation.Id))
                      .ConfigureAwait(false);
         }
 
@@ -138,7 +138,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 return await MobileAppService.GetTeacherGrades(new TeacherGradeInput()
                 {
                     TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
-                    AcademicPeriodId = teacherGradeFiltersModels.AcademicPeriod.Value,
+                    AcademicPeriodId = teacherGradeFilters.AcademicPeriod.Value,
                     GradePeriodId = SelectedGradePeriodId,
                     EvaluationId = selectedEvaluationId,
                     LessonId = SelectedLessonId

@@ -29,7 +29,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         int SelectedLessonId = 0;
         int SelectedGradePeriodId = 0;
         int SelectedEvaluationId = 0;
-        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        TeacherGradeFiltersDto teacherGradeFilters;
         TeacherGradeFiltersDto.GradeCourseLesson? SelectedCourseLesson;
 
         int? evaluationTypeId;
@@ -96,7 +96,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 return;
             }
             TeacherGradesInsertNewGradeParameter teacherGradesInsertNewGradeParameter = (TeacherGradesInsertNewGradeParameter)parameters;
-            teacherGradeFiltersModels = teacherGradesInsertNewGradeParameter.TeacherGradeFiltersDto;
+            teacherGradeFilters = teacherGradesInsertNewGradeParameter.TeacherGradeFiltersDto;
             SelectedGradePeriodId = teacherGradesInsertNewGradeParameter.SelectedGradePeriod;
             SelectedCourseId = teacherGradesInsertNewGradeParameter.SelectedCourseId;
             SelectedLessonId = teacherGradesInsertNewGradeParameter.SelectedLessonId;
@@ -104,7 +104,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // Each key of Evaluations is a JSON object describing one evaluation, and its value is
             // the evaluation id. The matching entry sets the maximum, the list choices, the type
             // and the title. If several match, the last one wins.
-            foreach (var item in teacherGradeFiltersModels.Evaluations)
+            foreach (var item in teacherGradeFilters.Evaluations)
             {
                 if (SelectedEvaluationId == item.Value)
                 {
@@ -171,9 +171,9 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         {
             try
             {
-                if (teacherGradeFiltersModels != null)
+                if (teacherGradeFilters != null)
                 {
-                    SelectedCourseLesson = teacherGradeFiltersModels.CourseLessons.FirstOrDefault(f => f.CourseId == SelectedCourseId && f.LessonId == SelectedLessonId);
+                    SelectedCourseLesson = teacherGradeFilters.CourseLessons.FirstOrDefault(f => f.CourseId == SelectedCourseId && f.LessonId == SelectedLessonId);
                     if (SelectedCourseLesson != null)
                     {
 
@@ -303,7 +303,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         GradeValue = item.CurrentGradeValue,
                         Notes = item.CurrentNotes,
                         StudentId = item.StudentId,
-                        AcademicPeriodId = teacherGradeFiltersModels.AcademicPeriod.Value,
+                        AcademicPeriodId = teacherGradeFilters.AcademicPeriod.Value,
                         GradePeriodId = SelectedGradePeriodId,
                         CourseId = SelectedCourseLesson.CourseId,
                         EvaluationId = SelectedEvaluationId,
