@@ -140,8 +140,8 @@ public class DiaryViewModel : BasePageViewModel
 
     async Task GotoDiaryDetailed(object args)
     {
-        var parameters = (DiaryModel)args;
-        await NavigationService.NavigateToAsync<DiaryDetailedView>(new DiaryDetailedParameter(parameters, Date, false)).ConfigureAwait(false);
+        var diaryModel = (DiaryModel)args;
+        await NavigationService.NavigateToAsync<DiaryDetailedView>(new DiaryDetailedParameter(diaryModel, Date, false)).ConfigureAwait(false);
     }
 
     async Task LiveAsync(object args)
@@ -175,12 +175,12 @@ public class DiaryViewModel : BasePageViewModel
 
     async Task OpenVideoAsync(object args)
     {
-        var parameters = (DiaryModel)args;
+        var diaryModel = (DiaryModel)args;
 
-        if (string.IsNullOrEmpty(parameters.LessonVideo))
+        if (string.IsNullOrEmpty(diaryModel.LessonVideo))
             return;
 
-        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, parameters.LessonVideo, string.Empty)).ConfigureAwait(false);
+        await NavigationService.NavigateToPopupAsync<PopupContentView>(new PopupViewParameter(PopupContentType.WebView, diaryModel.LessonVideo, string.Empty)).ConfigureAwait(false);
     }
 
     async Task OpenPdfAsync(object args)
@@ -215,8 +215,7 @@ public class DiaryViewModel : BasePageViewModel
             // stay as they are.
             if (result is not null)
             {
-                var length = (DateTime)result;
-                Date = length;
+                Date = (DateTime)result;
             }
 
             // Cleared only after the popup closes, so the calendar can be opened again.

@@ -60,8 +60,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             base.OnApplyParameters(parameters);
 
             // The cast throws if the page is opened with any other parameter type.
-            TeacherGradeParamater paramater = (TeacherGradeParamater)parameters;
-            SelectedGrade = paramater.teacherGradeModel;
+            TeacherGradeParamater parameter = (TeacherGradeParamater)parameters;
+            SelectedGrade = parameter.teacherGradeModel;
         }
 
         public override void OnNavigatedTo()
@@ -147,10 +147,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (gradeValue > maxGradeValue && maxGradeValue != null)
                         {
-                            var alertTile = LocalizeText.GetLocalize("AppName");
+                            var alertTitle = LocalizeText.GetLocalize("AppName");
                             var alertMessage = LocalizeText.GetLocalize("EnterAValidGradeMaxGradeValue");
 
-                            ShowAlert(alertTile, alertMessage + currentMaxEvaluation.ToString(), LocalizeText.GetLocalize("Ok"));
+                            ShowAlert(alertTitle, alertMessage + currentMaxEvaluation.ToString(), LocalizeText.GetLocalize("Ok"));
 
                             // Returning here stops the whole save at the first mark over the
                             // maximum. Nothing is sent for any pupil, including those already
@@ -189,9 +189,9 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             // server is not called.
             if (studentGradesCreateInput.Count == 0)
             {
-                var alertTilePleaseAdd = LocalizeText.GetLocalize("AppName");
+                var alertTitlePleaseAdd = LocalizeText.GetLocalize("AppName");
                 var alertMessagePleaseAdd = LocalizeText.GetLocalize("YouHaveToAddAtLeastOneGrade");
-                ShowAlert(alertTilePleaseAdd, alertMessagePleaseAdd, LocalizeText.GetLocalize("Ok"));
+                ShowAlert(alertTitlePleaseAdd, alertMessagePleaseAdd, LocalizeText.GetLocalize("Ok"));
                 return;
             }
 
@@ -216,10 +216,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
             if (successPost)
             {
-                var alertTile = LocalizeText.GetLocalize("AppName");
+                var alertTitle = LocalizeText.GetLocalize("AppName");
                 var alertMessage = LocalizeText.GetLocalize("GradesHaveBeenSavedSuccessfully");
 
-                ShowAlert(alertTile, alertMessage, LocalizeText.GetLocalize("Ok"));
+                ShowAlert(alertTitle, alertMessage, LocalizeText.GetLocalize("Ok"));
 
                 await NavigationService.NavigateBackAsync();
             }
@@ -235,10 +235,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
             var dictionaryOfNotes = StudentGrades.Select(s => new KeyValuePair<int, GradeAndComment>(s.StudentId, new GradeAndComment() { Notes = s.CurrentNotes, Grade = s.CurrentGradeValue })).ToDictionary(pair => pair.Key, pair => pair.Value);
             var taskPersonalNotes = new TaskCompletionSource<NotesResultModel>();
 
-            var value = currentStudent.CurrentNotes;
-
             // Awaited on the UI thread, so the rows below are updated there.
-            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(value, taskPersonalNotes));
+            await NavigationService.NavigateToPopupAsync<NotesView>(new NotesParameter(currentStudent.CurrentNotes, taskPersonalNotes));
 
             NotesResultModel? notesResult = null;
 
@@ -273,11 +271,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
         }
 
-        private bool IsDecimal(string maxValue)
+        private bool IsDecimal(string value)
         {
             // Accepts plain unsigned decimals with '.', such as "7", "+7", "7.", ".5" and "7.25".
             // Rejects "-1", "7,5" and anything with spaces.
-            if (Regex.IsMatch(maxValue, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
+            if (Regex.IsMatch(value, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
             {
                 return true;
             }

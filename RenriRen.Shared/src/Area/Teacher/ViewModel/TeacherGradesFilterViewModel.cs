@@ -234,8 +234,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         // the list (between school years the current id is 0).
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
-                            SelectedAcademicPeriod = currentAcademicPeriodSelection;
+                            SelectedAcademicPeriod = CurrentOrFirstAcademicPeriod;
                         }
 
                         return Task.CompletedTask;
@@ -289,8 +288,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                         if (SelectedAcademicPeriod == null)
                         {
-                            var currentAcademicPeriodSelection = CurrentOrFirstAcademicPeriod;
-                            SelectedAcademicPeriod = currentAcademicPeriodSelection;
+                            SelectedAcademicPeriod = CurrentOrFirstAcademicPeriod;
                         }
 
                         return Task.CompletedTask;
@@ -327,7 +325,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 // The grade period title is sent only for a specific period. For "all" (Id 0) it
                 // is left unset.
                 if (SelectedGradePeriod.Id > 0) messageTransfer.selectedGradePeriodTitle = SelectedGradePeriod.Name;
-                // Mesejleri göndərirəm
+                // Sending the message
                 WeakReferenceMessenger.Default.Send(messageTransfer);
             }
             else
@@ -341,18 +339,18 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                     selectedGradePeriodId = SelectedGradePeriod.Id,
                     selectedLessonId = SelectedLesson.Id,
                 };
-                // Mesejleri göndərirəm
+                // Sending the message
                 WeakReferenceMessenger.Default.Send(messageTransfer);
             }
 
-            // Çıxırıq bu səhifədən
+            // Leaving this page
             await NavigationService.NavigateBackAsync().ConfigureAwait(false);
 
         }
 
         /// <summary>
-        /// <para>Bu funksiya isə Academic period combobox dəyişdikdə işləyir.</para>
-        /// <para>Seçilənə görə dəyərləri gətirir.</para>
+        /// <para>This function runs when the Academic period combobox changes.</para>
+        /// <para>It brings the values for the selected one.</para>
         /// </summary>
         public void GetOtherFilters()
         {

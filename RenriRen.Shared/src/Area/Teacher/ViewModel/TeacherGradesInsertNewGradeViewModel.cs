@@ -28,8 +28,8 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         int SelectedCourseId = 0;
         int SelectedLessonId = 0;
         int SelectedGradePeriodId = 0;
-        int EvaluatuionId = 0;
-        TeacherGradeFiltersDto teacherGradeFiltersModels;
+        int SelectedEvaluationId = 0;
+        TeacherGradeFiltersDto teacherGradeFilters;
         TeacherGradeFiltersDto.GradeCourseLesson? SelectedCourseLesson;
 
         int? evaluationTypeId;
@@ -83,8 +83,7 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                 var result = await Application.Current.MainPage.ShowPopupAsync(popup).ConfigureAwait(false);
                 if (result != null)
                 {
-                    var val = (DateTime)result;
-                    EvaluationDate = val;
+                    EvaluationDate = (DateTime)result;
                 }
             }).ConfigureAwait(false);
         }
@@ -92,24 +91,22 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         public override void OnApplyParameters(IParameters parameters)
         {
             base.OnApplyParameters(parameters);
-            // The cast to object makes this a plain reference check, so no == operator defined on
-            // the parameter type is used.
-            if ((object)parameters == null)
+            if (parameters == null)
             {
                 return;
             }
-            TeacherGradesInsertNewGradeParameter teacherGradesInsertNewGradeParameter = (TeacherGradesInsertNewGradeParameter)(object)parameters;
-            teacherGradeFiltersModels = teacherGradesInsertNewGradeParameter.TeacherGradeFiltersDto;
+            TeacherGradesInsertNewGradeParameter teacherGradesInsertNewGradeParameter = (TeacherGradesInsertNewGradeParameter)parameters;
+            teacherGradeFilters = teacherGradesInsertNewGradeParameter.TeacherGradeFiltersDto;
             SelectedGradePeriodId = teacherGradesInsertNewGradeParameter.SelectedGradePeriod;
             SelectedCourseId = teacherGradesInsertNewGradeParameter.SelectedCourseId;
             SelectedLessonId = teacherGradesInsertNewGradeParameter.SelectedLessonId;
-            EvaluatuionId = teacherGradesInsertNewGradeParameter.EvaluatuionType;
+            SelectedEvaluationId = teacherGradesInsertNewGradeParameter.EvaluatuionType;
             // Each key of Evaluations is a JSON object describing one evaluation, and its value is
             // the evaluation id. The matching entry sets the maximum, the list choices, the type
             // and the title. If several match, the last one wins.
-            foreach (var item in teacherGradeFiltersModels.Evaluations)
+            foreach (var item in teacherGradeFilters.Evaluations)
             {
-                if (EvaluatuionId == item.Value)
+                if (SelectedEvaluationId == item.Value)
                 {
                     TeacherGradesEvaluations? teacherGradesEvaluations = JsonConvert.DeserializeObject<TeacherGradesEvaluations>(item.Key);
 
@@ -174,9 +171,9 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         {
             try
             {
-                if (teacherGradeFiltersModels != null)
+                if (teacherGradeFilters != null)
                 {
-                    SelectedCourseLesson = teacherGradeFiltersModels.CourseLessons.FirstOrDefault(f => f.CourseId == SelectedCourseId && f.LessonId == SelectedLessonId);
+                    SelectedCourseLesson = teacherGradeFilters.CourseLessons.FirstOrDefault(f => f.CourseId == SelectedCourseId && f.LessonId == SelectedLessonId);
                     if (SelectedCourseLesson != null)
                     {
 
@@ -306,10 +303,10 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
                         GradeValue = item.CurrentGradeValue,
                         Notes = item.CurrentNotes,
                         StudentId = item.StudentId,
-                        AcademicPeriodId = teacherGradeFiltersModels.AcademicPeriod.Value,
+                        AcademicPeriodId = teacherGradeFilters.AcademicPeriod.Value,
                         GradePeriodId = SelectedGradePeriodId,
                         CourseId = SelectedCourseLesson.CourseId,
-                        EvaluationId = EvaluatuionId,
+                        EvaluationId = SelectedEvaluationId,
                         LessonId = SelectedCourseLesson.LessonId,
                         TeacherId = Convert.ToInt32(ApplicationContext.LoginInfo.User.TeacherId),
                         TenantId = ApplicationContext.CurrentTenant.TenantId,
@@ -356,12 +353,12 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
 
                 // Stays false unless the success callback runs, so a failed call keeps the user on
                 // this page with the entries intact.
-                bool succesPost = false;
+                bool successPost = false;
                 await CallWithCallBackAsync(() => MobileAppService.CreateOrEditStudentGradesInCourse(studentGradesCreateInput),
-                 () => { succesPost = true; AppShared.ShowSuccessMessageOnSaved = true; return Task.CompletedTask; },
-                 (ex) => { succesPost = false; return Task.CompletedTask; }).ConfigureAwait(false);
+                 () => { successPost = true; AppShared.ShowSuccessMessageOnSaved = true; return Task.CompletedTask; },
+                 (ex) => { successPost = false; return Task.CompletedTask; }).ConfigureAwait(false);
 
-                if (succesPost)
+                if (successPost)
                 {
                     // Navigation has to run on the main thread because the awaits before it use
                     // ConfigureAwait(false) and may resume elsewhere.
@@ -383,11 +380,11 @@ namespace RenriRen.Shared.Area.Teacher.ViewModel
         /// dot, such as "7", "7." or ".5". It rejects signs other than plus, commas and empty
         /// input.
         /// </summary>
-        private bool IsDecimal(string maxValue)
+        private bool IsDecimal(string value)
         {
             string pattern = @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$";
 
-            if (Regex.IsMatch(maxValue, pattern))
+            if (Regex.IsMatch(value, pattern))
             {
                 return true;
             }

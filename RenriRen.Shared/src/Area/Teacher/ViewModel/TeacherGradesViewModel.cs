@@ -110,8 +110,7 @@ public class TeacherGradesViewModel : BasePageViewModel
             };
             await this.CallWithCallBackAsync(async () =>
             {
-                var res = await MobileAppService.GetTeacherGrades(teacherGradeInput);
-                return res;
+                return await MobileAppService.GetTeacherGrades(teacherGradeInput);
             }, (result) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 // The list is emptied first, so a filter with no grades shows none rather than
@@ -126,15 +125,15 @@ public class TeacherGradesViewModel : BasePageViewModel
                     return Task.CompletedTask;
                 }
                 List<TeacherGradeModel> grades = new List<TeacherGradeModel>();
-                foreach (var evalutaion in result.Items)
+                foreach (var evaluation in result.Items)
                 {
-                    var grade = TinyMapper.Map<TeacherGradeModel>(evalutaion);
+                    var grade = TinyMapper.Map<TeacherGradeModel>(evaluation);
                     grades.Add(grade);
                 }
                 // Newest first. For example, grades dated 3 May and 1 May show in that order.
-                var _grades = grades.OrderByDescending(x => x.EvaluationDate).ToList();
+                var newestFirst = grades.OrderByDescending(x => x.EvaluationDate).ToList();
 
-                foreach (var grade in _grades)
+                foreach (var grade in newestFirst)
                 {
                     // The grade is added before its GradeList is built. That list is assigned
                     // afterwards on the same object and is not raised through this collection.
@@ -145,9 +144,9 @@ public class TeacherGradesViewModel : BasePageViewModel
                         // EvalParameters holds a JSON array of evaluation parameters. Their
                         // abbreviations are listed in DisplayOrder order. For example, display
                         // orders 2 and 1 yield the abbreviation of order 1 first.
-                        var ldd = JsonConvert.DeserializeObject<ObservableCollection<TeacherGradesEvaluationParameters>>(grade.EvalParameters);
-                        var ddf = ldd.OrderBy(x => x.DisplayOrder).ToList();
-                        foreach (var item in ddf)
+                        var evaluationParameters = JsonConvert.DeserializeObject<ObservableCollection<TeacherGradesEvaluationParameters>>(grade.EvalParameters);
+                        var orderedParameters = evaluationParameters.OrderBy(x => x.DisplayOrder).ToList();
+                        foreach (var item in orderedParameters)
                         {
                             grade.GradeList.Add(item.Abbreviation);
                         }
