@@ -51,8 +51,8 @@ public class ConfirmPopup : PopupPage
 
         Grid.SetRow(ConfirmMessage, 1);
 
-        var denemeClose = new TapGestureRecognizer();
-        denemeClose.Tapped += (sender, args) => 
+        var cancelTap = new TapGestureRecognizer();
+        cancelTap.Tapped += (sender, args) => 
         {
             // Guards against a second tap: SetResult throws once the task has completed, so only
             // the first choice is delivered. A task completed any other way is not covered by this
@@ -71,7 +71,7 @@ public class ConfirmPopup : PopupPage
             },
             Stroke = Application.Current.Resources.TryGetColor("DarkBlueColor"),
             BackgroundColor = Application.Current.Resources.TryGetColor("WhiteColor"),
-            GestureRecognizers = { denemeClose },
+            GestureRecognizers = { cancelTap },
             Content = new Label
             {
                 VerticalOptions = LayoutOptions.Center,
