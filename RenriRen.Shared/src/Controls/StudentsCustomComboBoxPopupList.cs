@@ -26,7 +26,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 
 			// Colors and fonts are read once here and captured by the item template, so later
 			// changes to these resources do not reach rows.
-			var BlueVioleteColor = Application.Current.Resources.TryGetColor("GrayColorToBlue");
+			var GrayColorToBlue = Application.Current.Resources.TryGetColor("GrayColorToBlue");
 			var TransparentColor = Application.Current.Resources.TryGetColor("TransparentColor");
 			var WhiteColor = Application.Current.Resources.TryGetColor("WhiteColor");
 			var DarkBlueColor = Application.Current.Resources.TryGetColor("DarkBlueColor");
@@ -122,7 +122,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 			{
 				WidthRequest = 350,
 				HeightRequest = 300,
-				Stroke = BlueVioleteColor,
+				Stroke = GrayColorToBlue,
 				StrokeShape = new RoundRectangle
 				{
 					CornerRadius = new CornerRadius(4)
