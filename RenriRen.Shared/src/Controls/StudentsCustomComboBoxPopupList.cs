@@ -37,17 +37,17 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 				BoldFontFamily = boldFontFamily.ToString();
 			}
 			string RegularFontFamily = string.Empty;
-			if (Application.Current.Resources.TryGetValue("RegularFontFamily", out var RegularfontFamily))
+			if (Application.Current.Resources.TryGetValue("RegularFontFamily", out var regularFontFamily))
 			{
-				RegularFontFamily = RegularfontFamily.ToString();
+				RegularFontFamily = regularFontFamily.ToString();
 			}
 
 			double LargeFontSize = 0;
-			if (Application.Current.Resources.TryGetValue("LargeFontSize", out var LargeFontsize))
+			if (Application.Current.Resources.TryGetValue("LargeFontSize", out var largeFontSize))
 			{
 				// The cast assumes the resource is a double and throws if it is stored as another
 				// type; when absent the size stays 0.
-				LargeFontSize = (double)LargeFontsize;
+				LargeFontSize = (double)largeFontSize;
 			}
 
 			list_Childrens = new SfListView
