@@ -17,7 +17,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 {
 	bool IsOnLoad;
 
-	SfListView? list_Childrens;
+	SfListView? childrenList;
 	public StudentsCustomComboBoxPopupList()
 	{
 		{
@@ -50,7 +50,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 				LargeFontSize = (double)largeFontSize;
 			}
 
-			list_Childrens = new SfListView
+			childrenList = new SfListView
 			{
 				AutoFitMode = AutoFitMode.Height,
 				ItemSpacing = 2,
@@ -117,7 +117,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 					return grid;
 				})
 
-			}; list_Childrens.SelectionChanged += List_Childrens_SelectionChanged;
+			}; childrenList.SelectionChanged += ChildrenList_SelectionChanged;
 			Content = new Border
 			{
 				WidthRequest = 350,
@@ -128,7 +128,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 					CornerRadius = new CornerRadius(4)
 				},
 				StrokeThickness = 2,
-				Content = list_Childrens
+				Content = childrenList
 
 			};
 
@@ -137,7 +137,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 		}
 	}
 
-	private void List_Childrens_SelectionChanged(object? sender, ItemSelectionChangedEventArgs e)
+	private void ChildrenList_SelectionChanged(object? sender, ItemSelectionChangedEventArgs e)
 	{
 		// The first selection closes the popup at once, so single selection is enough; if nothing
 		// was added the result is null despite the null-forgiving operator.
@@ -147,6 +147,6 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 	public async Task SetChildrens(ObservableRangeCollection<ParentStudentModel> Childrens)
 	{
 		// Assigning the collection itself lets range additions to it show up in the open list.
-		list_Childrens.ItemsSource = Childrens;
+		childrenList.ItemsSource = Childrens;
 	}
 }
