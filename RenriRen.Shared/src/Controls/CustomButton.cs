@@ -15,10 +15,9 @@ namespace RenriRen.Shared.Controls
 
         public CustomButton()
         {
-            // The cast runs before any null-forgiving access, so a missing Application.Current or
-            // "AppColor" resource fails here first.
-            var color = (Microsoft.Maui.Graphics.Color)Application.Current.Resources.TryGetColor("AppColor");
-            BackgroundColor = color;
+            // This runs before any null-forgiving access, so a missing Application.Current fails
+            // here first.
+            BackgroundColor = Application.Current.Resources.TryGetColor("AppColor");
             HeightRequest = 50;
             WidthRequest = 280;
             StrokeShape = new RoundRectangle
