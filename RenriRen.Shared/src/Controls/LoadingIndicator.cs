@@ -17,9 +17,7 @@ namespace RenriRen.Shared.Controls
             // Keeps the hex colour's RGB and replaces alpha with 0.7, so the page behind stays
             // visible but dimmed.
             Color newPopupBackgroundColor = Color.FromHex("#52595D");
-            Color color = new Color(newPopupBackgroundColor.Red, newPopupBackgroundColor.Green, newPopupBackgroundColor.Blue, 0.7f);
-
-            BackgroundColor = color;
+            BackgroundColor = new Color(newPopupBackgroundColor.Red, newPopupBackgroundColor.Green, newPopupBackgroundColor.Blue, 0.7f);
             CloseWhenBackgroundIsClicked = false;
 
             var indicator = new ActivityIndicator
