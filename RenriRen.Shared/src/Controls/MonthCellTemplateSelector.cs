@@ -67,7 +67,7 @@ namespace RenriRen.Shared.Controls
                 // half the size, which makes it a circle.
                 if(dayWithEvents)
                 {
-                    var border = new Border
+                    return new Border
                     {
                         Background = borderColor,
 
@@ -82,8 +82,6 @@ namespace RenriRen.Shared.Controls
 
                         Content = grid,
                     };
-
-                    return border;
                 }
 
                 return grid;
@@ -108,7 +106,7 @@ namespace RenriRen.Shared.Controls
                 Grid.SetRow(cellLabel, 0);
 
                 // Top row of 2 units pushes the hidden label down to match the normal cell layout.
-                var layout = new Grid
+                return new Grid
                 {
                     RowDefinitions = {
                         new RowDefinition { Height = new GridLength(2, GridUnitType.Absolute) },
@@ -116,8 +114,6 @@ namespace RenriRen.Shared.Controls
                     },
                     Children = { cellLabel }
                 };
-
-                return layout;
             });
         }
     }
