@@ -203,7 +203,7 @@ public partial class TabBarView : ContentView
     private const string AnimationKey = "Animation";
 
     /// <summary>
-    /// Duration in milliseconds, and it must match the delay in AnimateToPosition.
+    /// Duration in milliseconds; AnimateToPosition also waits this long.
     /// </summary>
     private const uint AnimationLength = 300;
 
@@ -559,7 +559,7 @@ public partial class TabBarView : ContentView
         }, currentPosition, position, Easing.SpringOut).Commit(this, AnimationKey, 16, AnimationLength);
 
         // The delay matches AnimationLength, so awaiting this ends about when the animation does.
-        await Task.Delay(300);
+        await Task.Delay((int)AnimationLength);
     }
 
     /// <summary>
