@@ -49,7 +49,7 @@ namespace RenriRen.Shared.Controls
         /// <summary>
         /// Taps with no bound command do nothing; the command always receives a null parameter.
         /// </summary>
-        private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+        private void MenuItem_Tapped(object sender, TappedEventArgs e)
         {
             TappedCommand?.Execute(null);
         }
