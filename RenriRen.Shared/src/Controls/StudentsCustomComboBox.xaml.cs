@@ -56,7 +56,7 @@ public partial class StudentsCustomComboBox : Grid
 		InitializeComponent();
 	}
 
-	private async void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+	private async void SelectedStudent_Tapped(object sender, TappedEventArgs e)
 	{
 		var popup = ServiceHelper.GetService(typeof(StudentsCustomComboBoxPopupList)) as StudentsCustomComboBoxPopupList;
 		// Each tap loads the current Childrens into the pop-up before it opens, so the list
