@@ -117,13 +117,13 @@ public class CalendarPicker : Popup, ITransientAsSelf
         // The shown month is the one with the most visible days. For example, 3 March, 30 April
         // and 9 May cells give April. Because the comparison is strict, a tie keeps the earlier
         // month.
-        foreach (var cell in e.NewVisibleDates.GroupBy(g=> g.Month).ToList())
+        foreach (var monthDates in e.NewVisibleDates.GroupBy(g=> g.Month).ToList())
         {
-            if (currentMonthDateCount < cell.Count())
+            if (currentMonthDateCount < monthDates.Count())
             {
-                currentMonthDateCount = cell.Count();
-                currentMonth = cell.First().Month;
-                currentYear = cell.First().Year;
+                currentMonthDateCount = monthDates.Count();
+                currentMonth = monthDates.First().Month;
+                currentYear = monthDates.First().Year;
             }
         }
 
