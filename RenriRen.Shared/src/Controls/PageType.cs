@@ -42,7 +42,7 @@ public enum PageType
     AbsencesTabView,
 
     /// <summary>
-    /// Parent, student,: Backlog of notifications from the school via email, SMS
+    /// Parent and student: Backlog of notifications from the school via email, SMS
     /// </summary>
     NotificationTabView
 }
