@@ -17,7 +17,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 {
 	bool IsOnLoad;
 
-	SfListView? list_Childrens;
+	SfListView? childrenList;
 	public StudentsCustomComboBoxPopupList()
 	{
 		{
@@ -26,7 +26,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 
 			// Colors and fonts are read once here and captured by the item template, so later
 			// changes to these resources do not reach rows.
-			var BlueVioleteColor = Application.Current.Resources.TryGetColor("GrayColorToBlue");
+			var GrayColorToBlue = Application.Current.Resources.TryGetColor("GrayColorToBlue");
 			var TransparentColor = Application.Current.Resources.TryGetColor("TransparentColor");
 			var WhiteColor = Application.Current.Resources.TryGetColor("WhiteColor");
 			var DarkBlueColor = Application.Current.Resources.TryGetColor("DarkBlueColor");
@@ -37,20 +37,20 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 				BoldFontFamily = boldFontFamily.ToString();
 			}
 			string RegularFontFamily = string.Empty;
-			if (Application.Current.Resources.TryGetValue("RegularFontFamily", out var RegularfontFamily))
+			if (Application.Current.Resources.TryGetValue("RegularFontFamily", out var regularFontFamily))
 			{
-				RegularFontFamily = RegularfontFamily.ToString();
+				RegularFontFamily = regularFontFamily.ToString();
 			}
 
 			double LargeFontSize = 0;
-			if (Application.Current.Resources.TryGetValue("LargeFontSize", out var LargeFontsize))
+			if (Application.Current.Resources.TryGetValue("LargeFontSize", out var largeFontSize))
 			{
 				// The cast assumes the resource is a double and throws if it is stored as another
 				// type; when absent the size stays 0.
-				LargeFontSize = (double)LargeFontsize;
+				LargeFontSize = (double)largeFontSize;
 			}
 
-			list_Childrens = new SfListView
+			childrenList = new SfListView
 			{
 				AutoFitMode = AutoFitMode.Height,
 				ItemSpacing = 2,
@@ -117,18 +117,18 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 					return grid;
 				})
 
-			}; list_Childrens.SelectionChanged += List_Childrens_SelectionChanged;
+			}; childrenList.SelectionChanged += ChildrenList_SelectionChanged;
 			Content = new Border
 			{
 				WidthRequest = 350,
 				HeightRequest = 300,
-				Stroke = BlueVioleteColor,
+				Stroke = GrayColorToBlue,
 				StrokeShape = new RoundRectangle
 				{
 					CornerRadius = new CornerRadius(4)
 				},
 				StrokeThickness = 2,
-				Content = list_Childrens
+				Content = childrenList
 
 			};
 
@@ -137,7 +137,7 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 		}
 	}
 
-	private void List_Childrens_SelectionChanged(object? sender, ItemSelectionChangedEventArgs e)
+	private void ChildrenList_SelectionChanged(object? sender, ItemSelectionChangedEventArgs e)
 	{
 		// The first selection closes the popup at once, so single selection is enough; if nothing
 		// was added the result is null despite the null-forgiving operator.
@@ -147,6 +147,6 @@ public class StudentsCustomComboBoxPopupList : Popup, ITransientAsSelf
 	public async Task SetChildrens(ObservableRangeCollection<ParentStudentModel> Childrens)
 	{
 		// Assigning the collection itself lets range additions to it show up in the open list.
-		list_Childrens.ItemsSource = Childrens;
+		childrenList.ItemsSource = Childrens;
 	}
 }
