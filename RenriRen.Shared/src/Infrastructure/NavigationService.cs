@@ -48,14 +48,14 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
         return InternalNavigateToAsync(typeof(TView), parameter);
     }
 
-    public Task NavigateToAsync(System.Type viewModelType)
+    public Task NavigateToAsync(System.Type viewType)
     {
-        return InternalNavigateToAsync(viewModelType);
+        return InternalNavigateToAsync(viewType);
     }
 
-    public Task NavigateToAsync(System.Type viewModelType, IParameters parameter)
+    public Task NavigateToAsync(System.Type viewType, IParameters parameter)
     {
-        return InternalNavigateToAsync(viewModelType, parameter);
+        return InternalNavigateToAsync(viewType, parameter);
     }
 
     /// <summary>
@@ -233,9 +233,9 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
     /// This requires an active Shell and a route registered under the view's class name. The "///"
     /// prefix resets the navigation stack to that route.
     /// </summary>
-    async Task NavigateBackToAsync(System.Type View, IParameters parameter = null)
+    async Task NavigateBackToAsync(System.Type viewType, IParameters parameter = null)
     {
-        var viewName = View.Name;
+        var viewName = viewType.Name;
 
         await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"///{viewName}", true, new Dictionary<string, object> { { "Parameters", parameter } }).ConfigureAwait(false);
     }

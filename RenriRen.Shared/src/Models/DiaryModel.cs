@@ -132,7 +132,7 @@ public class DiaryModel
         Absences = new List<StudentAbsenceItem>();
     }
 
-    public string PrepareLiveUrl(string Surname, string Name)
+    public string PrepareLiveUrl(string surname, string name)
     {
         var videoConferencingParameters = this.LiveParameters;
 
@@ -150,7 +150,7 @@ public class DiaryModel
                 var zoomUrl = parameters.Split(',')[0];
                 var zoomPassword = parameters.Split(',')[1];
                 // The join name is URL-encoded, so the space between the names becomes "+".
-                var joinName = System.Net.WebUtility.UrlEncode(Surname + " " + Name);
+                var joinName = System.Net.WebUtility.UrlEncode(surname + " " + name);
                 url = $"zoomus@@https://zoom.us/j/{zoomUrl}?pwd={zoomPassword}&uname={joinName}";
             }
 

@@ -23,7 +23,7 @@ public interface IApplicationContext
     /// </summary>
     GetOrganizationPictureOutput Logo { get; set; }
     
-    void SetConfiguration(AbpUserConfigurationDto loginInfo);
+    void SetConfiguration(AbpUserConfigurationDto configuration);
     
     void SetLoginInfo(GetCurrentLoginInformationsOutput loginInfo);
     void SetAsTenant(string tenancyName, int tenantId, string organizationName);

@@ -19,8 +19,8 @@ public class NotificationsListItem
     /// </summary>
     public bool IsNotRead => !notificationsDto.IsRead;
 
-    public NotificationsListItem(NotificationDto exnotificationsModel)
+    public NotificationsListItem(NotificationDto notificationDto)
     {
-        this.notificationsDto = exnotificationsModel;
+        this.notificationsDto = notificationDto;
     }
 }

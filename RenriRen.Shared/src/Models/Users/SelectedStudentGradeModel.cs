@@ -15,10 +15,10 @@ public class SelectedStudentGradeModel : TeacherCoursesDto.CourseLesson.StudentS
     /// </summary>
     public bool HasNotMaxValue => !HasMaxValue && EvalTypeId != 3;
     public bool IsComment => EvalTypeId == 3;
-    private bool IsDecimal(string maxValue)
+    private bool IsDecimal(string value)
     {
         // Accepts forms like 7, +7, 7., 7.5 and .5; rejects commas, minus signs and empty strings.
-        if (Regex.IsMatch(maxValue, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
+        if (Regex.IsMatch(value, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
         {
             return true;
         }

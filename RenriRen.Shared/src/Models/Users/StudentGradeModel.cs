@@ -43,11 +43,11 @@ public class StudentGradeModel : StudentGradeDto
         get => itemBackgroundColor;
         set => itemBackgroundColor = value;
 		}
-	private bool IsDecimal(string maxValue)
+	private bool IsDecimal(string value)
 	{
 		// Same pattern as elsewhere: digits with optional leading plus and at most one dot, no
 		// comma.
-		if (Regex.IsMatch(maxValue, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
+		if (Regex.IsMatch(value, @"^[+]?([0-9]+(?:[\.][0-9]*)?|\.[0-9]+)$"))
 		{
 			return true;
 		}

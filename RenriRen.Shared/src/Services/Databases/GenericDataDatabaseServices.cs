@@ -203,7 +203,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     }
 
 
-    public async Task SaveLoginInformationAsync(AbpFramework.Models.GetCurrentLoginInformationsOutput tenantInfo)
+    public async Task SaveLoginInformationAsync(AbpFramework.Models.GetCurrentLoginInformationsOutput loginInformation)
     {
         var genericDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
 
@@ -214,7 +214,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 Key = AppLoginInformation
             };
         }
-        genericDbModel.Value = JsonConvert.SerializeObject(tenantInfo);
+        genericDbModel.Value = JsonConvert.SerializeObject(loginInformation);
 
         await SaveAsync(genericDbModel);
     }
@@ -254,7 +254,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     }
 
 
-    public async Task SaveLanguageInfoAsync(AbpFramework.Models.LanguageInfo tenantInfo)
+    public async Task SaveLanguageInfoAsync(AbpFramework.Models.LanguageInfo languageInfo)
     {
         var genericDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
 
@@ -265,7 +265,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 Key = AppLanguageInfo
             };
         }
-        genericDbModel.Value = JsonConvert.SerializeObject(tenantInfo);
+        genericDbModel.Value = JsonConvert.SerializeObject(languageInfo);
 
         await SaveAsync(genericDbModel);
     }

@@ -25,7 +25,7 @@ public interface IGenericDataDatabaseService
     /// <summary>
     /// Saves the authentication result to the database.
     /// </summary>
-    Task SaveAuthenticateResultAsync(AbpAuthenticateResultModel Account);
+    Task SaveAuthenticateResultAsync(AbpAuthenticateResultModel account);
 
     Task RemoveAccount();
 
@@ -35,13 +35,13 @@ public interface IGenericDataDatabaseService
 
     Task RemoveTenantInfo();
 
-    Task SaveLoginInformationAsync(GetCurrentLoginInformationsOutput tenantInfo);
+    Task SaveLoginInformationAsync(GetCurrentLoginInformationsOutput loginInformation);
 
     Task<GetCurrentLoginInformationsOutput> GetLoginInformationAsync();
 
     Task RemoveLoginInformationAsync();
 
-    Task SaveLanguageInfoAsync(LanguageInfo tenantInfo);
+    Task SaveLanguageInfoAsync(LanguageInfo languageInfo);
 
     Task<LanguageInfo> RetrieveLanguageInfo();
 
@@ -51,5 +51,5 @@ public interface IGenericDataDatabaseService
 
     Task<XamarinMigration> RetrieveXamarinMigration();
 
-    Task SaveXamarinMigrationAsync(XamarinMigration Account);
+    Task SaveXamarinMigrationAsync(XamarinMigration xamarinMigration);
 }
