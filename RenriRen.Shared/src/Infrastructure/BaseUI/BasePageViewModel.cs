@@ -75,9 +75,9 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             if (validateValue != null && !validateValue(backingStore, value))
                 return false;
 
-            var oldvalue = backingStore;
+            var oldValue = backingStore;
             backingStore = value;
-            onChanged?.Invoke(oldvalue, backingStore);
+            onChanged?.Invoke(oldValue, backingStore);
             OnPropertyChanged(propertyName);
             return true;
         }
@@ -256,8 +256,8 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             if (ex.StatusCode == System.Net.HttpStatusCode.Unauthorized) return;
             if (!hideExceptionMessage)
             {
-                var Title = Localize.LocalizeText.GetLocalize("Error");
-                var Message = string.Empty;
+                var title = Localize.LocalizeText.GetLocalize("Error");
+                var message = string.Empty;
                 if (ex.RequestError != null)
                 {
                     // RequestError is read as a JSON server error body; an empty or non-JSON body or
@@ -272,21 +272,21 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                     }
                     if (error?.error != null)
                     {
-                        Message = error.error.message;
+                        message = error.error.message;
                     }
                 }
                 // The loading popup is closed first so the alert is not left behind it.
                 await HideLoading();
-                ShowAlert(Title, Message);
+                ShowAlert(title, message);
             }
         }
 
         private async Task ManageUserFriendlyException(AbpFramework.UserFriendlyException ex)
         {
-            var Title = Localize.LocalizeText.GetLocalize("AppName");
-            var Message = ex.Message;
+            var title = Localize.LocalizeText.GetLocalize("AppName");
+            var message = ex.Message;
             await HideLoading();
-            ShowAlert(Title, Message);
+            ShowAlert(title, message);
         }
 
         /// <summary>

@@ -17,14 +17,14 @@ public class TeacherGradeModel : TeacherGradeDto, INotifyPropertyChanged
 	{
 			get
 			{
-					string Title = Course + " | " + LessonName;
-					if (Title.Length > 28)
+					string title = Course + " | " + LessonName;
+					if (title.Length > 28)
 					{
-							return Title.Substring(0, 23) + "...";
+							return title.Substring(0, 23) + "...";
 					}
 					else
 					{
-							return Title;
+							return title;
 					}
 			}
 	}

@@ -19,15 +19,15 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     /// The filter is a Func, not an Expression, so SQLite-net cannot turn it into SQL. The whole
     /// table is read and then filtered in memory.
     /// </summary>
-    private async Task<List<GenericDbModel>> GetAsync(Func<GenericDbModel, bool> predExpr = null)
+    private async Task<List<GenericDbModel>> GetAsync(Func<GenericDbModel, bool> predicate = null)
     {
         Init();
 
         var list = await Database.Table<GenericDbModel>().ToListAsync();
 
-        if (predExpr != null)
+        if (predicate != null)
         {
-            list = list.Where(predExpr).ToList();
+            list = list.Where(predicate).ToList();
         }
         return list;
     }
@@ -181,9 +181,9 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
 
     public async Task RemoveTenantInfo()
     {
-        GenericDbModel accountDbModel = await GetTenantInfoDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel tenantInfoDbModel = await GetTenantInfoDbModelAsync().ConfigureAwait(false);
+        if (tenantInfoDbModel != null)
+            await DeleteAsync(tenantInfoDbModel).ConfigureAwait(false);
     }
 
 
@@ -222,20 +222,20 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task<AbpFramework.Models.GetCurrentLoginInformationsOutput> GetLoginInformationAsync()
     {
         var dbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
-        AbpFramework.Models.GetCurrentLoginInformationsOutput tenantInfoModel = null;
+        AbpFramework.Models.GetCurrentLoginInformationsOutput loginInformationModel = null;
         if (dbModel != null && !string.IsNullOrEmpty(dbModel.Value))
         {
-            tenantInfoModel = JsonConvert.DeserializeObject<AbpFramework.Models.GetCurrentLoginInformationsOutput>(dbModel.Value);
+            loginInformationModel = JsonConvert.DeserializeObject<AbpFramework.Models.GetCurrentLoginInformationsOutput>(dbModel.Value);
         }
 
-        return tenantInfoModel;
+        return loginInformationModel;
     }
 
     public async Task RemoveLoginInformationAsync()
     {
-        GenericDbModel accountDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel loginInformationDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
+        if (loginInformationDbModel != null)
+            await DeleteAsync(loginInformationDbModel).ConfigureAwait(false);
     }
 
     private async Task<GenericDbModel> GetLanguageInfoDbModelAsync()
@@ -284,9 +284,9 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
 
     public async Task RemoveLanguageInfoAsync()
     {
-        GenericDbModel accountDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel languageInfoDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
+        if (languageInfoDbModel != null)
+            await DeleteAsync(languageInfoDbModel).ConfigureAwait(false);
     }
     public async Task StoreLanguageInfoAsync(AbpFramework.Models.LanguageInfo languageInfo)
     {
@@ -323,13 +323,13 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         var dbModel = await GetXamarinMigrationDbModelAsync().ConfigureAwait(false);
         // With no stored row, the result defaults to HasMigrate = false, so callers never get null
         // here.
-        XamarinMigration languageInfoModel = new XamarinMigration { HasMigrate = false };
+        XamarinMigration xamarinMigrationModel = new XamarinMigration { HasMigrate = false };
         if (dbModel != null && !string.IsNullOrEmpty(dbModel.Value))
         {
-            languageInfoModel = JsonConvert.DeserializeObject<XamarinMigration>(dbModel.Value);
+            xamarinMigrationModel = JsonConvert.DeserializeObject<XamarinMigration>(dbModel.Value);
         }
 
-        return languageInfoModel;
+        return xamarinMigrationModel;
     }
 
     public async Task SaveXamarinMigrationAsync(XamarinMigration xamarinMigration)
