@@ -70,7 +70,7 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
             // absolute route and does not replace the main page.
             if (Microsoft.Maui.Controls.Shell.Current != null && viewType == typeof(AppShell))
             {
-                await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"///DashboardTabView")
+                await Microsoft.Maui.Controls.Shell.Current.GoToAsync("///DashboardTabView")
                 .ConfigureAwait(false);
             }
             else if (Microsoft.Maui.Controls.Shell.Current == null)
@@ -106,7 +106,7 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
                 // The parameters travel under the single key "Parameters".
                 // BaseContentPage.ApplyQueryAttributes reads the first entry, so no other entries
                 // should be added.
-                await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"{route}", true, new Dictionary<string, object> { { "Parameters", parameter } });
+                await Microsoft.Maui.Controls.Shell.Current.GoToAsync(route, true, new Dictionary<string, object> { { "Parameters", parameter } });
             }
         });
     }

@@ -23,8 +23,7 @@ public class UtcToLocalTimeConverter : JsonConverter<DateTime>
         // kind, which ToLocalTime takes as UTC.
         if (DateTime.TryParse(reader.Value.ToString(), out DateTime utcDate))
         {
-            var timeZone = utcDate.ToLocalTime();
-            return timeZone;
+            return utcDate.ToLocalTime();
         }
         else
         {

@@ -31,8 +31,7 @@ public class AccountService : IAccountService, ISingletonAsImplementedInterfaces
     public async Task<IsTenantAvailableOutput> IsTenantAvailableByOrganizationalCode(IsTenantAvailableInput input)
     {
         // Sent through the anonymous post, unlike the other calls in this service.
-        var result = await ApiClient.PostAnonymousAsync<IsTenantAvailableOutput>("api/services/app/Account/IsTenantAvailableByOrganizationalCode", input);
-        return result;
+        return await ApiClient.PostAnonymousAsync<IsTenantAvailableOutput>("api/services/app/Account/IsTenantAvailableByOrganizationalCode", input);
     }
 
     public async Task<int> CanRegisterUserAsync(AbpRegisterModel abpRegisterModel)
@@ -45,13 +44,11 @@ public class AccountService : IAccountService, ISingletonAsImplementedInterfaces
     public async Task<GetCurrentLoginInformationsOutput> GetCurrentLoginInformations(string accessToken)
     {
         // The caller supplies the access token; no query input is sent.
-        var result = await ApiClient.GetAsync<GetCurrentLoginInformationsOutput>("api/services/app/Session/GetCurrentLoginInformations", null, accessToken);
-        return result;
+        return await ApiClient.GetAsync<GetCurrentLoginInformationsOutput>("api/services/app/Session/GetCurrentLoginInformations", null, accessToken);
     }
 
     public async Task<UpdateUserSignInTokenOutput> UpdateUserSignInToken()
     {
-        var result = await ApiClient.PutAsync<UpdateUserSignInTokenOutput>("api/services/app/Session/UpdateUserSignInToken");
-        return result;
+        return await ApiClient.PutAsync<UpdateUserSignInTokenOutput>("api/services/app/Session/UpdateUserSignInToken");
     }
 }

@@ -33,9 +33,7 @@ namespace RenriRen.Shared.Services
 
         public async Task<ListResultDto<StudentDashboardDiaryDto>> GetStudentDashboardDiary(StudentDashboardDiaryInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<StudentDashboardDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetStudentDashboardDiary"), input);
-
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentDashboardDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetStudentDashboardDiary"), input);
         }
         #endregion
 
@@ -43,30 +41,25 @@ namespace RenriRen.Shared.Services
 
         public async Task<ListResultDto<StudentDiaryDto>> GetStudentDiary(StudentDiaryInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<StudentDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetStudentDiary"), input);
-
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetStudentDiary"), input);
         }
 
         #region PARENT
         public async Task<ListResultDto<ParentStudentDto>> GetParentStudents(ParentStudentInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<ParentStudentDto>>(GetEndpoint(serviceUrlSegment, "GetParentStudents"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<ParentStudentDto>>(GetEndpoint(serviceUrlSegment, "GetParentStudents"), input);
         }
         #endregion
 
         #region GRAD
         public async Task<ListResultDto<StudentGradeFiltersDto>> GetStudentGradeFilters(StudentGradeFiltersInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<StudentGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetStudentGradeFilters"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetStudentGradeFilters"), input);
         }
 
         public async Task<ListResultDto<StudentGradeDto>> GetStudentGrade(StudentGradeInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<StudentGradeDto>>(GetEndpoint(serviceUrlSegment, "GetStudentGrade"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentGradeDto>>(GetEndpoint(serviceUrlSegment, "GetStudentGrade"), input);
         }
         #endregion
 
@@ -74,16 +67,14 @@ namespace RenriRen.Shared.Services
         #region ABSENCE
         public async Task<ListResultDto<StudentAbsenceFiltersDto>> GetStudentAbsenceFilters(StudentAbsenceFiltersInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<StudentAbsenceFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetStudentAbsenceFilters"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentAbsenceFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetStudentAbsenceFilters"), input);
         }
 
         public async Task<ListResultDto<StudentAbsenceDto>> GetStudentAbsence(StudentAbsenceInput input)
         {
             // Passes false as a third argument, unlike most reads here; GetUserNotifications does
             // the same.
-            var result = await ApiClient.GetAsync<ListResultDto<StudentAbsenceDto>>(GetEndpoint(serviceUrlSegment, "GetStudentAbsence"), input, false);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<StudentAbsenceDto>>(GetEndpoint(serviceUrlSegment, "GetStudentAbsence"), input, false);
         }
         #endregion
 
@@ -99,8 +90,7 @@ namespace RenriRen.Shared.Services
         public async Task<ListResultDto<TeacherDashboardDiaryDto>> GetTeacherDashboardDiary(TeacherDashboardDiaryInput input)
         {
 
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherDashboardDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherDashboardDiary"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherDashboardDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherDashboardDiary"), input);
         }
         #endregion
 
@@ -110,15 +100,13 @@ namespace RenriRen.Shared.Services
         /// </summary>
         public async Task<decimal> GetTeacherCurrentMonthHours(TeacherDashboardDiaryInput input)
         {
-            var result = await ApiClient.GetAsync<decimal>(GetEndpoint(serviceUrlSegment, "GetTeacherCurrentMonthHours"), input);
-            return result;
+            return await ApiClient.GetAsync<decimal>(GetEndpoint(serviceUrlSegment, "GetTeacherCurrentMonthHours"), input);
         }
 
         #region DIARY
         public async Task<ListResultDto<TeacherDiaryDto>> GetTeacherDiary(TeacherDiaryInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherDiary"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherDiary"), input);
         }
 
         #region ABSENCES
@@ -135,14 +123,12 @@ namespace RenriRen.Shared.Services
         #region GRADES
         public async Task<ListResultDto<TeacherGradeDto>> GetTeacherGrades(TeacherGradeInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherGradeDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGrades"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherGradeDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGrades"), input);
         }
 
         public async Task<ListResultDto<TeacherGradeFiltersDto>> GetTeacherGradeFilters(TeacherGradeFiltersInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGradeFilters"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGradeFilters"), input);
         }
 
         /// <summary>
@@ -151,8 +137,7 @@ namespace RenriRen.Shared.Services
         /// </summary>
         public async Task<ListResultDto<TeacherGradeFiltersDto>> GetTeacherGradeFiltersv2(TeacherGradeFiltersInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGradeFiltersv2"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherGradeFiltersDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherGradeFiltersv2"), input);
         }
 
         public async Task CreateOrEditStudentGradesInCourse(IList<StudentGradeCreateDto> input)
@@ -166,14 +151,12 @@ namespace RenriRen.Shared.Services
         #region COURSES
         public async Task<ListResultDto<TeacherCoursesDto>> GetTeacherCourses(TeacherCoursesInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCourses"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCourses"), input);
         }
 
         public async Task<ListResultDto<TeacherCoursesDto>> GetTeacherCoursesOnly(TeacherCoursesInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCoursesOnly"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCoursesOnly"), input);
         }
 
         /// <summary>
@@ -181,8 +164,7 @@ namespace RenriRen.Shared.Services
         /// </summary>
         public async Task<ListResultDto<TeacherCoursesDto>> GetTeacherCourseStudents(TeacherCourseStudentsInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCourseStudents"), input);
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<TeacherCoursesDto>>(GetEndpoint(serviceUrlSegment, "GetTeacherCourseStudents"), input);
         }
         #endregion
 
@@ -197,32 +179,26 @@ namespace RenriRen.Shared.Services
 
         public async Task<ListResultDto<AnnouncementsDto>> GetAnnouncements()
         {
-            var result = await ApiClient.GetAsync<ListResultDto<AnnouncementsDto>>(GetEndpoint(serviceUrlSegment, "GetAnnouncements"));
-
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<AnnouncementsDto>>(GetEndpoint(serviceUrlSegment, "GetAnnouncements"));
         }
 
         public async Task<OrganizationDataDto> GetOrganizationData(int tenantId)
         {
             // The anonymous object's property name becomes the parameter name, so TenantId must
             // match what the server expects.
-            var result = await ApiClient.GetAsync<OrganizationDataDto>(GetEndpoint(serviceUrlSegment, "GetOrganizationData"), new
+            return await ApiClient.GetAsync<OrganizationDataDto>(GetEndpoint(serviceUrlSegment, "GetOrganizationData"), new
             {
                 TenantId = tenantId
             });
-
-            return result;
         }
 
         public async Task<GetOrganizationPictureOutput> GetOrganizationPictureById(Guid organizationPictureId)
         {
             // Sent as Id, not OrganizationPictureId.
-            var result = await ApiClient.GetAsync<GetOrganizationPictureOutput>(GetEndpoint(serviceUrlSegment, "GetOrganizationPictureById"), new
+            return await ApiClient.GetAsync<GetOrganizationPictureOutput>(GetEndpoint(serviceUrlSegment, "GetOrganizationPictureById"), new
             {
                 Id = organizationPictureId
             });
-
-            return result;
         }
         #endregion
 
@@ -230,9 +206,7 @@ namespace RenriRen.Shared.Services
 
         public async Task<ListResultDto<EntityDiaryDto>> GetEntityDiary(EntityDiaryInput input)
         {
-            var result = await ApiClient.GetAsync<ListResultDto<EntityDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetEntityDiary"), input);
-
-            return result;
+            return await ApiClient.GetAsync<ListResultDto<EntityDiaryDto>>(GetEndpoint(serviceUrlSegment, "GetEntityDiary"), input);
         }
 
         public async Task CreateOrUpdatePushNotificationRegistration(EntityPushNotificationRegistration input)
@@ -246,24 +220,20 @@ namespace RenriRen.Shared.Services
         {
             // Sent as UserId, while GetUserNotifications sends the user as Id; each name must
             // match its own endpoint.
-            var result = await ApiClient.GetAsync<UserInfoDto>(GetEndpoint(serviceUrlSegment, "GetUserInfo"), new
+            return await ApiClient.GetAsync<UserInfoDto>(GetEndpoint(serviceUrlSegment, "GetUserInfo"), new
             {
                 UserId = userId
             });
-
-            return result;
         }
 
         public async Task<ListResultDto<NotificationDto>> GetUserNotifications(long userId)
         {
             // ConfigureAwait(false) only affects the rest of this method, which just returns; the
             // caller's own await keeps its context.
-            var result = await ApiClient.GetAsync<ListResultDto<NotificationDto>>(GetEndpoint(serviceUrlSegment, "GetUserNotifications"), new
+            return await ApiClient.GetAsync<ListResultDto<NotificationDto>>(GetEndpoint(serviceUrlSegment, "GetUserNotifications"), new
             {
                 Id = userId
             }, false).ConfigureAwait(false);
-
-            return result;
         }
 
         public async Task SetUserNotifications(SetNotificationInput setNotificationInput)

@@ -62,10 +62,9 @@ public class BaseContentPage : ContentPage, IQueryAttributable, RDC.Maui.Common.
     {
         base.OnNavigatedTo(args);
 
-        var content = Content;
         // A page whose root is a ScrollView is reset to the top on each visit. The scroll call is
         // not awaited.
-        if (content != null && content is ScrollView sv)
+        if (Content is ScrollView sv)
             sv.ScrollToAsync(0, 0, false);
 
         var viewModel = BindingContext as IBasePageViewModel;

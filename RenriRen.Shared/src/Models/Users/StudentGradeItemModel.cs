@@ -16,8 +16,7 @@ public class StudentGradeItemModel : StudentGradeItem, INotifyPropertyChanged
 			currentGradeValue = value;
 			if (currentGradeValue != null && currentGradeValue.Contains(","))
 			{
-				var tmpGrade = currentGradeValue.Replace(',', '.');
-				currentGradeValue = tmpGrade;
+				currentGradeValue = currentGradeValue.Replace(',', '.');
 			}
 			RaisePropertyChanged("CurrentGradeValue");
 		}

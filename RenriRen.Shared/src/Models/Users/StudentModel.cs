@@ -39,8 +39,7 @@ public class StudentModel : TeacherGradeFiltersDto.GradeCourseLesson.Student, IN
 			currentGradeValue = value;
 			if (currentGradeValue != null && currentGradeValue.Contains(","))
 			{
-				var tmpGrade = currentGradeValue.Replace(',', '.');
-				currentGradeValue = tmpGrade;
+				currentGradeValue = currentGradeValue.Replace(',', '.');
 			}
 			RaisePropertyChanged("CurrentGradeValue");
 		}

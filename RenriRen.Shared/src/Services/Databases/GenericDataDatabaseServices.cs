@@ -81,12 +81,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 return null;
             }
             // If more than one row has the same key, the first row returned wins.
-            var item = items.FirstOrDefault();
-            if (item == null)
-            {
-                return null;
-            }
-            return item;
+            return items.FirstOrDefault();
         }
         catch (Exception)
         {
@@ -141,12 +136,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
@@ -194,12 +184,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
@@ -245,12 +230,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
@@ -311,12 +291,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
     public async Task<XamarinMigration> RetrieveXamarinMigration()
     {
