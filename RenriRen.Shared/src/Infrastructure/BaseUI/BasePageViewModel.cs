@@ -108,7 +108,6 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
         {
             NavigationService = dependencyObj.NavigationService;
             ApplicationContext = dependencyObj.ApplicationContext;
-            NavigationService = dependencyObj.NavigationService;
             PopupNavigation = dependencyObj.PopupNavigation;
             GenericDataDatabaseService = dependencyObj.GenericDataDatabaseService;
             BackButtonCommand = new AsyncCommand(BackButtonAsync);
