@@ -28,7 +28,6 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
     /// </summary>
     public class BasePageViewModel : IBasePageViewModel, ISingletonAsSelf
     {
-#pragma warning restore CS8618 // Non-nullable field 'Parameters' must contain a value when exiting constructor. Consider declaring as nullable.
         public event PropertyChangedEventHandler? PropertyChanged;
 
         protected bool IsOnLoad;
