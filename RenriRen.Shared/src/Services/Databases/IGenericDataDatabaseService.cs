@@ -7,12 +7,13 @@ namespace RenriRen.Shared.Services.Databases;
 
 /// <summary>
 /// Local store for session data: auth result, tenant, login info, language and the XamarinMigration
-/// record. RemoveAll empties the whole database, while each Remove method clears one kind of data.
+/// record. RemoveAll clears the account, tenant, login and language data, while each Remove method
+/// clears one kind of data.
 /// </summary>
 public interface IGenericDataDatabaseService
 {
     /// <summary>
-    /// Empty the whole database
+    /// Clears the account, tenant, login and language data; the XamarinMigration record stays.
     /// </summary>
     /// <returns>Async Task</returns>
     Task RemoveAll();
