@@ -185,7 +185,7 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                 if (ex is AbpFramework.UserFriendlyException userFriendlyException)
                     await ManageUserFriendlyException(userFriendlyException);
                 // An expired refresh token signs the user out before failCallback runs.
-                if (ex is AbpFramework.RefreshTokenExpiredException refreshTokenExpiredException)
+                if (ex is AbpFramework.RefreshTokenExpiredException)
                 {
                     await LogOut().ConfigureAwait(false);
                 }
@@ -216,7 +216,7 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
 
                 if (ex is AbpFramework.UserFriendlyException userFriendlyException)
                     await ManageUserFriendlyException(userFriendlyException);
-                if (ex is AbpFramework.RefreshTokenExpiredException refreshTokenExpiredException)
+                if (ex is AbpFramework.RefreshTokenExpiredException)
                 {
                     await LogOut().ConfigureAwait(false);
                 }
