@@ -48,14 +48,14 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
         return InternalNavigateToAsync(typeof(TView), parameter);
     }
 
-    public Task NavigateToAsync(System.Type viewModelType)
+    public Task NavigateToAsync(System.Type viewType)
     {
-        return InternalNavigateToAsync(viewModelType);
+        return InternalNavigateToAsync(viewType);
     }
 
-    public Task NavigateToAsync(System.Type viewModelType, IParameters parameter)
+    public Task NavigateToAsync(System.Type viewType, IParameters parameter)
     {
-        return InternalNavigateToAsync(viewModelType, parameter);
+        return InternalNavigateToAsync(viewType, parameter);
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
             // absolute route and does not replace the main page.
             if (Microsoft.Maui.Controls.Shell.Current != null && viewType == typeof(AppShell))
             {
-                await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"///DashboardTabView")
+                await Microsoft.Maui.Controls.Shell.Current.GoToAsync("///DashboardTabView")
                 .ConfigureAwait(false);
             }
             else if (Microsoft.Maui.Controls.Shell.Current == null)
@@ -106,7 +106,7 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
                 // The parameters travel under the single key "Parameters".
                 // BaseContentPage.ApplyQueryAttributes reads the first entry, so no other entries
                 // should be added.
-                await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"{route}", true, new Dictionary<string, object> { { "Parameters", parameter } });
+                await Microsoft.Maui.Controls.Shell.Current.GoToAsync(route, true, new Dictionary<string, object> { { "Parameters", parameter } });
             }
         });
     }
@@ -233,9 +233,9 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
     /// This requires an active Shell and a route registered under the view's class name. The "///"
     /// prefix resets the navigation stack to that route.
     /// </summary>
-    async Task NavigateBackToAsync(System.Type View, IParameters parameter = null)
+    async Task NavigateBackToAsync(System.Type viewType, IParameters parameter = null)
     {
-        var viewName = View.Name;
+        var viewName = viewType.Name;
 
         await Microsoft.Maui.Controls.Shell.Current.GoToAsync($"///{viewName}", true, new Dictionary<string, object> { { "Parameters", parameter } }).ConfigureAwait(false);
     }

@@ -28,7 +28,6 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
     /// </summary>
     public class BasePageViewModel : IBasePageViewModel, ISingletonAsSelf
     {
-#pragma warning restore CS8618 // Non-nullable field 'Parameters' must contain a value when exiting constructor. Consider declaring as nullable.
         public event PropertyChangedEventHandler? PropertyChanged;
 
         protected bool IsOnLoad;
@@ -75,9 +74,9 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             if (validateValue != null && !validateValue(backingStore, value))
                 return false;
 
-            var oldvalue = backingStore;
+            var oldValue = backingStore;
             backingStore = value;
-            onChanged?.Invoke(oldvalue, backingStore);
+            onChanged?.Invoke(oldValue, backingStore);
             OnPropertyChanged(propertyName);
             return true;
         }
@@ -108,7 +107,6 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
         {
             NavigationService = dependencyObj.NavigationService;
             ApplicationContext = dependencyObj.ApplicationContext;
-            NavigationService = dependencyObj.NavigationService;
             PopupNavigation = dependencyObj.PopupNavigation;
             GenericDataDatabaseService = dependencyObj.GenericDataDatabaseService;
             BackButtonCommand = new AsyncCommand(BackButtonAsync);
@@ -187,7 +185,7 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                 if (ex is AbpFramework.UserFriendlyException userFriendlyException)
                     await ManageUserFriendlyException(userFriendlyException);
                 // An expired refresh token signs the user out before failCallback runs.
-                if (ex is AbpFramework.RefreshTokenExpiredException refreshTokenExpiredException)
+                if (ex is AbpFramework.RefreshTokenExpiredException)
                 {
                     await LogOut().ConfigureAwait(false);
                 }
@@ -218,7 +216,7 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
 
                 if (ex is AbpFramework.UserFriendlyException userFriendlyException)
                     await ManageUserFriendlyException(userFriendlyException);
-                if (ex is AbpFramework.RefreshTokenExpiredException refreshTokenExpiredException)
+                if (ex is AbpFramework.RefreshTokenExpiredException)
                 {
                     await LogOut().ConfigureAwait(false);
                 }
@@ -256,8 +254,8 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
             if (ex.StatusCode == System.Net.HttpStatusCode.Unauthorized) return;
             if (!hideExceptionMessage)
             {
-                var Title = Localize.LocalizeText.GetLocalize("Error");
-                var Message = string.Empty;
+                var title = Localize.LocalizeText.GetLocalize("Error");
+                var message = string.Empty;
                 if (ex.RequestError != null)
                 {
                     // RequestError is read as a JSON server error body; an empty or non-JSON body or
@@ -272,21 +270,21 @@ namespace RenriRen.Shared.Infrastructure.BaseUI
                     }
                     if (error?.error != null)
                     {
-                        Message = error.error.message;
+                        message = error.error.message;
                     }
                 }
                 // The loading popup is closed first so the alert is not left behind it.
                 await HideLoading();
-                ShowAlert(Title, Message);
+                ShowAlert(title, message);
             }
         }
 
         private async Task ManageUserFriendlyException(AbpFramework.UserFriendlyException ex)
         {
-            var Title = Localize.LocalizeText.GetLocalize("AppName");
-            var Message = ex.Message;
+            var title = Localize.LocalizeText.GetLocalize("AppName");
+            var message = ex.Message;
             await HideLoading();
-            ShowAlert(Title, Message);
+            ShowAlert(title, message);
         }
 
         /// <summary>

@@ -19,15 +19,15 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     /// The filter is a Func, not an Expression, so SQLite-net cannot turn it into SQL. The whole
     /// table is read and then filtered in memory.
     /// </summary>
-    private async Task<List<GenericDbModel>> GetAsync(Func<GenericDbModel, bool> predExpr = null)
+    private async Task<List<GenericDbModel>> GetAsync(Func<GenericDbModel, bool> predicate = null)
     {
         Init();
 
         var list = await Database.Table<GenericDbModel>().ToListAsync();
 
-        if (predExpr != null)
+        if (predicate != null)
         {
-            list = list.Where(predExpr).ToList();
+            list = list.Where(predicate).ToList();
         }
         return list;
     }
@@ -81,12 +81,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 return null;
             }
             // If more than one row has the same key, the first row returned wins.
-            var item = items.FirstOrDefault();
-            if (item == null)
-            {
-                return null;
-            }
-            return item;
+            return items.FirstOrDefault();
         }
         catch (Exception)
         {
@@ -141,12 +136,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
@@ -181,9 +171,9 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
 
     public async Task RemoveTenantInfo()
     {
-        GenericDbModel accountDbModel = await GetTenantInfoDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel tenantInfoDbModel = await GetTenantInfoDbModelAsync().ConfigureAwait(false);
+        if (tenantInfoDbModel != null)
+            await DeleteAsync(tenantInfoDbModel).ConfigureAwait(false);
     }
 
 
@@ -194,16 +184,11 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
-    public async Task SaveLoginInformationAsync(AbpFramework.Models.GetCurrentLoginInformationsOutput tenantInfo)
+    public async Task SaveLoginInformationAsync(AbpFramework.Models.GetCurrentLoginInformationsOutput loginInformation)
     {
         var genericDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
 
@@ -214,7 +199,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 Key = AppLoginInformation
             };
         }
-        genericDbModel.Value = JsonConvert.SerializeObject(tenantInfo);
+        genericDbModel.Value = JsonConvert.SerializeObject(loginInformation);
 
         await SaveAsync(genericDbModel);
     }
@@ -222,20 +207,20 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
     public async Task<AbpFramework.Models.GetCurrentLoginInformationsOutput> GetLoginInformationAsync()
     {
         var dbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
-        AbpFramework.Models.GetCurrentLoginInformationsOutput tenantInfoModel = null;
+        AbpFramework.Models.GetCurrentLoginInformationsOutput loginInformationModel = null;
         if (dbModel != null && !string.IsNullOrEmpty(dbModel.Value))
         {
-            tenantInfoModel = JsonConvert.DeserializeObject<AbpFramework.Models.GetCurrentLoginInformationsOutput>(dbModel.Value);
+            loginInformationModel = JsonConvert.DeserializeObject<AbpFramework.Models.GetCurrentLoginInformationsOutput>(dbModel.Value);
         }
 
-        return tenantInfoModel;
+        return loginInformationModel;
     }
 
     public async Task RemoveLoginInformationAsync()
     {
-        GenericDbModel accountDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel loginInformationDbModel = await GetLoginInformationDbModelAsync().ConfigureAwait(false);
+        if (loginInformationDbModel != null)
+            await DeleteAsync(loginInformationDbModel).ConfigureAwait(false);
     }
 
     private async Task<GenericDbModel> GetLanguageInfoDbModelAsync()
@@ -245,16 +230,11 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
 
 
-    public async Task SaveLanguageInfoAsync(AbpFramework.Models.LanguageInfo tenantInfo)
+    public async Task SaveLanguageInfoAsync(AbpFramework.Models.LanguageInfo languageInfo)
     {
         var genericDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
 
@@ -265,7 +245,7 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
                 Key = AppLanguageInfo
             };
         }
-        genericDbModel.Value = JsonConvert.SerializeObject(tenantInfo);
+        genericDbModel.Value = JsonConvert.SerializeObject(languageInfo);
 
         await SaveAsync(genericDbModel);
     }
@@ -284,9 +264,9 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
 
     public async Task RemoveLanguageInfoAsync()
     {
-        GenericDbModel accountDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
-        if (accountDbModel != null)
-            await DeleteAsync(accountDbModel).ConfigureAwait(false);
+        GenericDbModel languageInfoDbModel = await GetLanguageInfoDbModelAsync().ConfigureAwait(false);
+        if (languageInfoDbModel != null)
+            await DeleteAsync(languageInfoDbModel).ConfigureAwait(false);
     }
     public async Task StoreLanguageInfoAsync(AbpFramework.Models.LanguageInfo languageInfo)
     {
@@ -311,25 +291,20 @@ public class GenericDataDatabaseServices : GenericDatabaseServices, IGenericData
         {
             return null;
         }
-        var item = items.FirstOrDefault();
-        if (item == null)
-        {
-            return null;
-        }
-        return item;
+        return items.FirstOrDefault();
     }
     public async Task<XamarinMigration> RetrieveXamarinMigration()
     {
         var dbModel = await GetXamarinMigrationDbModelAsync().ConfigureAwait(false);
         // With no stored row, the result defaults to HasMigrate = false, so callers never get null
         // here.
-        XamarinMigration languageInfoModel = new XamarinMigration { HasMigrate = false };
+        XamarinMigration xamarinMigrationModel = new XamarinMigration { HasMigrate = false };
         if (dbModel != null && !string.IsNullOrEmpty(dbModel.Value))
         {
-            languageInfoModel = JsonConvert.DeserializeObject<XamarinMigration>(dbModel.Value);
+            xamarinMigrationModel = JsonConvert.DeserializeObject<XamarinMigration>(dbModel.Value);
         }
 
-        return languageInfoModel;
+        return xamarinMigrationModel;
     }
 
     public async Task SaveXamarinMigrationAsync(XamarinMigration xamarinMigration)

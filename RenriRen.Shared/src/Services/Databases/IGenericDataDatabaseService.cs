@@ -7,12 +7,13 @@ namespace RenriRen.Shared.Services.Databases;
 
 /// <summary>
 /// Local store for session data: auth result, tenant, login info, language and the XamarinMigration
-/// record. RemoveAll empties the whole database, while each Remove method clears one kind of data.
+/// record. RemoveAll clears the account, tenant, login and language data, while each Remove method
+/// clears one kind of data.
 /// </summary>
 public interface IGenericDataDatabaseService
 {
     /// <summary>
-    /// Empty the whole database
+    /// Clears the account, tenant, login and language data; the XamarinMigration record stays.
     /// </summary>
     /// <returns>Async Task</returns>
     Task RemoveAll();
@@ -25,7 +26,7 @@ public interface IGenericDataDatabaseService
     /// <summary>
     /// Saves the authentication result to the database.
     /// </summary>
-    Task SaveAuthenticateResultAsync(AbpAuthenticateResultModel Account);
+    Task SaveAuthenticateResultAsync(AbpAuthenticateResultModel account);
 
     Task RemoveAccount();
 
@@ -35,13 +36,13 @@ public interface IGenericDataDatabaseService
 
     Task RemoveTenantInfo();
 
-    Task SaveLoginInformationAsync(GetCurrentLoginInformationsOutput tenantInfo);
+    Task SaveLoginInformationAsync(GetCurrentLoginInformationsOutput loginInformation);
 
     Task<GetCurrentLoginInformationsOutput> GetLoginInformationAsync();
 
     Task RemoveLoginInformationAsync();
 
-    Task SaveLanguageInfoAsync(LanguageInfo tenantInfo);
+    Task SaveLanguageInfoAsync(LanguageInfo languageInfo);
 
     Task<LanguageInfo> RetrieveLanguageInfo();
 
@@ -51,5 +52,5 @@ public interface IGenericDataDatabaseService
 
     Task<XamarinMigration> RetrieveXamarinMigration();
 
-    Task SaveXamarinMigrationAsync(XamarinMigration Account);
+    Task SaveXamarinMigrationAsync(XamarinMigration xamarinMigration);
 }
