@@ -154,7 +154,7 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
     {
         if (currentTabbarview != null)
         {
-            //validar se fica visivel
+            // check whether the bar stays visible
             var TabBarVisible = !e.Current.Location.OriginalString.Contains("LoginView")
                                       && !e.Current.Location.OriginalString.Contains("RegisterView")
                                       && !e.Current.Location.OriginalString.Contains("CreatePasswordView")
