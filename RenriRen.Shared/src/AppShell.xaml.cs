@@ -7,7 +7,6 @@ using RenriRen.Shared.Area.Notifications.View;
 using RenriRen.Shared.Area.ParentAndStudent.View;
 using RenriRen.Shared.Area.Teacher.View;
 using SimpleToolkit.SimpleShell;
-using RenriRen.Shared.Area.Authentication.View;
 using RenriRen.Shared.Controls;
 using RDC.Maui.Common;
 using RenriRen.Shared.Infrastructure.Interfaces;
