@@ -52,20 +52,20 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
 
         // The user type is read once here. RefreshTabAndPages reads it again when the login page
         // is left.
-        var getUserType =ApplicationContext.GetUserType();
+        var userType =ApplicationContext.GetUserType();
 
 
         // Dashboard and Notifications are visible to every role. Each tab's route is its PageType
         // name, which TabBarViewCurrentPageChanged relies on.
         AddTab(dashboardView, PageType.DashboardTabView);
-        AddTab(diaryView, PageType.DiaryTabView, getUserType.Equals(UserType.Teacher));
-        AddTab(diaryParentAndStudentView, PageType.DiaryParentAndStudentTabView, getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student));
+        AddTab(diaryView, PageType.DiaryTabView, userType.Equals(UserType.Teacher));
+        AddTab(diaryParentAndStudentView, PageType.DiaryParentAndStudentTabView, userType.Equals(UserType.Parent) || userType.Equals(UserType.Student));
 
-        AddTab(gradesView, PageType.GradesView, getUserType.Equals(UserType.Teacher));
-        AddTab(gradesParentAndStudentView, PageType.GradesParentAndStudentTabView, getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student));
+        AddTab(gradesView, PageType.GradesView, userType.Equals(UserType.Teacher));
+        AddTab(gradesParentAndStudentView, PageType.GradesParentAndStudentTabView, userType.Equals(UserType.Parent) || userType.Equals(UserType.Student));
 
-        AddTab(groupsView, PageType.GroupsTabView, getUserType.Equals(UserType.Teacher));
-        AddTab(absencesView, PageType.AbsencesTabView, getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student));
+        AddTab(groupsView, PageType.GroupsTabView, userType.Equals(UserType.Teacher));
+        AddTab(absencesView, PageType.AbsencesTabView, userType.Equals(UserType.Parent) || userType.Equals(UserType.Student));
 
         AddTab(notificationsView, PageType.NotificationTabView);
 
@@ -76,27 +76,27 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
 
         tabBarView.DiaryLabel = LocalizeText.GetLocalize("Calendar");
         tabBarView.DiaryIcon = "calendar_icon";
-        tabBarView.DiaryVisible = getUserType.Equals(UserType.Teacher);
+        tabBarView.DiaryVisible = userType.Equals(UserType.Teacher);
 
         tabBarView.DiaryParentAndStudentLabel = LocalizeText.GetLocalize("Calendar");
         tabBarView.DiaryParentAndStudentIcon = "calendar_icon";
-        tabBarView.DiaryParentAndStudentVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
+        tabBarView.DiaryParentAndStudentVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
 
         tabBarView.GradesLabel = LocalizeText.GetLocalize("Grades");
         tabBarView.GradesIcon = "grades_icon";
-        tabBarView.GradesVisible = getUserType.Equals(UserType.Teacher);
+        tabBarView.GradesVisible = userType.Equals(UserType.Teacher);
 
         tabBarView.GradesParentAndStudentLabel = LocalizeText.GetLocalize("Grades");
         tabBarView.GradesParentAndStudentIcon = "grades_icon";
-        tabBarView.GradesParentAndStudentVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
+        tabBarView.GradesParentAndStudentVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
 
         tabBarView.GroupsLabel = LocalizeText.GetLocalize("Groups");
         tabBarView.GroupsIcon = "groups_icon";
-        tabBarView.GroupsVisible = getUserType.Equals(UserType.Teacher);
+        tabBarView.GroupsVisible = userType.Equals(UserType.Teacher);
 
         tabBarView.AbsencesLabel = LocalizeText.GetLocalize("Absences");
         tabBarView.AbsencesIcon = "absences_icon";
-        tabBarView.AbsencesVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
+        tabBarView.AbsencesVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
 
 
         tabBarView.NotificationsLabel = LocalizeText.GetLocalize("Notifications");
@@ -235,18 +235,18 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
         MainThreadHelper.ExecuteOnMainThread(() =>
         {
 
-            var getUserType = ApplicationContext.GetUserType();
+            var userType = ApplicationContext.GetUserType();
 
 
-            currentTabbarview.DiaryParentAndStudentVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
-            currentTabbarview.DiaryVisible = getUserType.Equals(UserType.Teacher);
+            currentTabbarview.DiaryParentAndStudentVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
+            currentTabbarview.DiaryVisible = userType.Equals(UserType.Teacher);
 
-            currentTabbarview.GradesParentAndStudentVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
-            currentTabbarview.GradesVisible = getUserType.Equals(UserType.Teacher);
+            currentTabbarview.GradesParentAndStudentVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
+            currentTabbarview.GradesVisible = userType.Equals(UserType.Teacher);
 
 
-            currentTabbarview.AbsencesVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
-            currentTabbarview.GroupsVisible = getUserType.Equals(UserType.Teacher);
+            currentTabbarview.AbsencesVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
+            currentTabbarview.GroupsVisible = userType.Equals(UserType.Teacher);
 
             foreach (var item in appShell.tabBar.Items)
             {
@@ -255,7 +255,7 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
                     || item.Route == PageType.GradesView.ToString()
                     || item.Route == PageType.GroupsTabView.ToString())
                 {
-                    item.IsVisible = getUserType.Equals(UserType.Teacher);
+                    item.IsVisible = userType.Equals(UserType.Teacher);
                     continue;
                 }
 
@@ -263,7 +263,7 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
                     || item.Route == PageType.GradesParentAndStudentTabView.ToString()
                     || item.Route == PageType.AbsencesTabView.ToString())
                 {
-                    item.IsVisible = getUserType.Equals(UserType.Parent) || getUserType.Equals(UserType.Student);
+                    item.IsVisible = userType.Equals(UserType.Parent) || userType.Equals(UserType.Student);
                     continue;
                 }
 
