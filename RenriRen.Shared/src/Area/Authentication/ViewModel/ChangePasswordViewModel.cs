@@ -72,8 +72,8 @@ public class ChangePasswordViewModel : BasePageViewModel
         base.OnApplyParameters(parameters);
         if (parameters == null) return;
         if (!(parameters is ChangePasswordParameter)) return;
-        var _ChangePasswordParameter = (ChangePasswordParameter)parameters;
-        this.authenticateResultModel = _ChangePasswordParameter.authenticateResultModel;
+        var changePasswordParameter = (ChangePasswordParameter)parameters;
+        this.authenticateResultModel = changePasswordParameter.authenticateResultModel;
 
     }
     public override void OnNavigatedTo()
@@ -84,10 +84,10 @@ public class ChangePasswordViewModel : BasePageViewModel
         StateColor = Color.FromArgb("#E86262");
         if (Parameter == null) return;
         if (!(Parameter is ChangePasswordParameter)) return;
-        var _ChangePasswordParameter = (ChangePasswordParameter)Parameter;
+        var changePasswordParameter = (ChangePasswordParameter)Parameter;
         // Re-read here as well as in OnApplyParameters, so the reset data is taken from Parameter
         // whichever of the two runs.
-        this.authenticateResultModel = _ChangePasswordParameter.authenticateResultModel;
+        this.authenticateResultModel = changePasswordParameter.authenticateResultModel;
 
     }
 
@@ -176,15 +176,15 @@ public class ChangePasswordViewModel : BasePageViewModel
     Task SetPasswordValidations()
     {
 
-        var _additems = PasswordValidationHelper.UpdateHelpBorder(NewPassword, PasswordValidations.ToList());
+        var updatedItems = PasswordValidationHelper.UpdateHelpBorder(NewPassword, PasswordValidations.ToList());
 
         for (int i = 0; i < PasswordValidations.Count; i++)
         {
             // Assumes UpdateHelpBorder returns an item for every Type in PasswordValidations; a
             // missing Type gives null here.
-            var _item = _additems.FirstOrDefault(w => w.Type == PasswordValidations[i].Type);
-            PasswordValidations[i].Icon = _item.Icon;
-            PasswordValidations[i].Color = _item.Color;
+            var updatedItem = updatedItems.FirstOrDefault(w => w.Type == PasswordValidations[i].Type);
+            PasswordValidations[i].Icon = updatedItem.Icon;
+            PasswordValidations[i].Color = updatedItem.Color;
         }
         Validation();
         return Task.CompletedTask;
