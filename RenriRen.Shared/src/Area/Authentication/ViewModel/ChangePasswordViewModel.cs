@@ -41,8 +41,8 @@ public class ChangePasswordViewModel : BasePageViewModel
     /// Each keystroke refreshes the rule list and the enabled state; the returned task is discarded
     /// because SetPasswordValidations finishes synchronously.
     /// </summary>
-    public string NewPassword { get => _NewPassword; set => SetProperty(ref _NewPassword, value, onChanged: (o, n) => { var t = SetPasswordValidations(); }); }
-    public string NewPasswordConfirm { get => _NewPasswordConfirm; set => SetProperty(ref _NewPasswordConfirm, value, onChanged: (o, n) => { var t = SetPasswordValidations(); }); }
+    public string NewPassword { get => _NewPassword; set => SetProperty(ref _NewPassword, value, onChanged: (o, n) => { _ = SetPasswordValidations(); }); }
+    public string NewPasswordConfirm { get => _NewPasswordConfirm; set => SetProperty(ref _NewPasswordConfirm, value, onChanged: (o, n) => { _ = SetPasswordValidations(); }); }
     public bool IsCreatePasswordEnabled { get => _IsCreatePasswordEnabled; set => SetProperty(ref _IsCreatePasswordEnabled, value); }
     public bool HasErrorPassWordValidation { get => _HasErrorPassWordValidation; set => SetProperty(ref _HasErrorPassWordValidation, value); }
     public ObservableRangeCollection<PasswordValidation> PasswordValidations { get => _PasswordValidations; set => SetProperty(ref _PasswordValidations, value); }
