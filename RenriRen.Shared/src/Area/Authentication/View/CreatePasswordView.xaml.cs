@@ -9,21 +9,21 @@ public partial class CreatePasswordView : BaseContentPage
 	{
 		BindingContext = createPasswordViewModel;
 		InitializeComponent();
-        // grid holds the rules panel and shares row 1 with the icon, so hiding it at start shows
-        // the icon until an entry takes focus.
-        grid.IsVisible = false;
+        // passwordRulesPanel holds the rules and shares row 1 with the icon, so hiding it at
+        // start shows the icon until an entry takes focus.
+        passwordRulesPanel.IsVisible = false;
     }
 
     /// <summary>
     /// Both password entries use these handlers, so the panel shows while either one has focus.
     /// </summary>
-    private void Entry_Focused(object sender, FocusEventArgs e)
+    private void PasswordEntry_Focused(object sender, FocusEventArgs e)
     {
-        grid.IsVisible = true;
+        passwordRulesPanel.IsVisible = true;
     }
 
-    private void Entry_Unfocused(object sender, FocusEventArgs e)
+    private void PasswordEntry_Unfocused(object sender, FocusEventArgs e)
     {
-        grid.IsVisible = false;
+        passwordRulesPanel.IsVisible = false;
     }
 }
