@@ -60,26 +60,26 @@ public class ChoosePhotoSource : PopupPage
 
         Grid.SetRow(cameraBtn, 2);
 
-        var stackLayout = new Grid()
+        var grid = new Grid()
         { 
             HorizontalOptions = LayoutOptions.Fill, 
             VerticalOptions = LayoutOptions.Fill,
             RowDefinitions = new RowDefinitionCollection { new RowDefinition() { Height = GridLength.Star }, new RowDefinition() { Height = GridLength.Star }, new RowDefinition() { Height = GridLength.Star } } };
-        stackLayout.Children.Add(label);
-        stackLayout.Children.Add(pickFromGalleryBtn);
-        stackLayout.Children.Add(cameraBtn);
+        grid.Children.Add(label);
+        grid.Children.Add(pickFromGalleryBtn);
+        grid.Children.Add(cameraBtn);
 
         // Fixed 300 by 200 card; longer localized texts must fit this size.
-        var frame = new Border()
+        var card = new Border()
         {
             WidthRequest = 300,
             HeightRequest = 200,
             BackgroundColor = Application.Current.Resources.TryGetColor("WhiteColor"),
-            Content = stackLayout
+            Content = grid
         };
 
 
-        Content = frame;
+        Content = card;
     }
 
 
