@@ -26,7 +26,7 @@ public partial class DashboardView : BaseContentPage
     private ScrollView scrollCards;
     private Syncfusion.Maui.ListView.SfListView childCard;
     private FlyoutMenuView UtilityPopupView;
-    private BoxView utilityBlurBeatBlock;
+    private BoxView dimmingBackdrop;
 
     /// <summary>
     /// OnViewModelAssigned uses the controls, so it runs once InitializeComponent has built them.
@@ -336,9 +336,9 @@ public partial class DashboardView : BaseContentPage
         mainGrid.Children.Add(childrenGrid);
 
         // The burger's menu popup, and the shade over the page while it is open.
-        utilityBlurBeatBlock = new BoxView { Color = Colors.Black, Opacity = 0.3, ZIndex = 2 };
-        Grid.SetRowSpan(utilityBlurBeatBlock, 4);
-        mainGrid.Children.Add(utilityBlurBeatBlock);
+        dimmingBackdrop = new BoxView { Color = Colors.Black, Opacity = 0.3, ZIndex = 2 };
+        Grid.SetRowSpan(dimmingBackdrop, 4);
+        mainGrid.Children.Add(dimmingBackdrop);
         UtilityPopupView = ServiceHelper.GetService<FlyoutMenuView>();
         UtilityPopupView.Closed += UtilityPopupView_Closed;
 
@@ -371,8 +371,8 @@ public partial class DashboardView : BaseContentPage
     {
         _viewModel = (DashboardViewModel)BindingContext;
 
-        //Blur Beat Block Hidden
-        utilityBlurBeatBlock.IsVisible = false;
+        // The backdrop starts hidden.
+        dimmingBackdrop.IsVisible = false;
 
         notifications.SelectionChanged += Notifications_SelectionChanged;
         childCard.SelectionChanged += ChildCard_SelectionChanged;
@@ -427,15 +427,15 @@ public partial class DashboardView : BaseContentPage
     /// </summary>
     public void utilityPopupIsClosed()
     {
-        utilityBlurBeatBlock.IsVisible = false;
-        utilityBlurBeatBlock.InputTransparent = false;
+        dimmingBackdrop.IsVisible = false;
+        dimmingBackdrop.InputTransparent = false;
     }
 
 
     private async void OnBurgerClicked(object sender, EventArgs e)
     {
-        //First, blur the background.
-        utilityBlurBeatBlock.IsVisible = true;
+        // First, dim the page behind the menu.
+        dimmingBackdrop.IsVisible = true;
         await _viewModel.UtilityFiltering();
     }
 
