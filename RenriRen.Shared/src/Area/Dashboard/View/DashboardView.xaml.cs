@@ -25,7 +25,7 @@ public partial class DashboardView : BaseContentPage
     private CollectionView notifications;
     private ScrollView scrollCards;
     private Syncfusion.Maui.ListView.SfListView childCard;
-    private FlyoutMenuView UtilityPopupView;
+    private FlyoutMenuView flyoutMenuView;
     private BoxView dimmingBackdrop;
 
     /// <summary>
@@ -339,8 +339,8 @@ public partial class DashboardView : BaseContentPage
         dimmingBackdrop = new BoxView { Color = Colors.Black, Opacity = 0.3, ZIndex = 2 };
         Grid.SetRowSpan(dimmingBackdrop, 4);
         mainGrid.Children.Add(dimmingBackdrop);
-        UtilityPopupView = ServiceHelper.GetService<FlyoutMenuView>();
-        UtilityPopupView.Closed += UtilityPopupView_Closed;
+        flyoutMenuView = ServiceHelper.GetService<FlyoutMenuView>();
+        flyoutMenuView.Closed += FlyoutMenuView_Closed;
 
         pageScroll.Content = mainGrid;
         Content = pageScroll;
@@ -414,18 +414,18 @@ public partial class DashboardView : BaseContentPage
 
         // Only close the popup if it is on the Mopups stack, so leaving the page never closes one
         // that is not open.
-        if (Mopups.Services.MopupService.Instance.PopupStack.Contains(UtilityPopupView))
-            UtilityPopupView.ClosePopup();
+        if (Mopups.Services.MopupService.Instance.PopupStack.Contains(flyoutMenuView))
+            flyoutMenuView.ClosePopup();
     }
-    private void UtilityPopupView_Closed(object sender, EventArgs e)
+    private void FlyoutMenuView_Closed(object sender, EventArgs e)
     {
-        utilityPopupIsClosed();
+        OnFlyoutMenuClosed();
     }
 
     /// <summary>
-    /// Inactive background post-filter operations
+    /// Hides the backdrop once the menu popup has closed.
     /// </summary>
-    public void utilityPopupIsClosed()
+    public void OnFlyoutMenuClosed()
     {
         dimmingBackdrop.IsVisible = false;
         dimmingBackdrop.InputTransparent = false;
@@ -436,7 +436,7 @@ public partial class DashboardView : BaseContentPage
     {
         // First, dim the page behind the menu.
         dimmingBackdrop.IsVisible = true;
-        await _viewModel.UtilityFiltering();
+        await _viewModel.OpenFlyoutMenu();
     }
 
     /// <summary>

@@ -1656,7 +1656,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// Opens the burger's menu popup (the one instance the dashboard also watches) unless it is
         /// already open.
         /// </summary>
-        public async Task UtilityFiltering()
+        public async Task OpenFlyoutMenu()
         {
             var flyoutMenuView = ServiceHelper.GetService<FlyoutMenuView>();
             if (!PopupNavigation.PopupStack.Contains(flyoutMenuView))
