@@ -24,7 +24,7 @@ public partial class DashboardView : BaseContentPage
     private Label studentLabel;
     private CollectionView notifications;
     private ScrollView scrollCards;
-    private Syncfusion.Maui.ListView.SfListView childCard;
+    private Syncfusion.Maui.ListView.SfListView childrenList;
     private FlyoutMenuView flyoutMenuView;
     private BoxView dimmingBackdrop;
 
@@ -321,18 +321,18 @@ public partial class DashboardView : BaseContentPage
         Grid.SetRow(childrenGrid, 3);
         childrenGrid.SetBinding(VisualElement.IsVisibleProperty, "IsChildrenListVisible");
 
-        childCard = new Syncfusion.Maui.ListView.SfListView
+        childrenList = new Syncfusion.Maui.ListView.SfListView
         {
             Margin = new Thickness(0),
             AutoFitMode = Syncfusion.Maui.ListView.AutoFitMode.DynamicHeight,
             ItemSpacing = new Thickness(0, 6, 0, 0)
         };
-        childCard.SetBinding(Syncfusion.Maui.ListView.SfListView.ItemsSourceProperty, "Children");
-        childCard.PropertyChanged += childCard_PropertyChanged;
-        childCard.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple;
+        childrenList.SetBinding(Syncfusion.Maui.ListView.SfListView.ItemsSourceProperty, "Children");
+        childrenList.PropertyChanged += ChildrenList_PropertyChanged;
+        childrenList.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple;
         var childTemplate = new ChildItemTemplate { root = this };
-        childCard.ItemTemplate = new DataTemplate(childTemplate.LoadDataTemplate);
-        childrenGrid.Children.Add(childCard);
+        childrenList.ItemTemplate = new DataTemplate(childTemplate.LoadDataTemplate);
+        childrenGrid.Children.Add(childrenList);
         mainGrid.Children.Add(childrenGrid);
 
         // The burger's menu popup, and the shade over the page while it is open.
@@ -375,17 +375,18 @@ public partial class DashboardView : BaseContentPage
         dimmingBackdrop.IsVisible = false;
 
         notifications.SelectionChanged += Notifications_SelectionChanged;
-        childCard.SelectionChanged += ChildCard_SelectionChanged;
-        // Width is read before layout, so it may still be unset (-1) here; childCard_PropertyChanged
-        // sets it again once layout has given the list its width (a 400-wide page gives 180 per item).
-        childCard.ItemSize = this.Width/2-20;
+        childrenList.SelectionChanged += ChildrenList_SelectionChanged;
+        // Width is read before layout, so it may still be unset (-1) here;
+        // ChildrenList_PropertyChanged sets it again once layout has given the list its width (a
+        // 400-wide page gives 180 per item).
+        childrenList.ItemSize = this.Width/2-20;
 
     }
 
-    private void childCard_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    private void ChildrenList_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(Width) && this.Width > 0)
-            childCard.ItemSize = this.Width/2-20;
+            childrenList.ItemSize = this.Width/2-20;
     }
 
     private async void Notifications_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -395,9 +396,9 @@ public partial class DashboardView : BaseContentPage
         notifications.SelectedItem = null;
     }
 
-    private async void ChildCard_SelectionChanged(object sender, Syncfusion.Maui.ListView.SelectionChangedEventArgs e)
+    private async void ChildrenList_SelectionChanged(object sender, Syncfusion.Maui.ListView.SelectionChangedEventArgs e)
     {
-        childCard.SelectedItems.Clear();
+        childrenList.SelectedItems.Clear();
     }
 
 
