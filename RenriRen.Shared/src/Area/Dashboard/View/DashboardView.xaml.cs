@@ -405,7 +405,7 @@ public partial class DashboardView : BaseContentPage
 
     private void OnNotificationCloseTapped(object sender, TappedEventArgs e)
     {
-        //If the user selects a notification, it is rendered readed.
+        // Closing a notification on the strip marks it as read.
         this._viewModel.NotificationClosedAction(e.Parameter as NotificationModel);
     }
 
