@@ -225,7 +225,7 @@ public partial class DashboardView : BaseContentPage
         var totalHoursSpan = new Span
         {
             FontFamily = regularFont,
-            Text = (string)((IMarkupExtension)new TranslateExtension { Text = "TotalTeachingHours" }).ProvideValue(null)
+            Text = new TranslateExtension { Text = "TotalTeachingHours" }.ProvideValue(null)
         };
         var spaceSpan = new Span { FontFamily = regularFont, Text = " " };
         var monthHoursSpan = new Span { FontFamily = regularFont };
@@ -630,7 +630,7 @@ public partial class DashboardView : BaseContentPage
         label.FontSize = 11d;
         // The label text is looked up once through TranslateExtension with no service
         // provider, so it does not change when the language changes at runtime.
-        label.Text = (string)new TranslateExtension { Text = textKey }.ProvideValue(null);
+        label.Text = new TranslateExtension { Text = textKey }.ProvideValue(null);
         label.TextColor = (Microsoft.Maui.Graphics.Color)FindTemplateResource("WhiteColor");
         label.VerticalOptions = LayoutOptions.Center;
         grid.Children.Add(label);
