@@ -156,7 +156,7 @@ public partial class DashboardView : BaseContentPage
             FontSize = 35,
             HorizontalOptions = LayoutOptions.Center
         };
-        imageLabel.SetBinding(VisualElement.IsVisibleProperty, "HideNameFirstLetters");
+        imageLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowNameFirstLetters");
         imageLabel.SetBinding(Label.TextProperty, "NameFirstLetters");
         imageLabel.TextColor = (Color)FindStaticResource("WhiteColor");
         imageLabel.VerticalOptions = LayoutOptions.Center;

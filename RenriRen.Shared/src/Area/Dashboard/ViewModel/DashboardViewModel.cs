@@ -78,16 +78,16 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                 SetProperty(ref _NameFirstLetters, value);
             }
         }
-        bool _HideNameFirstLetters;
-        public bool HideNameFirstLetters
+        bool _ShowNameFirstLetters;
+        public bool ShowNameFirstLetters
         {
             get
             {
-                return _HideNameFirstLetters;
+                return _ShowNameFirstLetters;
             }
             set
             {
-                SetProperty(ref _HideNameFirstLetters, value);
+                SetProperty(ref _ShowNameFirstLetters, value);
             }
         }
         /// <summary>
@@ -810,13 +810,13 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// </summary>
         private async Task GetUserPhoto()
         {
-            HideNameFirstLetters = false;
+            ShowNameFirstLetters = false;
 
             // ProfilePictureId is stored as text, and UpdateProfilePhoto later writes a new GUID
             // string into it. Null, empty or any non-GUID value skips the server call.
             if (!Guid.TryParse(ApplicationContext.LoginInfo.User.ProfilePictureId, out Guid pictureId))
             {
-                HideNameFirstLetters = true;
+                ShowNameFirstLetters = true;
                 return;
             }
 
@@ -830,11 +830,11 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                       // The lambda captures the field rather than a local, so the stream is built
                       // from whatever profilePictureBytes holds when the image is (re)loaded.
                       Photo = ImageSource.FromStream(() => new MemoryStream(profilePictureBytes));
-                      HideNameFirstLetters = false;
+                      ShowNameFirstLetters = false;
                   }
                   else
                   {
-                      HideNameFirstLetters = true;
+                      ShowNameFirstLetters = true;
                       return Task.CompletedTask;
                   }
 
@@ -967,7 +967,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                     // have both succeeded.
                     ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken.ToString();
                     await GenericDataDatabaseService.SaveLoginInformationAsync(ApplicationContext.LoginInfo);
-                    HideNameFirstLetters = false;
+                    ShowNameFirstLetters = false;
 
                     // Closes the photo-source popup opened by ChangeProfilePhoto.
                     await this.NavigationService.ClosePopUpAsync().ConfigureAwait(false);
