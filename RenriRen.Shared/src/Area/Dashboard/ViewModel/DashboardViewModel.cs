@@ -721,9 +721,9 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         {
             var userType = ApplicationContext.GetUserType();
             // The three flags are mutually exclusive because they compare a single user type.
-            bool IsTeacher = userType == UserType.Teacher ? true : false;
-            bool IsParent = userType == UserType.Parent ? true : false;
-            bool IsStudent = userType == UserType.Student ? true : false;
+            bool IsTeacher = userType == UserType.Teacher;
+            bool IsParent = userType == UserType.Parent;
+            bool IsStudent = userType == UserType.Student;
 
             await MainThreadHelper.ExecuteOnMainThread(() =>
             {
