@@ -885,7 +885,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             if (originalImage != null)
             {
                 // The second argument disposes the original image once the smaller copy is made.
-                var resizedImage = originalImage.Downsize((float)256, true);
+                var resizedImage = originalImage.Downsize(256, true);
                 photoAsBytes = resizedImage.AsBytes();
             }
             return photoAsBytes;
