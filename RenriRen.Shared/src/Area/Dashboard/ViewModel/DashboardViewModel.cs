@@ -965,7 +965,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
 
                     // The token is written locally only once the upload and the picture-id update
                     // have both succeeded.
-                    ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken.ToString();
+                    ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken;
                     await GenericDataDatabaseService.SaveLoginInformationAsync(ApplicationContext.LoginInfo);
                     ShowNameFirstLetters = false;
 
