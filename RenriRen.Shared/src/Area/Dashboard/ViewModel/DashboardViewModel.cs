@@ -1165,18 +1165,18 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// Maps teacher diary rows to DiaryModel and stamps each one with the card's date.
         /// GotoDiaryDetailed reads DiaryDate later. An empty list yields an empty result.
         /// </summary>
-        private IList<DiaryModel> MapDiarySource(IList<TeacherDiaryItem> Diaries, DateTime date)
+        private IList<DiaryModel> MapDiarySource(IList<TeacherDiaryItem> diaries, DateTime date)
         {
 
-            List<DiaryModel> DiaryModels = new List<DiaryModel>();
-            foreach (var Diary in Diaries)
+            List<DiaryModel> diaryModels = new List<DiaryModel>();
+            foreach (var diary in diaries)
             {
-                DiaryModel DiaryModel = TinyMapper.Map<DiaryModel>(Diary);
-                DiaryModel.DiaryDate = date;
-                DiaryModels.Add(DiaryModel);
+                DiaryModel diaryModel = TinyMapper.Map<DiaryModel>(diary);
+                diaryModel.DiaryDate = date;
+                diaryModels.Add(diaryModel);
             }
 
-            return DiaryModels;
+            return diaryModels;
         }
 
         /// <summary>
@@ -1495,18 +1495,18 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// <summary>
         /// Student overload of the teacher mapper, with the same date stamping.
         /// </summary>
-        private IList<DiaryModel> MapDiarySource(IList<StudentDiaryItem> Diaries, DateTime date)
+        private IList<DiaryModel> MapDiarySource(IList<StudentDiaryItem> diaries, DateTime date)
         {
 
-            List<DiaryModel> DiaryModels = new List<DiaryModel>();
-            foreach (var Diary in Diaries)
+            List<DiaryModel> diaryModels = new List<DiaryModel>();
+            foreach (var diary in diaries)
             {
-                DiaryModel DiaryModel = TinyMapper.Map<DiaryModel>(Diary);
-                DiaryModel.DiaryDate = date;
-                DiaryModels.Add(DiaryModel);
+                DiaryModel diaryModel = TinyMapper.Map<DiaryModel>(diary);
+                diaryModel.DiaryDate = date;
+                diaryModels.Add(diaryModel);
             }
 
-            return DiaryModels;
+            return diaryModels;
         }
 
         private async Task GetStudentClassAndGroup()
