@@ -1239,10 +1239,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         {
             await SetBusyAsync(async () =>
             {
-                Task AsyncParentStudents = this.FetchParentStudentsAsync();
-
-                //RUN AS PARALLEL
-                await Task.WhenAll(AsyncParentStudents).ConfigureAwait(false);
+                await this.FetchParentStudentsAsync().ConfigureAwait(false);
             }).ConfigureAwait(false);
         }
 
