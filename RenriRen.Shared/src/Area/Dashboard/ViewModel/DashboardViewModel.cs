@@ -1376,12 +1376,12 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             await SetBusyAsync(async () =>
             {
                 await GetStudentClassAndGroup();
-                await this.FetchStudentsAsync();             
+                await this.GetStudentDiaryAsync();             
 
             }).ConfigureAwait(false);
         }
 
-        private async Task FetchStudentsAsync()
+        private async Task GetStudentDiaryAsync()
         {
             // The cards are shown before the fetch, as in the teacher load. Here the null and
             // empty checks run inside the main-thread block, and either case leaves the existing
