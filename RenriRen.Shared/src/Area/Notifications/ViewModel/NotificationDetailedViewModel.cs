@@ -13,11 +13,11 @@ namespace RenriRen.Shared.Area.Notifications.ViewModel
     {
         #region Properties
         private readonly IMobileAppService MobileAppService;
-        private NotificationsListItem _notifications;
-        public NotificationsListItem Notifications
+        private NotificationsListItem _notification;
+        public NotificationsListItem Notification
         {
-            get => _notifications;
-            set => SetProperty(ref _notifications, value);
+            get => _notification;
+            set => SetProperty(ref _notification, value);
         }
         #endregion
         #region Constructor
@@ -37,7 +37,7 @@ namespace RenriRen.Shared.Area.Notifications.ViewModel
                 // A non-null parameter of any other type than NotificationsParameter makes the
                 // cast yield null and this line throw, so callers must pass
                 // NotificationsParameter.
-                Notifications = (parameters as NotificationsParameter)!.notificationsModel;
+                Notification = (parameters as NotificationsParameter)!.notificationsModel;
             }
         }
 
@@ -49,9 +49,9 @@ namespace RenriRen.Shared.Area.Notifications.ViewModel
         {
             base.OnNavigatedTo();
 
-            // Depends on OnApplyParameters having set Notifications first; if no parameters came
-            // in, Notifications is null and this throws.
-            var setNotification = new SetNotificationInput() { UserId = ApplicationContext.LoginInfo.User.Id, NotificationId = Notifications.notificationsDto.Id, IsDeleted = false, IsRead = true };
+            // Depends on OnApplyParameters having set Notification first; if no parameters came
+            // in, Notification is null and this throws.
+            var setNotification = new SetNotificationInput() { UserId = ApplicationContext.LoginInfo.User.Id, NotificationId = Notification.notificationsDto.Id, IsDeleted = false, IsRead = true };
 
             await base.CallWithCallBackAsync(() => MobileAppService.SetUserNotifications(setNotification)).ConfigureAwait(false);
 
