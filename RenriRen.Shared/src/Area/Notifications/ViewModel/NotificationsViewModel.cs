@@ -71,7 +71,7 @@ public class NotificationsViewModel : BasePageViewModel
             {
                 this.Notifications.Remove(notificationsListItem);
                 return Task.CompletedTask;
-            })).ConfigureAwait(false); ;
+            })).ConfigureAwait(false);
         }
     }
 
