@@ -116,9 +116,9 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
     /// Route and Title are both the PageType name. RefreshTabAndPages and the "///" navigation
     /// compare and build routes from that string.
     /// </summary>
-    void AddTab(BaseContentPage page, PageType pageEnum, bool IsVisible = true)
+    void AddTab(BaseContentPage page, PageType pageEnum, bool isVisible = true)
     {
-        var tab = new Tab() { Route = pageEnum.ToString(), Title = pageEnum.ToString(), IsVisible = IsVisible };
+        var tab = new Tab() { Route = pageEnum.ToString(), Title = pageEnum.ToString(), IsVisible = isVisible };
         tab.Items.Add(new ShellContent() { Content = page });
         tabBar.Items.Add(tab);
     }
@@ -154,7 +154,7 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
         if (currentTabbarview != null)
         {
             // check whether the bar stays visible
-            var TabBarVisible = !e.Current.Location.OriginalString.Contains("LoginView")
+            var tabBarVisible = !e.Current.Location.OriginalString.Contains("LoginView")
                                       && !e.Current.Location.OriginalString.Contains("RegisterView")
                                       && !e.Current.Location.OriginalString.Contains("CreatePasswordView")
                                       && !e.Current.Location.OriginalString.Contains("ChangePasswordView")
@@ -177,7 +177,7 @@ public partial class AppShell : SimpleShell, RDC.Maui.Common.BaseUI.IView, ISing
                                       && !e.Current.Location.OriginalString.Contains("TermsAndConditionsView")
                                        ;
 
-            currentTabbarview.IsVisible = TabBarVisible;
+            currentTabbarview.IsVisible = tabBarVisible;
         }
 
 
