@@ -24,9 +24,9 @@ public partial class DashboardView : BaseContentPage
     private Label studentLabel;
     private CollectionView notifications;
     private ScrollView scrollCards;
-    private Syncfusion.Maui.ListView.SfListView childCard;
-    private FlyoutMenuView UtilityPopupView;
-    private BoxView utilityBlurBeatBlock;
+    private Syncfusion.Maui.ListView.SfListView childrenList;
+    private FlyoutMenuView flyoutMenuView;
+    private BoxView dimmingBackdrop;
 
     /// <summary>
     /// OnViewModelAssigned uses the controls, so it runs once InitializeComponent has built them.
@@ -156,7 +156,7 @@ public partial class DashboardView : BaseContentPage
             FontSize = 35,
             HorizontalOptions = LayoutOptions.Center
         };
-        imageLabel.SetBinding(VisualElement.IsVisibleProperty, "HideNameFirstLetters");
+        imageLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowNameFirstLetters");
         imageLabel.SetBinding(Label.TextProperty, "NameFirstLetters");
         imageLabel.TextColor = (Color)FindStaticResource("WhiteColor");
         imageLabel.VerticalOptions = LayoutOptions.Center;
@@ -225,7 +225,7 @@ public partial class DashboardView : BaseContentPage
         var totalHoursSpan = new Span
         {
             FontFamily = regularFont,
-            Text = (string)((IMarkupExtension)new TranslateExtension { Text = "TotalTeachingHours" }).ProvideValue(null)
+            Text = new TranslateExtension { Text = "TotalTeachingHours" }.ProvideValue(null)
         };
         var spaceSpan = new Span { FontFamily = regularFont, Text = " " };
         var monthHoursSpan = new Span { FontFamily = regularFont };
@@ -321,26 +321,26 @@ public partial class DashboardView : BaseContentPage
         Grid.SetRow(childrenGrid, 3);
         childrenGrid.SetBinding(VisualElement.IsVisibleProperty, "IsChildrenListVisible");
 
-        childCard = new Syncfusion.Maui.ListView.SfListView
+        childrenList = new Syncfusion.Maui.ListView.SfListView
         {
             Margin = new Thickness(0),
             AutoFitMode = Syncfusion.Maui.ListView.AutoFitMode.DynamicHeight,
             ItemSpacing = new Thickness(0, 6, 0, 0)
         };
-        childCard.SetBinding(Syncfusion.Maui.ListView.SfListView.ItemsSourceProperty, "Children");
-        childCard.PropertyChanged += childCard_PropertyChanged;
-        childCard.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple;
+        childrenList.SetBinding(Syncfusion.Maui.ListView.SfListView.ItemsSourceProperty, "Children");
+        childrenList.PropertyChanged += ChildrenList_PropertyChanged;
+        childrenList.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple;
         var childTemplate = new ChildItemTemplate { root = this };
-        childCard.ItemTemplate = new DataTemplate(childTemplate.LoadDataTemplate);
-        childrenGrid.Children.Add(childCard);
+        childrenList.ItemTemplate = new DataTemplate(childTemplate.LoadDataTemplate);
+        childrenGrid.Children.Add(childrenList);
         mainGrid.Children.Add(childrenGrid);
 
         // The burger's menu popup, and the shade over the page while it is open.
-        utilityBlurBeatBlock = new BoxView { Color = Colors.Black, Opacity = 0.3, ZIndex = 2 };
-        Grid.SetRowSpan(utilityBlurBeatBlock, 4);
-        mainGrid.Children.Add(utilityBlurBeatBlock);
-        UtilityPopupView = ServiceHelper.GetService<FlyoutMenuView>();
-        UtilityPopupView.Closed += UtilityPopupView_Closed;
+        dimmingBackdrop = new BoxView { Color = Colors.Black, Opacity = 0.3, ZIndex = 2 };
+        Grid.SetRowSpan(dimmingBackdrop, 4);
+        mainGrid.Children.Add(dimmingBackdrop);
+        flyoutMenuView = ServiceHelper.GetService<FlyoutMenuView>();
+        flyoutMenuView.Closed += FlyoutMenuView_Closed;
 
         pageScroll.Content = mainGrid;
         Content = pageScroll;
@@ -371,21 +371,22 @@ public partial class DashboardView : BaseContentPage
     {
         _viewModel = (DashboardViewModel)BindingContext;
 
-        //Blur Beat Block Hidden
-        utilityBlurBeatBlock.IsVisible = false;
+        // The backdrop starts hidden.
+        dimmingBackdrop.IsVisible = false;
 
         notifications.SelectionChanged += Notifications_SelectionChanged;
-        childCard.SelectionChanged += ChildCard_SelectionChanged;
-        // Width is read before layout, so it may still be unset (-1) here; childCard_PropertyChanged
-        // sets it again once layout has given the list its width (a 400-wide page gives 180 per item).
-        childCard.ItemSize = this.Width/2-20;
+        childrenList.SelectionChanged += ChildrenList_SelectionChanged;
+        // Width is read before layout, so it may still be unset (-1) here;
+        // ChildrenList_PropertyChanged sets it again once layout has given the list its width (a
+        // 400-wide page gives 180 per item).
+        childrenList.ItemSize = this.Width/2-20;
 
     }
 
-    private void childCard_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    private void ChildrenList_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(Width) && this.Width > 0)
-            childCard.ItemSize = this.Width/2-20;
+            childrenList.ItemSize = this.Width/2-20;
     }
 
     private async void Notifications_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -395,16 +396,16 @@ public partial class DashboardView : BaseContentPage
         notifications.SelectedItem = null;
     }
 
-    private async void ChildCard_SelectionChanged(object sender, Syncfusion.Maui.ListView.SelectionChangedEventArgs e)
+    private async void ChildrenList_SelectionChanged(object sender, Syncfusion.Maui.ListView.SelectionChangedEventArgs e)
     {
-        childCard.SelectedItems.Clear();
+        childrenList.SelectedItems.Clear();
     }
 
 
 
     private void OnNotificationCloseTapped(object sender, TappedEventArgs e)
     {
-        //If the user selects a notification, it is rendered readed.
+        // Closing a notification on the strip marks it as read.
         this._viewModel.NotificationClosedAction(e.Parameter as NotificationModel);
     }
 
@@ -414,29 +415,29 @@ public partial class DashboardView : BaseContentPage
 
         // Only close the popup if it is on the Mopups stack, so leaving the page never closes one
         // that is not open.
-        if (Mopups.Services.MopupService.Instance.PopupStack.Contains(UtilityPopupView))
-            UtilityPopupView.ClosePopup();
+        if (Mopups.Services.MopupService.Instance.PopupStack.Contains(flyoutMenuView))
+            flyoutMenuView.ClosePopup();
     }
-    private void UtilityPopupView_Closed(object sender, EventArgs e)
+    private void FlyoutMenuView_Closed(object sender, EventArgs e)
     {
-        utilityPopupIsClosed();
+        OnFlyoutMenuClosed();
     }
 
     /// <summary>
-    /// Inactive background post-filter operations
+    /// Hides the backdrop once the menu popup has closed.
     /// </summary>
-    public void utilityPopupIsClosed()
+    public void OnFlyoutMenuClosed()
     {
-        utilityBlurBeatBlock.IsVisible = false;
-        utilityBlurBeatBlock.InputTransparent = false;
+        dimmingBackdrop.IsVisible = false;
+        dimmingBackdrop.InputTransparent = false;
     }
 
 
     private async void OnBurgerClicked(object sender, EventArgs e)
     {
-        //First, blur the background.
-        utilityBlurBeatBlock.IsVisible = true;
-        await _viewModel.UtilityFiltering();
+        // First, dim the page behind the menu.
+        dimmingBackdrop.IsVisible = true;
+        await _viewModel.OpenFlyoutMenu();
     }
 
     /// <summary>
@@ -629,7 +630,7 @@ public partial class DashboardView : BaseContentPage
         label.FontSize = 11d;
         // The label text is looked up once through TranslateExtension with no service
         // provider, so it does not change when the language changes at runtime.
-        label.Text = (string)new TranslateExtension { Text = textKey }.ProvideValue(null);
+        label.Text = new TranslateExtension { Text = textKey }.ProvideValue(null);
         label.TextColor = (Microsoft.Maui.Graphics.Color)FindTemplateResource("WhiteColor");
         label.VerticalOptions = LayoutOptions.Center;
         grid.Children.Add(label);

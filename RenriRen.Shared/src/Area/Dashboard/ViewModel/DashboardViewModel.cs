@@ -78,16 +78,16 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                 SetProperty(ref _NameFirstLetters, value);
             }
         }
-        bool _HideNameFirstLetters;
-        public bool HideNameFirstLetters
+        bool _ShowNameFirstLetters;
+        public bool ShowNameFirstLetters
         {
             get
             {
-                return _HideNameFirstLetters;
+                return _ShowNameFirstLetters;
             }
             set
             {
-                SetProperty(ref _HideNameFirstLetters, value);
+                SetProperty(ref _ShowNameFirstLetters, value);
             }
         }
         /// <summary>
@@ -721,9 +721,9 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         {
             var userType = ApplicationContext.GetUserType();
             // The three flags are mutually exclusive because they compare a single user type.
-            bool IsTeacher = userType == UserType.Teacher ? true : false;
-            bool IsParent = userType == UserType.Parent ? true : false;
-            bool IsStudent = userType == UserType.Student ? true : false;
+            bool IsTeacher = userType == UserType.Teacher;
+            bool IsParent = userType == UserType.Parent;
+            bool IsStudent = userType == UserType.Student;
 
             await MainThreadHelper.ExecuteOnMainThread(() =>
             {
@@ -810,13 +810,13 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// </summary>
         private async Task GetUserPhoto()
         {
-            HideNameFirstLetters = false;
+            ShowNameFirstLetters = false;
 
             // ProfilePictureId is stored as text, and UpdateProfilePhoto later writes a new GUID
             // string into it. Null, empty or any non-GUID value skips the server call.
             if (!Guid.TryParse(ApplicationContext.LoginInfo.User.ProfilePictureId, out Guid pictureId))
             {
-                HideNameFirstLetters = true;
+                ShowNameFirstLetters = true;
                 return;
             }
 
@@ -830,11 +830,11 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                       // The lambda captures the field rather than a local, so the stream is built
                       // from whatever profilePictureBytes holds when the image is (re)loaded.
                       Photo = ImageSource.FromStream(() => new MemoryStream(profilePictureBytes));
-                      HideNameFirstLetters = false;
+                      ShowNameFirstLetters = false;
                   }
                   else
                   {
-                      HideNameFirstLetters = true;
+                      ShowNameFirstLetters = true;
                       return Task.CompletedTask;
                   }
 
@@ -885,7 +885,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             if (originalImage != null)
             {
                 // The second argument disposes the original image once the smaller copy is made.
-                var resizedImage = originalImage.Downsize((float)256, true);
+                var resizedImage = originalImage.Downsize(256, true);
                 photoAsBytes = resizedImage.AsBytes();
             }
             return photoAsBytes;
@@ -965,9 +965,9 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
 
                     // The token is written locally only once the upload and the picture-id update
                     // have both succeeded.
-                    ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken.ToString();
+                    ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken;
                     await GenericDataDatabaseService.SaveLoginInformationAsync(ApplicationContext.LoginInfo);
-                    HideNameFirstLetters = false;
+                    ShowNameFirstLetters = false;
 
                     // Closes the photo-source popup opened by ChangeProfilePhoto.
                     await this.NavigationService.ClosePopUpAsync().ConfigureAwait(false);
@@ -1165,18 +1165,18 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// Maps teacher diary rows to DiaryModel and stamps each one with the card's date.
         /// GotoDiaryDetailed reads DiaryDate later. An empty list yields an empty result.
         /// </summary>
-        private IList<DiaryModel> MapDiarySource(IList<TeacherDiaryItem> Diaries, DateTime date)
+        private IList<DiaryModel> MapDiarySource(IList<TeacherDiaryItem> diaries, DateTime date)
         {
 
-            List<DiaryModel> DiaryModels = new List<DiaryModel>();
-            foreach (var Diary in Diaries)
+            List<DiaryModel> diaryModels = new List<DiaryModel>();
+            foreach (var diary in diaries)
             {
-                DiaryModel DiaryModel = TinyMapper.Map<DiaryModel>(Diary);
-                DiaryModel.DiaryDate = date;
-                DiaryModels.Add(DiaryModel);
+                DiaryModel diaryModel = TinyMapper.Map<DiaryModel>(diary);
+                diaryModel.DiaryDate = date;
+                diaryModels.Add(diaryModel);
             }
 
-            return DiaryModels;
+            return diaryModels;
         }
 
         /// <summary>
@@ -1239,10 +1239,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         {
             await SetBusyAsync(async () =>
             {
-                Task AsyncParentStudents = this.FetchParentStudentsAsync();
-
-                //RUN AS PARALLEL
-                await Task.WhenAll(AsyncParentStudents).ConfigureAwait(false);
+                await this.FetchParentStudentsAsync().ConfigureAwait(false);
             }).ConfigureAwait(false);
         }
 
@@ -1379,12 +1376,12 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
             await SetBusyAsync(async () =>
             {
                 await GetStudentClassAndGroup();
-                await this.FetchStudentsAsync();             
+                await this.GetStudentDiaryAsync();             
 
             }).ConfigureAwait(false);
         }
 
-        private async Task FetchStudentsAsync()
+        private async Task GetStudentDiaryAsync()
         {
             // The cards are shown before the fetch, as in the teacher load. Here the null and
             // empty checks run inside the main-thread block, and either case leaves the existing
@@ -1495,18 +1492,18 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// <summary>
         /// Student overload of the teacher mapper, with the same date stamping.
         /// </summary>
-        private IList<DiaryModel> MapDiarySource(IList<StudentDiaryItem> Diaries, DateTime date)
+        private IList<DiaryModel> MapDiarySource(IList<StudentDiaryItem> diaries, DateTime date)
         {
 
-            List<DiaryModel> DiaryModels = new List<DiaryModel>();
-            foreach (var Diary in Diaries)
+            List<DiaryModel> diaryModels = new List<DiaryModel>();
+            foreach (var diary in diaries)
             {
-                DiaryModel DiaryModel = TinyMapper.Map<DiaryModel>(Diary);
-                DiaryModel.DiaryDate = date;
-                DiaryModels.Add(DiaryModel);
+                DiaryModel diaryModel = TinyMapper.Map<DiaryModel>(diary);
+                diaryModel.DiaryDate = date;
+                diaryModels.Add(diaryModel);
             }
 
-            return DiaryModels;
+            return diaryModels;
         }
 
         private async Task GetStudentClassAndGroup()
@@ -1656,7 +1653,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// Opens the burger's menu popup (the one instance the dashboard also watches) unless it is
         /// already open.
         /// </summary>
-        public async Task UtilityFiltering()
+        public async Task OpenFlyoutMenu()
         {
             var flyoutMenuView = ServiceHelper.GetService<FlyoutMenuView>();
             if (!PopupNavigation.PopupStack.Contains(flyoutMenuView))
