@@ -130,6 +130,27 @@ public class AccountTests
     }
 
     [Fact]
+    public async Task J5_AfterAForcedResetInTheSameRunTheMenuAsksForTheCurrentPassword()
+    {
+        await using var server = await TestServer.StartAsync();
+        var phone = Phone.Start();
+        phone.LogIn("100120004", "Reset#1");
+        phone.Type("NewPassword", "Fresh#22");
+        phone.Type("ConfirmPassword", "Fresh#22");
+        phone.Tap("Save");
+        Answer("YourPasswordHasChangedSuccessfully");
+        phone.LogIn("100120004", "Fresh#22");
+
+        phone.Tap("OnBurgerClicked");
+        phone.Tap("ChangePassword");
+        phone.Type("CurrentPassword", "Wrong#123");
+        phone.Type("NewPassword", "Fresh#33");
+        phone.Type("ConfirmPassword", "Fresh#33");
+        phone.Tap("Save");
+        Answer("Your current password is wrong");
+    }
+
+    [Fact]
     public async Task J6_LogOutFromTheMenuEndsTheSavedSession()
     {
         await using var server = await TestServer.StartAsync();
@@ -148,16 +169,22 @@ public class AccountTests
     {
         await using var server = await TestServer.StartAsync(data =>
         {
-            data["settings"]!["accessTokenSeconds"] = 1;
-            data["settings"]!["refreshTokenSeconds"] = 2;
+            data["settings"]!["accessTokenSeconds"] = 2;
+            data["settings"]!["refreshTokenSeconds"] = 4;
         });
         var phone = Phone.Start();
         phone.LogIn(Student, "Student#1");
-        Thread.Sleep(2500);
+        Thread.Sleep(4500);
 
-        phone.Tap("NotificationViewClicked");
+        phone.Tap("GradesViewClicked");
 
         Assert.IsType<LoginView>(phone.Page);
+
+        // Logged in again, the tab where the session ended opens with its rows and the tab bar.
+        phone.LogIn(Student, "Student#1");
+        var screen = phone.Tap("GradesViewClicked");
+        Assert.Contains("Νεοελληνική Γλώσσα | Διαγώνισμα | 16/20", screen);
+        Assert.Contains("NotificationViewClicked", screen);
     }
 
     [Fact]

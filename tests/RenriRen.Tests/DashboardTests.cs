@@ -130,6 +130,7 @@ public class DashboardTests
             Thread.Sleep(100);
         Assert.DoesNotContain("ΑΑ", phone.Show());
         Assert.NotNull(Dashboard(phone).Photo);
+        Assert.Null(Phone.TopPopup()); // the chooser has closed
 
         var stored = school.Binary(school.Users.Single(u => u.UserName == Parent).ProfilePictureId!.Value, 1);
         using (var picture = SKBitmap.Decode(stored.Bytes))

@@ -67,9 +67,11 @@ public class NavigationService : INavigationService, ISingletonAsImplementedInte
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             // Asking for AppShell while a Shell already exists goes to the dashboard tabs as an
-            // absolute route and does not replace the main page.
+            // absolute route and does not replace the main page. A login page that an ended
+            // session pushed into the current tab is popped first, so that tab opens at its root.
             if (Microsoft.Maui.Controls.Shell.Current != null && viewType == typeof(AppShell))
             {
+                await Microsoft.Maui.Controls.Shell.Current.Navigation.PopToRootAsync();
                 await Microsoft.Maui.Controls.Shell.Current.GoToAsync("///DashboardTabView")
                 .ConfigureAwait(false);
             }

@@ -897,6 +897,7 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
         /// </summary>
         private async Task SaveProfilePhoto(byte[] photoAsBytes, string fileName)
         {
+            bool photoSaved = false;
             await SetBusyAsync(async () => await CallWithCallBackAsync(
                 func: async () => await UpdateProfilePhoto(photoAsBytes, fileName),
                 successCallback: () =>
@@ -905,9 +906,14 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                     // Keeps a private copy so later changes to the caller's array do not alter the
                     // stored photo bytes.
                     CloneProfilePicture(photoAsBytes);
+                    photoSaved = true;
                     return Task.CompletedTask;
                 }
             ));
+            // Closes the photo-source popup opened by ChangeProfilePhoto, once the loading popup
+            // above it is gone.
+            if (photoSaved)
+                await this.NavigationService.ClosePopUpAsync().ConfigureAwait(false);
         }
         /// <summary>
         /// Sends the resized bytes as a multipart form with three parts: "file", "FileToken" and
@@ -968,9 +974,6 @@ namespace RenriRen.Shared.Area.Dashboard.ViewModel
                     ApplicationContext.LoginInfo.User.ProfilePictureId = fileToken;
                     await GenericDataDatabaseService.SaveLoginInformationAsync(ApplicationContext.LoginInfo);
                     ShowNameFirstLetters = false;
-
-                    // Closes the photo-source popup opened by ChangeProfilePhoto.
-                    await this.NavigationService.ClosePopUpAsync().ConfigureAwait(false);
                 }
             }
             catch (Exception)

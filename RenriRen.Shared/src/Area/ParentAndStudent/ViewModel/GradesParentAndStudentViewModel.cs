@@ -287,6 +287,8 @@ public class GradesParentAndStudentViewModel : BasePageViewModel
             failCallback: (exception) => MainThreadHelper.ExecuteOnMainThread(() =>
             {
                 GradesList.Clear();
+                // A failed fetch (on an ended session, say) is tried again on the next visit.
+                refreshData = true;
                 return Task.CompletedTask;
             })
         );
