@@ -84,6 +84,11 @@ public class BaseContentPage : ContentPage, IQueryAttributable, RDC.Maui.Common.
         // Only the first query entry is used, which is the "Parameters" entry sent by
         // NavigationService. An empty query gives null parameters.
         parameters = query.FirstOrDefault().Value as IParameters;
+        // Parameter, which some view models read in OnNavigatedTo, follows each Shell navigation
+        // too, as NavigationService sets it outside the Shell; a page first opened with parameters
+        // does not read them again on a later visit.
+        if (BindingContext is BasePageViewModel pageViewModel)
+            pageViewModel.Parameter = parameters;
         var viewModel = BindingContext as IBasePageViewModel;
         viewModel?.OnApplyParameters(parameters);
     }

@@ -68,9 +68,6 @@ public class ChangePasswordViewModel : BasePageViewModel
         // Cleared first so that parameters without a reset result fall back to the signed-in
         // change-password path instead of reusing a previous reset.
         authenticateResultModel = null;
-        // Parameter, which OnNavigatedTo reads, follows too, so a reset's parameter set when the
-        // page was first created is not read again on a later visit.
-        Parameter = parameters;
 
         base.OnApplyParameters(parameters);
         if (parameters == null) return;
