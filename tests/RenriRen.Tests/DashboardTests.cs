@@ -124,7 +124,7 @@ public class DashboardTests
         phone.Tap("EDIT");
         phone.Tap("PickFromGallery");
         phone.Type("file path", file);
-        phone.Tap("OK");
+        phone.TapAfter("file path", 1); // the dialog's OK (the path itself may hold "ok")
         // The upload runs on after the popup closes (the app does not await it).
         for (var i = 0; i < 100 && Dashboard(phone).Photo == null; i++)
             Thread.Sleep(100);
@@ -155,7 +155,7 @@ public class DashboardTests
         phone.Type("file path", file);
         await server.DisposeAsync(); // the connection is lost
 
-        phone.Tap("OK");
+        phone.TapAfter("file path", 1);
         Assert.Null(Dashboard(phone).Photo);
     }
 }

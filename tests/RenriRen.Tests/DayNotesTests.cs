@@ -66,7 +66,7 @@ public class DayNotesTests
         Assert.IsType<DayPhotosView>(phone.Page);
         phone.Tap("PickFromGallery");
         phone.Type("file path", file);
-        phone.Tap("OK");
+        phone.TapAfter("file path", 1);
         await WaitForRowAsync<DayPhotoDbModel>();
 
         var screen = phone.Tap($"({file})");
